@@ -1,0 +1,142 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace App.Utils {
+    /// <summary>
+    /// Wraps NCrypt protect/unprotect so stored secrets can be opened only under the same user on
+    /// this machine.
+    /// </summary>
+    class 
+    DpUtil {
+        [DllImport("ncrypt.dll")]
+        private static extern uint NCryptCreateProtectionDescriptor(
+            [In, MarshalAs(UnmanagedType.LPWStr)] string pwszDescriptorString,
+            uint dwFlags,
+            out IntPtr phDescriptor
+        );
+
+        [DllImport("ncrypt.dll")]
+        private static extern uint NCryptProtectSecret(
+            IntPtr hDescriptor,
+            uint dwFlags,
+            [In] IntPtr pbData,
+            uint cbData,
+            IntPtr pMemPara,
+            IntPtr hWnd,
+            out IntPtr ppbProtectedBlob,
+            out uint pcbProtectedBlob
+        );
+
+        [DllImport("ncrypt.dll")]
+        private static extern uint NCryptUnprotectSecret(
+            out IntPtr phDescriptor,
+            uint dwFlags,
+            [In] IntPtr pbProtectedBlob,
+            uint cbProtectedBlob,
+            IntPtr pMemPara,
+            IntPtr hWnd,
+            out IntPtr ppbData,
+            out uint pcbData
+        );
+
+        [DllImport("ncrypt.dll")]
+        public static extern uint NCryptCloseProtectionDescriptor(
+            IntPtr hDescriptor
+        );
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern IntPtr LocalFree(IntPtr hMem);
+
+        /// <summary>
+        /// Descriptor rule passed to NCryptCreateProtectionDescriptor; it binds blobs to the
+        /// current local user.
+        /// </summary>
+        private static readonly string s_locality = "LOCAL=user";
+
+        /// <summary>
+        /// Returns null on null or empty input and on any failure, logging the native status code.
+        /// </summary>
+        internal static byte[] Protect(byte[] message) {
+            if (message == null || message.Length == 0) {
+                Logger<DpUtil>.E("Invalid parameter");
+                return null;
+            }
+            // On a nonzero status no descriptor exists, so this path returns before the finally
+            // that closes it.
+            if (Ref.Take(NCryptCreateProtectionDescriptor(s_locality, 0, out var descriptor), out var retVal) != 0) {
+                Logger<DpUtil>.E($"Failed to create protection descriptor, error={retVal}");
+                return null;
+            }
+
+            var pbData = IntPtr.Zero;
+            var pbProtectedBlob = IntPtr.Zero;
+            try {
+                // The API reads unmanaged memory, so the message is copied into an HGlobal buffer
+                // first.
+                pbData = Marshal.AllocHGlobal(message.Length);
+                Marshal.Copy(message, 0, pbData, message.Length);
+                if (Ref.Take(NCryptProtectSecret(
+                        descriptor,
+                        0,
+                        pbData,
+                        (uint)message.Length,
+                        IntPtr.Zero,
+                        IntPtr.Zero,
+                        out pbProtectedBlob,
+                        out var len), out retVal) != 0) {
+                    Logger<DpUtil>.E($"Failed to protect data, error={retVal}");
+                    return null;
+                }
+                var binaryProtected = new byte[len];
+                Marshal.Copy(pbProtectedBlob, binaryProtected, 0, (int)len);
+                return binaryProtected;
+            } catch (Exception e) {
+                Logger<DpUtil>.E(e.ToLoggingString());
+                return null;
+            } finally {
+                LocalFree(pbProtectedBlob);
+                Marshal.FreeHGlobal(pbData);
+                NCryptCloseProtectionDescriptor(descriptor);
+            }
+        }
+
+        /// <summary>
+        /// No descriptor is supplied here because the protected blob records its own; the same
+        /// null-or-empty and failure rules as Protect apply.
+        /// </summary>
+        internal static byte[] Unprotect(byte[] message) {
+            if (message == null || message.Length == 0) {
+                Logger<DpUtil>.E("Invalid parameter");
+                return null;
+            }
+
+            var pbProtected = IntPtr.Zero;
+            var pbClear = IntPtr.Zero;
+            try {
+                pbProtected = Marshal.AllocHGlobal(message.Length);
+                Marshal.Copy(message, 0, pbProtected, message.Length);
+                if (Ref.Take(NCryptUnprotectSecret(
+                        out var hDescriptor,
+                        0,
+                        pbProtected,
+                        (uint)message.Length,
+                        IntPtr.Zero,
+                        IntPtr.Zero,
+                        out pbClear,
+                        out var cbData), out var retVal) != 0) {
+                    Logger<DpUtil>.E($"Failed to unprotect data, error={retVal}");
+                    return null;
+                }
+                var binaryUnprotected = new byte[cbData];
+                Marshal.Copy(pbClear, binaryUnprotected, 0, (int)cbData);
+                return binaryUnprotected;
+            } catch (Exception e) {
+                Logger<DpUtil>.E(e.ToLoggingString());
+                return null;
+            } finally {
+                LocalFree(pbClear);
+                Marshal.FreeHGlobal(pbProtected);
+            }
+        }
+    }
+}

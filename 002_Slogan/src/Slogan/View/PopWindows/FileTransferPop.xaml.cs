@@ -1,0 +1,325 @@
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
+using log4net;
+using Slogan.Entity.Analytics;
+using Slogan.Entity.Message;
+using Slogan.Manager;
+using Slogan.Model;
+using Slogan.Util;
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace Slogan.View.PopWindows
+{
+    [SetCornerForWindow("bdRoot", "8", IsEnabledCorner = false)]
+    public partial class FileTransferPop : BaseWindow
+    {
+        /// <summary>
+        /// Index of the extended window style in GetWindowLong/SetWindowLong. WS_EX_TOOLWINDOW
+        /// keeps the pop-up off the taskbar and out of Alt+Tab.
+        /// </summary>
+        private const int GWL_EXSTYLE = -20;
+        private const uint WS_EX_TOOLWINDOW = 0x80;
+
+        private IcdfNotificationCRedef _icdf;
+        public IcdfNotificationCRedef icdf
+        {
+            get { return _icdf; }
+            set { _icdf = value; NotifyPropertyChanged("icdf"); }
+        }
+
+        private string _fileResultName;
+        public string fileResultName
+        {
+            get { return _fileResultName; }
+            set { _fileResultName = value; NotifyPropertyChanged("fileResultName"); }
+        }
+
+        private string _clickFileName;
+        public string clickFileName
+        {
+            get { return _clickFileName; }
+            set { _clickFileName = value; NotifyPropertyChanged("clickFileName"); }
+        }
+
+        private FileTransferOk _fileResult;
+        public FileTransferOk fileResult
+        {
+            get { return _fileResult; }
+            set { _fileResult = value; NotifyPropertyChanged("fileResult"); }
+        }
+
+        ILog log = LogManager.GetLogger(typeof(FileTransferPop));
+        int i = 0;
+        public bool isFouse = false;
+        FileTransferPop self;
+        /// <summary>
+        /// Shows the outcome of a file transfer. InitVew registers for the shared close message.
+        /// The Loaded handler shows the notice and starts the auto-close loop.
+        /// </summary>
+        public FileTransferPop(FileTransferOk ft)
+        {
+            try
+            {
+                InitializeComponent();
+                ThisLevel = NotifyLevel.NORMAL;
+                InitVew(ft);
+                Loaded += NotificationWindow_Loaded;
+                Closed += NotifyWindow_Closed;
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Builds the visuals only, with no Loaded or Closed handler and no message registration.
+        /// Such an instance is never shown through NoticeManager and never closes itself.
+        /// </summary>
+        public FileTransferPop()
+        {
+            InitializeComponent();
+        }
+
+        private void InitVew(FileTransferOk ft)
+        {
+            try
+            {
+                fileResultName = Commonlib.LANBETECMethod.GetLanguageText("HOME_TOOLTIP_TITILT");
+                clickFileName = Commonlib.LANBETECMethod.GetLanguageText("Message_Click_File");
+
+                fileResult = ft;
+
+                // Only Success and Fail change the headline; any other result keeps the text from
+                // the markup. A failed transfer gets an empty click prompt because there is
+                // nothing to open.
+                if (fileResult.fileResult == FileResult.Success)
+                {
+                    if (FileName != null)
+                    {
+                        FileName.Text = Commonlib.LANBETECMethod.GetLanguageText("Message_File_Success");
+                    }
+                }
+                else if (fileResult.fileResult == FileResult.Fail)
+                {
+                    if (FileName != null)
+                    {
+                        FileName.Text = Commonlib.LANBETECMethod.GetLanguageText("Message_File_Fail");
+                    }
+
+                    clickFileName = "";
+                }
+
+                // This is registered last, so if reading a text above throws, this window never
+                // listens for the shared close message.
+                Messenger.Default.Register<CloseFileTranPop>(this, CloseFileTranPop);
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// CloseFileTranPop is broadcast, so every registered pop-up of either type closes on it.
+        /// Until Loaded sets self, the message is ignored.
+        /// </summary>
+        private void CloseFileTranPop(CloseFileTranPop obj)
+        {
+
+            try
+            {
+                if (self != null)
+                {
+                    NoticeManager.Instance.DirectCloseNotice(this, () => { self.Close(); });
+
+                }
+
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        private void NotificationWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            // A notice that may not show closes here, before it registers, stamps the ticker or
+            // starts the timer.
+            if (!CanbeShowThisNotify())
+            {
+                CloseDirect = true;
+                this.Close();
+            }
+            else
+            {
+                // Sent before registering, so the other open notices react and this one does not
+                // receive its own message.
+                Messenger.Default.Send<NewNotifyWillShowMessage>(new NewNotifyWillShowMessage());
+
+                IntPtr windowHandle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
+                // The OR keeps the existing extended styles. The handle is read in Loaded, once
+                // the window has one.
+                BaseWindow.SetWindowLong(windowHandle, GWL_EXSTYLE, BaseWindow.GetWindowLong(windowHandle, GWL_EXSTYLE) | WS_EX_TOOLWINDOW);
+                Messenger.Default.Register<NewNotifyWillShowMessage>(this, WillShowNewMessageAct);
+                ConstDefine.CurrentLevel = ThisLevel;
+                // Afterwards this window's ticker and ConstDefine.NotifyTicker hold the same
+                // ticks. A later notice overwrites only the shared value.
+                CurrentTicker = DateTime.Now.Ticks;
+                ConstDefine.NotifyTicker = CurrentTicker;
+                try
+                {
+                   self = this;
+
+                    log.Debug("横幅通知时self：" + self.Height + " " + self?.ToString());
+                    if (self != null)
+                    {
+                        NoticeManager.Instance.DirectShowNotice(this);
+                        bool showPop = true;
+                        // Checks every 5 s and closes on the first check where the pointer is not
+                        // over the grid. Example: pointer over it at 5 s and gone at 7 s, so it
+                        // closes at 10 s. A notice never lasts less than 5 s.
+                        Task.Run(() =>
+                        {
+                            while (showPop)
+                            {
+                                System.Threading.Thread.Sleep(5000);
+                                if (!isFouse)
+                                {
+                                    NoticeManager.Instance.DirectCloseNotice(this, () => { self.Close(); });
+                                    showPop = false;
+                                }
+                            }
+                        });
+                    }
+                    else
+                    {
+                        log.Debug("横幅通知self is null");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    log.Debug("横幅通知时：" + ex.ToString());
+                }
+
+
+            }
+        }
+
+        protected override void NotifyStoryEnd(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+        bool isGragging = false;
+        Point startPosition;
+
+        private void grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                isGragging = true;
+                UIElement element = sender as UIElement;
+                // Only X is tracked, so the notice drags horizontally. Subtracting the current
+                // offset lets a new drag continue from where the last one stopped.
+                Point p = e.GetPosition(this.Parent as UIElement);
+                TranslateTransform tf = element.RenderTransform as TranslateTransform;
+                startPosition.X = p.X - tf.X;
+                // Capture keeps MouseMove and MouseLeftButtonUp coming to the grid even if the
+                // pointer leaves it mid-drag.
+                element.CaptureMouse();
+            }
+            catch (Exception ex)
+            {
+            }
+
+        }
+
+        private void grid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                UIElement element = sender as UIElement;
+                if (isGragging && element != null)
+                {
+                    Point p = e.GetPosition(this.Parent as UIElement);
+                    TranslateTransform tf = element.RenderTransform as TranslateTransform;
+                    tf.X = p.X - startPosition.X;
+                    // An offset under 200 either way snaps back to 0. Exactly 0, a click without
+                    // movement, closes every pop-up through the broadcast. 200 or more closes only
+                    // this one. Example: 150 snaps back, while -250 closes.
+                    if (tf.X < 200 && tf.X > 0)
+                    {
+                        tf.X = 0;
+                    }
+                    else if (tf.X < 0 && tf.X > -200)
+                    {
+                        tf.X = 0;
+                    }
+                    else if (tf.X == 0)
+                    {
+                        Messenger.Default.Send<CloseFileTranPop>(new CloseFileTranPop());
+                    }
+                    else
+                    {
+                        this.Close();
+                    }
+                }
+                isGragging = false;
+                element.ReleaseMouseCapture();
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        private void grid_MouseMove(object sender, MouseEventArgs e)
+        {
+
+            try
+            {
+                // Any movement over the grid, not only a drag, marks the notice as in use. That
+                // holds off the auto-close until the pointer leaves.
+                isFouse = true;
+                UIElement element = sender as UIElement;
+                if (isGragging && element != null)
+                {
+                    Point p = e.GetPosition(this.Parent as UIElement);
+                    TranslateTransform tf = element.RenderTransform as TranslateTransform;
+                    tf.X = p.X - startPosition.X;
+                }
+            }
+            catch
+            {
+                
+            }
+
+        }
+
+        private void FileClose_Click(object sender, MouseButtonEventArgs e)
+        {
+            Messenger.Default.Send<CloseFileTranPop>(new CloseFileTranPop());
+        }
+
+        /// <summary>
+        /// Pairs with the MouseEnter handler, so the shared NotifyFocused flag tracks whether the
+        /// pointer is over a notice.
+        /// </summary>
+        private void WinMouse_leave(object sender, MouseEventArgs e)
+        {
+            isFouse = false;
+            ImageCLoseUp.Visibility = Visibility.Collapsed;
+            ConstDefine.NotifyFocused = false;
+            this.StopCounter();
+
+        }
+
+        private void TransferNotify_MouseEnter(object sender, MouseEventArgs e)
+        {
+
+            ConstDefine.NotifyFocused = true;
+            this.StartCounter();
+        }
+    }
+}
