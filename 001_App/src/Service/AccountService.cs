@@ -264,7 +264,8 @@ namespace App.Service {
                 _workEvent.WaitOne();
             }
             var json_obj = JSON.FromJson<JsonElement>(data);
-            if (!json_obj.GetProperty("op").TryGetInt32(out int op)) {
+            if (json_obj.ValueKind != JsonValueKind.Object || !json_obj.TryGetProperty("op", out JsonElement opElement)
+                || opElement.ValueKind != JsonValueKind.Number || !opElement.TryGetInt32(out int op)) {
                 return BuildFailure($"Bad message on session {sessionId} (no 'op' field)");
             }
             if (!typeof(OpCode).HasValue(op)) {

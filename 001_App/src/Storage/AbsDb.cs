@@ -23,7 +23,7 @@ namespace App.Storage {
         };
         internal PersistentDb(string dbFile)
         {
-            string localpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DistributedSecurityFramework");
+            string localpath = Settings.Current.DataFolder;
             Directory.CreateDirectory(localpath);
             builder.DataSource = Path.Combine(localpath, dbFile);
             builder.Mode = SqliteOpenMode.ReadWriteCreate;
@@ -173,13 +173,13 @@ namespace App.Storage {
             return $"CREATE TABLE IF NOT EXISTS {s_tableName} ({str})";
         }
 
-        internal static string Delete(string where = null)
+        internal static string Delete(string condition = null)
         {
-            if (string.IsNullOrEmpty(where))
+            if (string.IsNullOrEmpty(condition))
             {
                 return $"DELETE FROM {s_tableName}";
             }
-            return $"DELETE FROM {s_tableName} WHERE {where}";
+            return $"DELETE FROM {s_tableName} WHERE {condition}";
         }
 
         internal static string Select()
@@ -187,10 +187,10 @@ namespace App.Storage {
             return Select(null, null, null, 0);
         }
 
-        internal static string Select(string column = null, string where = null, string orderDesc = null, long limit = 0)
+        internal static string Select(string colume = null, string condition = null, string order = null, long limit = 0)
         {
             string str = string.Empty;
-            if (string.IsNullOrEmpty(column))
+            if (string.IsNullOrEmpty(colume))
             {
                 if (string.IsNullOrEmpty(GetColmons(false).Take(out str)))
                 {
@@ -199,20 +199,20 @@ namespace App.Storage {
             }
             else
             {
-                if (string.IsNullOrEmpty(GetColmons(new[] { column }).Take(out str)))
+                if (string.IsNullOrEmpty(GetColmons(new[] { colume }).Take(out str)))
                 {
                     return string.Empty;
                 }
             }
 
             List<string> l = new List<string> { string.Empty };
-            if (!string.IsNullOrEmpty(where))
+            if (!string.IsNullOrEmpty(condition))
             {
-                l.Add($"WHERE {where}");
+                l.Add($"WHERE {condition}");
             }
-            if (!string.IsNullOrEmpty(orderDesc))
+            if (!string.IsNullOrEmpty(order))
             {
-                l.Add($"ORDER BY {orderDesc} DESC");
+                l.Add($"ORDER BY {order} DESC");
             }
             if (limit > 0)
             {

@@ -30,7 +30,7 @@ namespace App.Utils
     private static byte[] StreamToArray(MemoryStream stream, int offset, int len)
     {
       byte[] data = new byte[len];
-      Array.Copy(stream.ToArray(), 0, data, offset, len);
+      Array.Copy(stream.ToArray(), offset, data, 0, len);
       return data;
     }
 

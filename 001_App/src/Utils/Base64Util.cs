@@ -79,6 +79,10 @@ namespace App.Utils {
             stream.Write(data, 0, data.Length);
         }
 
+        internal static string ToJson<T>(this T obj) {
+            return JSON.ToJson(obj);
+        }
+
         internal static void ForEach<T>(this IEnumerable<T> enumerable, Action<T> op) {
             foreach (var item in enumerable) {
                 op(item);

@@ -53,6 +53,26 @@ namespace App.Utils {
         /// </summary>
         private static readonly string s_locality = "LOCAL=user";
 
+        private static readonly object s_keyLock = new object();
+
+        /// <summary>
+        /// Off Windows the secrets are sealed with AES-GCM under a random key kept in the data
+        /// folder, readable by the owner only.
+        /// </summary>
+        private static byte[] GetFileKey() {
+            lock (s_keyLock) {
+                var path = System.IO.Path.Combine(Settings.Current.DataFolder, "dsf_protect.key");
+                if (!System.IO.File.Exists(path)) {
+                    using var file = new System.IO.FileStream(path, new System.IO.FileStreamOptions {
+                        Mode = System.IO.FileMode.CreateNew, Access = System.IO.FileAccess.Write,
+                        UnixCreateMode = System.IO.UnixFileMode.UserRead | System.IO.UnixFileMode.UserWrite,
+                    });
+                    file.Write(RndUtil.GenRandom(32));
+                }
+                return System.IO.File.ReadAllBytes(path);
+            }
+        }
+
         /// <summary>
         /// Returns null on null or empty input and on any failure, logging the native status code.
         /// </summary>
@@ -60,6 +80,9 @@ namespace App.Utils {
             if (message == null || message.Length == 0) {
                 Logger<DpUtil>.E("Invalid parameter");
                 return null;
+            }
+            if (!OperatingSystem.IsWindows()) {
+                return AesUtil.EncryptGcm(GetFileKey(), message);
             }
             // On a nonzero status no descriptor exists, so this path returns before the finally
             // that closes it.
@@ -108,6 +131,9 @@ namespace App.Utils {
             if (message == null || message.Length == 0) {
                 Logger<DpUtil>.E("Invalid parameter");
                 return null;
+            }
+            if (!OperatingSystem.IsWindows()) {
+                return AesUtil.DecryptGcm(GetFileKey(), message);
             }
 
             var pbProtected = IntPtr.Zero;

@@ -159,6 +159,21 @@ namespace App.Utils
       newOne.Dispose();
     }
 
+    // Off Windows: the signing key sealed by DpUtil in the data folder, so it survives a restart.
+    private static ECDsa LoadOrCreateKeyFile(ECCurve curve)
+    {
+      var path = Path.Combine(Settings.Current.DataFolder, s_dsfIdentifyKeyPairAlias + ".bin");
+      var key = ECDsa.Create(curve);
+      if (File.Exists(path) && DpUtil.Unprotect(File.ReadAllBytes(path)) is byte[] pkcs8)
+      {
+        key.ImportPkcs8PrivateKey(pkcs8, out _);
+        Logger<EcUtil>.D("Key pair loaded from " + path);
+        return key;
+      }
+      File.WriteAllBytes(path, DpUtil.Protect(key.ExportPkcs8PrivateKey()));
+      return key;
+    }
+
     // Used to import a public key
     // May include a private key
     internal Ecdsa(ECParameters pk)
@@ -196,8 +211,9 @@ namespace App.Utils
 
       // Create a key in the software CNG KSP (Microsoft Software Key Storage Provider)
       Logger<EcUtil>.D("Key pair created in the software KSP");
-      // The software key lives only in memory, so a new key pair is made on every construction.
-      _cngEcdsa = ECDsa.Create(_curve);
+      // On Windows the software key lives only in memory, so a new key pair is made on every
+      // construction; elsewhere it is kept in the data folder.
+      _cngEcdsa = OperatingSystem.IsWindows() ? ECDsa.Create(_curve) : LoadOrCreateKeyFile(_curve);
     }
 
     internal override byte[] Sign(HashAlgorithmName hash, params byte[][] data)

@@ -14,8 +14,7 @@ namespace App.Utils
 
     static SeriLogger()
     {
-      String dataFolder = Path.Combine(
-        Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DistributedSecurityFramework");
+      String dataFolder = Settings.Current.DataFolder;
       // The folder must exist before the file sink opens files in it.
       Directory.CreateDirectory(dataFolder);
       // The Debug minimum drops Verbose events even though the sinks accept Verbose. Files roll

@@ -52,6 +52,11 @@ namespace App.Utils
     // It can be "" when API error occurs - GetLastError() retrieved the code.
     internal static string GetUserHomeRegion()
     {
+      // Off Windows: the region from the settings, else the OS region.
+      if (!OperatingSystem.IsWindows())
+      {
+        return string.IsNullOrEmpty(Settings.Current.HomeRegion) ? System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName : Settings.Current.HomeRegion;
+      }
       // The capacity is passed as the buffer size and is far more than a two-letter code needs.
       StringBuilder sb = new StringBuilder(256);
       // This asks for the user's nation-level geo id as an ISO2 code, in the language of the

@@ -101,7 +101,7 @@ namespace App.Cloud.Account
                     UserName = content.Data.UserName ?? string.Empty,
                     AccountName = content.Data.AccountName ?? string.Empty,
                     SsoId = content.Data.UserId ?? string.Empty,
-                    Avatar = content.Data.Avatar.Default ?? string.Empty,
+                    Avatar = content.Data.Avatar?.Default ?? string.Empty,
                     MaskMobile = content.Data.MaskMobile ?? string.Empty,
                     MaskEmail = content.Data.MaskEmail ?? string.Empty,
                     Country = content.Data.Country ?? string.Empty

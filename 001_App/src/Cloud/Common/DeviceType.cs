@@ -7,6 +7,7 @@ namespace App.Cloud.Common
     {
         PersonalComputer = 0,
         SmartPhone = 1,
+        Common = 2,
         Unknown = 65535,
     }
 }

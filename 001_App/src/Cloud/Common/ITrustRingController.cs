@@ -9,14 +9,14 @@ namespace App.Cloud.Common
 
     /// <summary>
     /// The provider is static and is null until SetProvider runs. PullTrustRing may return a null
-    /// Ring together with the SoRings string.
+    /// Ring together with a null Version.
     /// </summary>
     abstract class ITrustRingController
     {
         private static ITrustRingController? s_provider;
 
-        abstract internal (string VirId, string AccessToken, long Version) JoinTrustRing(IEcdsa ecdsa);
-        abstract internal (TrustRing? Ring, string SoRings) PullTrustRing();
+        abstract internal (string Signature, string KeyId, long Version) JoinTrustRing(IEcdsa ecdsa);
+        abstract internal (TrustRing? Ring, string Version) PullTrustRing();
 
         internal static void SetProvider(ITrustRingController provider)
         {

@@ -125,7 +125,8 @@ namespace App.Cloud.Common
                 header?.ForEach(p => { request.Headers.Add(p.Key, p.Value); });
                 return request;
             }), verifier);
-            if (error != HttpErrorCode.InvalidCertificate)
+            // The upgrade call itself never upgrades again, or a bad reply would recurse forever.
+            if (error != HttpErrorCode.InvalidCertificate || path == SolvonoConfig.GetApiConfig().Path.UpgradeCert)
             {
                 return (content2, error);
             }

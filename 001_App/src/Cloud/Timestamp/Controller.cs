@@ -38,7 +38,7 @@ namespace App.Cloud.Timestamp
             // signature is rejected before verification is attempted.
             bool Verifier(TimestampResponse resp)
             {
-                if (string.IsNullOrEmpty(resp.Data.Signature))
+                if (string.IsNullOrEmpty(resp.Data?.Signature))
                 {
                     return false;
                 }
@@ -50,7 +50,7 @@ namespace App.Cloud.Timestamp
 
             CreateJsonCall();
             var (resp, errorCode) = _jsonCall.MakeGetCallAsync<TimestampResponse>(s_apiPath.GetTimestamp, Verifier).Result;
-            if (errorCode != HttpErrorCode.Success)
+            if (errorCode != HttpErrorCode.Ok)
             {
                 // -1 is the failure value. Callers must not treat it as a time.
                 return -1;

@@ -182,8 +182,8 @@ namespace App.Cloud.TrustRing
             };
             var (resp, errorCode) = _jsonCall!.MakePostCallAsync<PullTrustRingResponse>(
                 s_ApiPath.PullTrustRing, JSON.ToJson(requestData), mapHeader, Verifier).Result;
-            // Any error code other than Success yields (null, null).
-            if (errorCode != HttpErrorCode.Success)
+            // Any error code other than Ok yields (null, null).
+            if (errorCode != HttpErrorCode.Ok)
             {
                 return fail;
             }

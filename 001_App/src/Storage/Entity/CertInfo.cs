@@ -11,7 +11,6 @@ namespace App.Storage.Entity
         [Column("Timestamp", TypeName = "INTEGER")]
         public long Timestamp { set; get; }
 
-        [Key]
         [Column("Version", TypeName = "INTEGER")]
         public long Version { set; get; }
 
@@ -21,6 +20,7 @@ namespace App.Storage.Entity
         [Column("CertForEncryption", TypeName = "TEXT")]
         public string CertForEncryption { set; get; }
 
+        [Key]
         [Column("Region", TypeName = "TEXT")]
         public string Region { set; get; }
     }

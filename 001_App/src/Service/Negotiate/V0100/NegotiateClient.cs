@@ -94,10 +94,10 @@ namespace App.Service.Negotiate.V0100
             Logger<NegotiateClient>.D("<- ServerVersion");
             if (AccountUtil.IsLoggedIn()) {
                 Logger<NegotiateClient>.D("-> ClientHello");
-                return Tuple.Create(App.Service.Negotiate.Common.Status.Continuing, BuildClientHelloAccount(AccountType.SameAccount));
+                return BuildClientHelloAccount(AccountType.SameAccount).Take(out var hello) is null ? BuildFailure() : Tuple.Create(App.Service.Negotiate.Common.Status.Continuing, hello);
             }
             Logger<NegotiateClient>.D("-> ClientHello (offline)");
-            return Tuple.Create(App.Service.Negotiate.Common.Status.Continuing, BuildClientHelloAccountFromCache(AccountType.SameAccount));
+            return BuildClientHelloAccountFromCache(AccountType.SameAccount).Take(out var cachedHello) is null ? BuildFailure() : Tuple.Create(App.Service.Negotiate.Common.Status.Continuing, cachedHello);
         }
 
         private Tuple<App.Service.Negotiate.Common.Status, byte[]> HandleServerHello(ServerHello message) {

@@ -13,6 +13,7 @@ using App.Service.Negotiate.V0100.Protocol;
 using App.Storage.Dao;
 using App.Storage.Entity;
 using App.Utils;
+using static App.Service.Negotiate.V0100.Negotiator;
 
 namespace App.Service.Negotiate.V0100;
 
@@ -20,7 +21,7 @@ namespace App.Service.Negotiate.V0100;
 /// Server side of the handshake. Each handler checks that the session fields set by the previous
 /// step are present, so steps arriving out of order are refused with an alert.
 /// </summary>
-internal class NegotiateServer : Negotiator
+internal class NegotiateServer : App.Service.Negotiate.Negotiator
 {
     private static readonly short s_version = 256;
 
@@ -170,7 +171,7 @@ internal class NegotiateServer : Negotiator
                     this._session.SaltC = message.Salt;
 
                     Logger<NegotiateServer>.D("-> ServerHello (offline)");
-                    return new Tuple<Status, byte[]?>(Status.Continuing, BuildServerHelloAccountFromCache());
+                    return BuildServerHelloAccountFromCache().Take(out var cachedHello) is null ? BuildFailure() : new Tuple<Status, byte[]?>(Status.Continuing, cachedHello);
                 }
             }
             return BuildFailure($"-> ServerAlert: {ErrorCode.AccountNotLoggedIn}",

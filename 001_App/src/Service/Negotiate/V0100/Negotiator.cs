@@ -37,6 +37,8 @@ namespace App.Service.Negotiate.V0100 {
                         AccountUtil.Clear();
                     }
                     Logger<Negotiator>.D($"On session {sessionId}, Norrotor login is valid: {loggedIn}");
+                } catch (System.Exception e) {
+                    Logger<Negotiator>.E($"On session {sessionId}, Norrotor login verification failed: {e.ToLoggingString()}");
                 } finally {
                     Interlocked.CompareExchange(ref s_userAuthInProgress, 0, 1);
                 }

@@ -10,10 +10,11 @@ using App.Service.Negotiate.Protocol;
 using App.Storage.Entity;
 using App.Storage.Dao;
 using App.Service.Negotiate.V0200.Protocol;
+using static App.Service.Negotiate.V0200.Negotiator;
 
 namespace App.Service.Negotiate.V0200
 {
-    internal partial class NegotiateClient : Negotiator
+    internal partial class NegotiateClient : App.Service.Negotiate.Negotiator
     {
         /// <summary>
         /// 512 is 0x0200, the version of the V0200 opcodes this class handles.
@@ -107,11 +108,11 @@ namespace App.Service.Negotiate.V0200
             if (AccountUtil.IsLoggedIn())
             {
                 Logger<NegotiateClient>.D("-> ClientHello");
-                return Tuple.Create(Status.Continuing, BuildClientHelloAccount(AccountType.SameAccount));
+                return BuildClientHelloAccount(AccountType.SameAccount).Take(out var hello) is null ? BuildFailure() : Tuple.Create(Status.Continuing, hello);
             }
 
             Logger<NegotiateClient>.D("-> ClientHello (offline)");
-            return Tuple.Create(Status.Continuing, BuildClientHelloAccountFromCache(AccountType.SameAccount));
+            return BuildClientHelloAccountFromCache(AccountType.SameAccount).Take(out var cachedHello) is null ? BuildFailure() : Tuple.Create(Status.Continuing, cachedHello);
         }
 
         private Tuple<Status, Byte[]> HandleServerHello(ServerHello message)

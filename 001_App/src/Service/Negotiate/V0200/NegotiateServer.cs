@@ -53,14 +53,14 @@ namespace App.Service.Negotiate.V0200
             // none is found (null or empty), EncryptTimestamp returns an empty string.
             var key = ISessionCacheDao.GetProvider().LoadKey(Negotiator.DeriveSessionKeyAlias(_session.PeerKeyId));
 
-            _session.PeerAccountType = Pipe.Protocol.AccountType.SameAccount;
+            _session.PeerAccountType = AccountType.SameAccount;
             // This must be set before EncryptTimestamp below, whose nonce is derived from SaltC +
             // SaltS.
             _session.SaltS = salt.ToBase64();
 
             var hello = new ServerHello
             {
-                Type = Pipe.Protocol.AccountType.SameAccount,
+                Type = AccountType.SameAccount,
                 Id = AccountUtil.EncodeIdHash(salt, ""),
                 KeyId = myRingKeyInfo.KeyId,
                 KeyListVersion = pkVersion,
@@ -100,12 +100,12 @@ namespace App.Service.Negotiate.V0200
             var pkVersion = 0;
             var key = ISessionCacheDao.GetProvider().LoadKey(Negotiator.DeriveSessionKeyAlias(_session.PeerKeyId));
 
-            _session.PeerAccountType = Pipe.Protocol.AccountType.SameAccount;
+            _session.PeerAccountType = AccountType.SameAccount;
             _session.SaltS = salt.ToBase64();
 
             var hello = new ServerHello
             {
-                Type = Pipe.Protocol.AccountType.SameAccount,
+                Type = AccountType.SameAccount,
                 Id = AccountUtil.EncodeIdHash(salt, cache.SsoId),
                 KeyId = cache.KeyId,
                 KeyListVersion = pkVersion,
@@ -204,7 +204,7 @@ namespace App.Service.Negotiate.V0200
                             _session.SaltC = message.Salt;
 
                             Logger<NegotiateServer>.D($"-> ServerHello (offline)");
-                            return Tuple.Create(Common.Status.Continuing, BuildServerHelloAccountFromCache());
+                            return BuildServerHelloAccountFromCache().Take(out var cachedHello) is null ? BuildFailure() : Tuple.Create(Common.Status.Continuing, cachedHello);
                         }
                     }
                 }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using App.Pipe.Protocol;
+using App.Storage.Dao;
 using App.Utils;
 
 namespace App.Service.Negotiate.V0200
@@ -48,9 +49,12 @@ namespace App.Service.Negotiate.V0200
             return AesUtil.EncryptGcm(key, timeBytes, nonce).ToBase64();
         }
 
+        /// <summary>
+        /// Tied to the account: the signed-in SsoId, or offline the cached one.
+        /// </summary>
         internal static string DeriveSessionKeyAlias(string keyId)
         {
-            return keyId + "_" + AccountUtil.EncodeIdHash(null, "");
+            return keyId + "_" + AccountUtil.EncodeIdHash(null, AccountUtil.IsLoggedIn() ? "" : IAccountCacheDao.GetProvider()?.Load()?.SsoId ?? "");
         }
 
         /// <summary>
