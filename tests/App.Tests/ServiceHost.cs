@@ -128,7 +128,7 @@ namespace App.Tests
             }
             try
             {
-                Directory.Delete(DataFolder, true);
+                if (Environment.GetEnvironmentVariable("DSF_KEEP") == null) Directory.Delete(DataFolder, true);
             }
             catch (IOException)
             {

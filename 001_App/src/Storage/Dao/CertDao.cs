@@ -10,7 +10,8 @@ namespace App.Storage.Dao {
 
         internal override bool Set(long version, string certForVerification, string certForEncryption, string region) {
             if (version <= 0 || string.IsNullOrEmpty(certForVerification) || string.IsNullOrEmpty(certForEncryption)) return false;
-            s_connection.Query<CertInfo>(SqlHelper<CertInfo>.Delete(condition: "Region=@Region"), new { Region = region });
+            // Region is the key, so the insert replaces the region's certificate in one step; a
+            // delete before it let a concurrent call find no certificate in between.
             var info = new CertInfo {
                 Version = version,
                 Timestamp = DateTime.Now.Ticks / 10000L,
