@@ -1,7 +1,10 @@
 using System;
 using System.Buffers.Binary;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
 using Account;
@@ -49,6 +52,15 @@ namespace App.Pipe
 
         private NamedPipeServerStream CreateInstance()
         {
+            // The service runs as LocalSystem; signed-in users' clients need read and write.
+            if (OperatingSystem.IsWindows())
+            {
+                var security = new PipeSecurity();
+                security.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null), PipeAccessRights.FullControl, AccessControlType.Allow));
+                security.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null), PipeAccessRights.ReadWrite, AccessControlType.Allow));
+                return NamedPipeServerStreamAcl.Create(_name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
+                    PipeTransmissionMode.Byte, PipeOptions.Asynchronous, 0, 0, security);
+            }
             return new NamedPipeServerStream(_name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
                 PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
         }
@@ -67,7 +79,7 @@ namespace App.Pipe
                     return;
                 }
                 // On Windows only Authenticode-signed clients are served.
-                if (OperatingSystem.IsWindows() && !TrustUtil.VerifyPipeClient(pipe, (System.Collections.Generic.HashSet<string>)null))
+                if (OperatingSystem.IsWindows() && !TrustUtil.VerifyPipeClient(pipe, (HashSet<string>)null))
                 {
                     Logger<PipeServer>.E("Pipe client refused: not signed");
                     pipe.Dispose();
