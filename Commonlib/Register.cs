@@ -1,0 +1,63 @@
+using Microsoft.Win32;
+
+namespace Commonlib
+{
+    /// <summary>
+    /// The registry hives the product uses.
+    /// </summary>
+    public enum RegDomain
+    {
+        CurrentUser,
+        LocalMachine
+    }
+
+    /// <summary>
+    /// Reads and writes the values of one key (SubKey under Domain). The product installs as a
+    /// 32-bit program (Program Files (x86)), so the 32-bit registry view is used: an earlier
+    /// install's Uninstall entry under WOW6432Node is found, and no second entry is written.
+    /// </summary>
+    public class Register
+    {
+        public string SubKey { get; set; }
+
+        public RegDomain Domain { get; set; }
+
+        /// <summary>
+        /// Null when the key or the value does not exist.
+        /// </summary>
+        public object ReadRegeditKey(string name)
+        {
+            using (RegistryKey root = OpenBase(Domain))
+            using (RegistryKey key = root.OpenSubKey(SubKey))
+            {
+                return key == null ? null : key.GetValue(name);
+            }
+        }
+
+        /// <summary>
+        /// A string is written as REG_SZ and an int as REG_DWORD. The key is created if missing.
+        /// </summary>
+        public void WriteRegeditKey(string name, object value)
+        {
+            using (RegistryKey root = OpenBase(Domain))
+            using (RegistryKey key = root.CreateSubKey(SubKey))
+            {
+                key.SetValue(name, value);
+            }
+        }
+
+        public void CreateSubKey(string subKey, RegDomain domain)
+        {
+            using (RegistryKey root = OpenBase(domain))
+            using (root.CreateSubKey(subKey))
+            {
+            }
+        }
+
+        private static RegistryKey OpenBase(RegDomain domain)
+        {
+            RegistryHive hive = domain == RegDomain.LocalMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser;
+            return RegistryKey.OpenBaseKey(hive, RegistryView.Registry32);
+        }
+    }
+}

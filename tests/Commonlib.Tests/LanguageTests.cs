@@ -1,0 +1,37 @@
+using Xunit;
+
+namespace Commonlib.Tests
+{
+    /// <summary>
+    /// The installer's texts: the table of the current language, English where a language has none.
+    /// </summary>
+    public class LanguageTests
+    {
+        private static string TextIn(string language, string key)
+        {
+            SystemInfoes.CurrentLanguageName = language;
+            LanguageMethod.InitLanguageFile();
+            return LANBETECMethod.GetLanguageText(key);
+        }
+
+        [Fact]
+        public void TextComesFromTheTableOfTheCurrentLanguage()
+        {
+            Assert.Equal("立即安装", TextIn("SimplifiedChinese", "Button_SetUp"));
+            Assert.Equal("Install now", TextIn("English", "Button_SetUp"));
+        }
+
+        [Fact]
+        public void LanguageWithoutTableFallsBackToEnglish()
+        {
+            Assert.Equal("Install now", TextIn("zh-TW", "Button_SetUp"));
+            Assert.Equal("Commonlib.Language.English.txt", LanguageMethod.CurrentLanPath);
+        }
+
+        [Fact]
+        public void MissingKeyGivesEmptyText()
+        {
+            Assert.Equal("", TextIn("English", "NO_SUCH_KEY"));
+        }
+    }
+}
