@@ -1,10 +1,12 @@
 using System;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
-using Slogan.DataApi.Req;
 
 namespace Slogan
 {
+    // The installer (003, SETUP) links this file for SubReqEvent04 and later; it has its own copies
+    // of the classes up to SubReqEvent03.
+#if !SETUP
     [DataContract]
     public class ReqData
     {
@@ -114,6 +116,7 @@ namespace Slogan
         [DataMember(IsRequired = false)]
         public string durition { get; set; }
     }
+#endif
 
     [DataContract(Name = "Reqevent")]
     public class SubReqEvent04 : Reqevent

@@ -13,6 +13,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("F7898AF5-CAC4-4632-A2EC-DA06E5111AF2")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwMgr
     {
         #region Methods
@@ -32,6 +33,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("98325047-C671-4174-8D81-DEFCD3F03186")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwPolicy2
     {
         #region Methods
@@ -44,6 +46,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("D46D2478-9AC9-4008-9DC7-5563CE5536CC")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwPolicy
     {
         #region Methods
@@ -61,6 +64,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("174A0DDA-E9F9-449D-993B-21AB667CA456")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwProfile
     {
         #region Methods
@@ -71,12 +75,13 @@ namespace NetFwTypeLib
     }
 
     /// <summary>
-    /// Members of these imported interfaces bind by their position in the declaration, not by
-    /// DispId, so reordering or inserting members calls the wrong slot.
+    /// These interfaces are called through IDispatch, so each member binds by its DispId, not by
+    /// its position in the declaration.
     /// </summary>
     [ComImport]
     [Guid("B5E64FFA-C2C5-444E-A301-FB5E00018050")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwAuthorizedApplication
     {
         #region Properties
@@ -124,6 +129,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("644EFD52-CCF9-486C-97A2-39F352570B30")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwAuthorizedApplications : System.Collections.IEnumerable
     {
         #region Methods
@@ -133,12 +139,16 @@ namespace NetFwTypeLib
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall), DispId(2)]
         void Add([In, MarshalAs(UnmanagedType.Interface)] NetFwTypeLib.INetFwAuthorizedApplication app);
+
+        [MethodImpl(MethodImplOptions.InternalCall), DispId(3)]
+        void Remove([In, MarshalAs(UnmanagedType.BStr)] string imageFileName);
         #endregion
     }
 
     [ComImport]
     [Guid("AF230D27-BABA-4E42-ACED-F524F22CFCE2")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwRule
     {
         #region Properties

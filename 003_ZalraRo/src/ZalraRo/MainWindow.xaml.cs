@@ -19,13 +19,14 @@ using ZalraRo;
 using System.Windows.Markup;
 using SetUp.Models;
 using System.IO;
+using Commonlib;
 namespace ZalraRo
 {
     /// <summary>
     /// MainWindow.xaml 的交互逻辑
     /// </summary>
     /// 
-    [SetUp.SetCornerForWindow("bdRoot", "8",IsEnabledCorner = false, IsIgnoreGlobalEnable = false)]
+    [Slogan.View.SetCornerForWindow("bdRoot", "8",IsEnabledCorner = false, IsIgnoreGlobalEnable = false)]
     public partial class MainWindow : BaseWindow
     {
         protected Window window = null;
@@ -322,7 +323,7 @@ namespace ZalraRo
 
                 if (shouldKillProcess)
                 {
-                    PopUpWindowRun popup = new PopUpWindowRun(TipStr, SetUpMessage1, Cancel, ContinueStr, Visibility.Visible, Visibility.Collapsed, "", null);
+                    PopUpWindowWithURL popup = new PopUpWindowWithURL(TipStr, SetUpMessage1, Cancel, ContinueStr, Visibility.Visible, Visibility.Collapsed, "", null);
                     bool popres = popup.ShowDialog().Value;
                     // A false dialog result is the path that stops the running components and
                     // continues. A true result exits the installer.
@@ -370,7 +371,7 @@ namespace ZalraRo
             }
             catch
             {
-                PopUpWindow w = new PopUpWindow(TipStr, TextBlock_5, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
+                PopUpWindowWithURL w = new PopUpWindowWithURL(TipStr, TextBlock_5, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
                 bool res = w.ShowDialog().Value;
                 if (res)
                 {
@@ -387,9 +388,9 @@ namespace ZalraRo
 
         private void TestAlert()
         {
-            PopUpWindow win = new PopUpWindow(TipStr, SetUpMessage3, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
+            PopUpWindowWithURL win = new PopUpWindowWithURL(TipStr, SetUpMessage3, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
             win.ShowDialog();
-            PopUpWindow win2 = new PopUpWindow(TipStr, SetUpMessage8, SetUpMessage9, Exit, Visibility.Visible, Visibility.Visible, SetUpMessage11, (obj) =>
+            PopUpWindowWithURL win2 = new PopUpWindowWithURL(TipStr, SetUpMessage8, SetUpMessage9, Exit, Visibility.Visible, Visibility.Visible, SetUpMessage11, (obj) =>
             {
                 Process.Start("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6");
             }, Visibility.Collapsed);
@@ -404,7 +405,7 @@ namespace ZalraRo
             // installer always exits, whatever the dialog returns.
             if (!Commonlib.SystemInfoes.IsWireless80211Network())
             {
-                PopUpWindow w = new PopUpWindow(TipStr, NEWSTRING_N0062, Cancel, Exit, Visibility.Visible, Visibility.Collapsed, "", null, Visibility.Collapsed);
+                PopUpWindowWithURL w = new PopUpWindowWithURL(TipStr, NEWSTRING_N0062, Cancel, Exit, Visibility.Visible, Visibility.Collapsed, "", null, Visibility.Collapsed);
                 bool res = w.ShowDialog().Value;
                 System.Windows.Application.Current.Shutdown();
                 return;
@@ -414,7 +415,7 @@ namespace ZalraRo
             //1、Win10检测
             if (!CheckEnv.IsWin10Later())
             {
-                PopUpWindow w = new PopUpWindow(TipStr, SetUpMessage3, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
+                PopUpWindowWithURL w = new PopUpWindowWithURL(TipStr, SetUpMessage3, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
                 bool res = w.ShowDialog().Value;
                 System.Windows.Application.Current.Shutdown();
             }
@@ -456,7 +457,7 @@ namespace ZalraRo
                 #region 当前OS版本小于18362 提示不兼容
                 if (!isSupport)
                 {
-                    PopUpWindow w = new PopUpWindow(TipStr, SetUpMessage3, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
+                    PopUpWindowWithURL w = new PopUpWindowWithURL(TipStr, SetUpMessage3, Confirm, Cancel, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
                     bool res = w.ShowDialog().Value;
                     // On an unsupported build, only a positive answer lets the install continue.
                     if (!res)
@@ -470,7 +471,7 @@ namespace ZalraRo
                 if (SetupVerCheckHelper.NeedUpdateDriver())
                 {
                     //建议先关闭“驱动器自动安装搜索”
-                    PopUpWindowRun popup = new PopUpWindowRun(TipStr,
+                    PopUpWindowWithURL popup = new PopUpWindowWithURL(TipStr,
                         Commonlib.LANBETECMethod.GetLanguageText("NEWSTRING_N0060"), 
                         Commonlib.LANBETECMethod.GetLanguageText("EXIT"), 
                         Commonlib.LANBETECMethod.GetLanguageText("NEWSTRING_N0061"), 
@@ -500,7 +501,7 @@ namespace ZalraRo
                     // "201801" gives "2018" and "01". If that string is too short or the format
                     // fails, the fixed year and month are used instead.
                     try { strMes = string.Format(strMes, ConstDefine.DriverData.Substring(0, 4), ConstDefine.DriverData.Substring(4, 2)); } catch { try { strMes = string.Format(strMes, "2018", "01"); } catch { } }
-                    PopUpWindow ww = new PopUpWindow(title, strMes, SetUpMessage9, Exit, Visibility.Visible, Visibility.Visible, SetUpMessage11, (obj) =>
+                    PopUpWindowWithURL ww = new PopUpWindowWithURL(title, strMes, SetUpMessage9, Exit, Visibility.Visible, Visibility.Visible, SetUpMessage11, (obj) =>
                     {
                         Process.Start("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6");
                     }, Visibility.Collapsed);
@@ -535,7 +536,7 @@ namespace ZalraRo
                     // negative answer goes on to install over it.
                     if (uilibver < setupversion)
                     {
-                        PopUpWindowRun popwin = new PopUpWindowRun(TipStr, SetUpMessage2, Cancel, Confirm, Visibility.Visible, Visibility.Collapsed, "", null);
+                        PopUpWindowWithURL popwin = new PopUpWindowWithURL(TipStr, SetUpMessage2, Cancel, Confirm, Visibility.Visible, Visibility.Collapsed, "", null);
                         bool r = popwin.ShowDialog().Value;
                         if (r)
                         {

@@ -7,13 +7,14 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using SetUp;
 using Slogan;
+using Commonlib;
 
 namespace ZalraRo.Windows
 {
     /// <summary>
     /// Finish.xaml 的交互逻辑
     /// </summary>
-    [SetCornerForWindow("bdRoot", "8", IsEnabledCorner = false, IsIgnoreGlobalEnable = false)]
+    [Slogan.View.SetCornerForWindow("bdRoot", "8", IsEnabledCorner = false, IsIgnoreGlobalEnable = false)]
     public partial class Finish : BaseWindow
     {
         private string ExeName;

@@ -10,13 +10,15 @@ using System.Diagnostics;
 using Microsoft.Win32;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Commonlib;
+using SetUp;
 
 namespace ZalraRo.Windows
 {
     /// <summary>
     /// SetUpWindow.xaml 的交互逻辑
     /// </summary>
-    [SetUp.SetCornerForWindow("bdRoot", "8", IsEnabledCorner = false, IsIgnoreGlobalEnable = false)]
+    [Slogan.View.SetCornerForWindow("bdRoot", "8", IsEnabledCorner = false, IsIgnoreGlobalEnable = false)]
     public partial class SetUpWindow : BaseWindow
     {
         /// <summary>
@@ -442,7 +444,7 @@ namespace ZalraRo.Windows
                             string btnRetry = Commonlib.LANBETECMethod.GetLanguageText("BUTTON_3");
                             string btnClose = Commonlib.LANBETECMethod.GetLanguageText("BUTTON_2");
                             string tips = Commonlib.LANBETECMethod.GetLanguageText("Tips_Str");
-                            SetUp.Windows.PopUpWindow p = new SetUp.Windows.PopUpWindow(tips, TextBlock_5, btnRetry, btnClose, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
+                            SetUp.Windows.PopUpWindowWithURL p = new SetUp.Windows.PopUpWindowWithURL(tips, TextBlock_5, btnRetry, btnClose, Visibility.Collapsed, Visibility.Collapsed, "", null, Visibility.Visible);
                             bool? show = p.ShowDialog();
                             if (show.Value)
                             {
