@@ -306,22 +306,22 @@ namespace ZalraRo
 							}
 							try
 							{
-								FireWall4App.DeleteRule("Lanbetec_PantaConn_Service");
-								FireWall4App.DeleteRule("Lanbetec_PantaConn_Service");
+								FireWall4App.DeleteRule("Lanbetec_pantaConn_Service");
+								FireWall4App.DeleteRule("Lanbetec_pantaConn_Service");
 							}
 							catch
 							{
 							}
 							try
 							{
-								FireWall4App.CreateUDPInRule(string.Concat(SetupAddress, "\\service\\pantaConnService.exe"), "Lanbetec_PantaConn_Service");
+								FireWall4App.CreateUDPInRule(string.Concat(SetupAddress, "\\service\\pantaConnService.exe"), "Lanbetec_pantaConn_Service");
 							}
 							catch
 							{
 							}
 							try
 							{
-								FireWall4App.CreateTCPInRule(string.Concat(SetupAddress, "\\service\\pantaConnService.exe"), "Lanbetec_PantaConn_Service");
+								FireWall4App.CreateTCPInRule(string.Concat(SetupAddress, "\\service\\pantaConnService.exe"), "Lanbetec_pantaConn_Service");
 							}
 							catch
 							{
@@ -419,7 +419,7 @@ namespace ZalraRo
 								{
 									System.IO.Directory.CreateDirectory(DataAddress);
 								}
-								string command = string.Concat("echo y|cacls \"", DataAddress, "\"  /p everyone:f");
+								string command = string.Concat("/c echo y|cacls \"", DataAddress, "\"  /p everyone:f");
 								SetUpWindow.executeCmd(command, "cmd.exe");
 							}
 							catch
@@ -431,7 +431,7 @@ namespace ZalraRo
 						thread4 = new Thread(() => {
 							try
 							{
-								string setupAddress = SetUpWindow.SetupAddress;
+								string setupAddress = SetupAddress;
 								if (!setupAddress.EndsWith("\\"))
 								{
 									setupAddress = string.Concat(setupAddress, "\\");
@@ -470,7 +470,7 @@ namespace ZalraRo
 						{
 							try
 							{
-								string str3 = string.Concat(SetUpWindow.SetupAddress, "\\PC Connect.exe_RM.Config");
+								string str3 = string.Concat(SetupAddress, "\\PC Connect.exe_RM.Config");
 								System.IO.File.Delete(str3);
 							}
 							catch
@@ -481,8 +481,8 @@ namespace ZalraRo
 						{
 							try
 							{
-								string setupAddress1 = string.Concat(SetUpWindow.SetupAddress, "\\PC Connect.exe.Config");
-								string str4 = string.Concat(SetUpWindow.SetupAddress, "\\PC Connect.exe_RM.Config");
+								string setupAddress1 = string.Concat(SetupAddress, "\\PC Connect.exe.Config");
+								string str4 = string.Concat(SetupAddress, "\\PC Connect.exe_RM.Config");
 								System.IO.File.Copy(str4, setupAddress1, true);
 								System.IO.File.Delete(str4);
 							}

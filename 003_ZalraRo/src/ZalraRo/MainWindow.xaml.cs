@@ -64,13 +64,13 @@ namespace ZalraRo
         public string TextBlock_5 = "";
         
         string tipStr = "";
-        public string TipStr { get { return tipStr; } set { tipStr = value; NotifyPropertyChanged("Tips_Str"); } }
+        public string TipStr { get { return tipStr; } set { tipStr = value; NotifyPropertyChanged("TipStr"); } }
         string confirm = "";
-        public string Confirm { get { return confirm; } set { confirm = value; NotifyPropertyChanged("BUTTON_3"); } }
+        public string Confirm { get { return confirm; } set { confirm = value; NotifyPropertyChanged("Confirm"); } }
         string continueStr = "";
-        public string ContinueStr { get { return continueStr; } set { continueStr = value; NotifyPropertyChanged("BUTTON_4"); } }
+        public string ContinueStr { get { return continueStr; } set { continueStr = value; NotifyPropertyChanged("ContinueStr"); } }
         string cancel = "";
-        public string Cancel { get { return cancel; } set { cancel = value; NotifyPropertyChanged("BUTTON_2"); } }
+        public string Cancel { get { return cancel; } set { cancel = value; NotifyPropertyChanged("Cancel"); } }
         string exit = "";
         public string Exit { get { return exit; } set { exit = value; NotifyPropertyChanged("Exit"); } }
 
@@ -120,8 +120,10 @@ namespace ZalraRo
             ExeName = Commonlib.LANBETECMethod.GetLanguageText("ExeName");
             NewExeName = Commonlib.LANBETECMethod.GetLanguageText("ExeName_NEW");
             this.Title = this.NewExeName;
-            // The default data folder is Documents\ExeName. It is editable whether or not an
-            // earlier install was found.
+            // The default install folder is Program Files (x86)\ExeName, which an earlier install's
+            // folder replaces (CheckInstallPath). The default data folder is Documents\ExeName. It
+            // is editable whether or not an earlier install was found.
+            this.setupAddress.Text = "C:\\Program Files (x86)\\" + SetUp.ConstDefine.ExeName;
             this.dataAddress.Text = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) +"\\"+ SetUp.ConstDefine.ExeName;
             this.Closed += MainWindow_Closed;
             DataReportHelper.ReportA007();
@@ -150,7 +152,7 @@ namespace ZalraRo
             {
                 // Reads the previous install's InstallLocation from the machine-wide uninstall
                 // key. When it exists, the install path is locked to it so the upgrade lands in
-                // the same folder. Any failure leaves the path box empty and editable.
+                // the same folder. Any failure leaves the default path, editable.
                 RegDomain regDomain = RegDomain.LocalMachine;
                 String rargetKey = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + ConstDefine.ExeName + "\\";
                 Register register = new Register();
@@ -209,7 +211,7 @@ namespace ZalraRo
         {
             try
             {
-                Process.Start(SetupVerCheckHelper.GetUrlByLoactionR() + "/" + Commonlib.LANBETECMethod.GetLanguageText("LANGUAGE_CODE") + "/agreement");
+                Process.Start(new ProcessStartInfo(SetupVerCheckHelper.GetUrlByLoactionR() + "/" + Commonlib.LANBETECMethod.GetLanguageText("LANGUAGE_CODE") + "/agreement") { UseShellExecute = true });
             }
             catch
             {
@@ -392,7 +394,7 @@ namespace ZalraRo
             win.ShowDialog();
             PopUpWindowWithURL win2 = new PopUpWindowWithURL(TipStr, SetUpMessage8, SetUpMessage9, Exit, Visibility.Visible, Visibility.Visible, SetUpMessage11, (obj) =>
             {
-                Process.Start("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6");
+                Process.Start(new ProcessStartInfo("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6") { UseShellExecute = true });
             }, Visibility.Collapsed);
             win2.ShowDialog();
         }
@@ -497,13 +499,13 @@ namespace ZalraRo
                     //写死版本提醒；
                     var title = Commonlib.LANBETECMethod.GetLanguageText("NEWSTRING_N0063");//无线网卡驱动不符合要求
                     var strMes = Commonlib.LANBETECMethod.GetLanguageText("NEWSTRING_N0064");//升级驱动到{0}年{1}月及以上版本
-                    // DriverData is expected to start with a year and a month, for example
-                    // "201801" gives "2018" and "01". If that string is too short or the format
-                    // fails, the fixed year and month are used instead.
-                    try { strMes = string.Format(strMes, ConstDefine.DriverData.Substring(0, 4), ConstDefine.DriverData.Substring(4, 2)); } catch { try { strMes = string.Format(strMes, "2018", "01"); } catch { } }
+                    // DriverData is the oldest accepted driver date and starts with a year and a
+                    // month, for example "20181001" gives "2018" and "10". If that string is too
+                    // short or the format fails, the same fixed year and month are used instead.
+                    try { strMes = string.Format(strMes, ConstDefine.DriverData.Substring(0, 4), ConstDefine.DriverData.Substring(4, 2)); } catch { try { strMes = string.Format(strMes, "2018", "10"); } catch { } }
                     PopUpWindowWithURL ww = new PopUpWindowWithURL(title, strMes, SetUpMessage9, Exit, Visibility.Visible, Visibility.Visible, SetUpMessage11, (obj) =>
                     {
-                        Process.Start("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6");
+                        Process.Start(new ProcessStartInfo("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6") { UseShellExecute = true });
                     }, Visibility.Collapsed);
                     bool rrr = ww.ShowDialog().Value;
                     if (!rrr)

@@ -287,8 +287,8 @@ namespace SetUp.Models
         }
 
         /// <summary>
-        /// Only adapters found by IsIntelDevice are version-checked. The verdict is the first entry
-        /// CheckDriver added. If nothing was added, or anything throws, the answer is false.
+        /// Only the adapter found by IsIntelDevice is version-checked. The verdict is the one its driver
+        /// record gave. If it gave none, or anything throws, the answer is false.
         /// </summary>
         public static bool NeedUpdateDriver()
         {
@@ -298,7 +298,8 @@ namespace SetUp.Models
                 if (WifiDriverHelper.IsIntelDevice(out wifitype))
                 {
                     List<bool> NeedUpdateDriver = new List<bool>();
-                    WifiDriverHelper.CheckDriver(NeedUpdateDriver, wifitype);
+                    DevicdeInfo intelDevice = WifiDriverHelper.wifiDevices.First(d => WifiDriverHelper.IntelWifi6DriverList.Contains(d.devicename.ToLower()) || WifiDriverHelper.IntelWifi6DriverList9.Contains(d.devicename.ToLower()));
+                    WifiDriverHelper.GetDriverDataInfo(intelDevice, NeedUpdateDriver, wifitype);
                     if (NeedUpdateDriver.Count > 0)
                     {
                         return NeedUpdateDriver[0];

@@ -150,9 +150,6 @@ namespace SetUp.Models
                                 index++;
                                 continue;
                             }
-                            // Holds the date of the last adapter examined, not necessarily a
-                            // passing one.
-                            ConstDefine.DriverData = DateStr;
                             try
                             {
                                 // WMI datetime text begins with yyyyMMdd, so only the first 8

@@ -360,7 +360,7 @@ namespace ZalraRo.Windows
                                 {
                                     Directory.CreateDirectory(DataAddress);
                                 }
-                                string cmd1 = "echo y|cacls \"" + DataAddress + "\"  /p everyone:f";
+                                string cmd1 = "/c echo y|cacls \"" + DataAddress + "\"  /p everyone:f";
                                 executeCmd(cmd1, "cmd.exe");
                             }
                             catch
