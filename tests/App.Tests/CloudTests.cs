@@ -132,6 +132,22 @@ namespace App.Tests
         }
 
         [Fact]
+        public void AnUnreachableCloudDuringAHandshakeLeavesTheServiceRunning()
+        {
+            using var cloud = new CloudFixture();
+            using var service = new ServiceHost(cloud.Server.BaseUrl);
+            service.Login(cloud.NewAccount());
+            Assert.True(service.Call(TargetFunction.IsReady).Ok);
+            cloud.Server.Stop();
+
+            // The server side checks the token in the background; the failed call is logged.
+            var reply = service.Process("s", ByteString.CopyFromUtf8("{\"op\":0,\"ver\":[512]}"));
+            Assert.Equal((int)Account.NegotiateStatus.Continuing, reply.Status);
+            Thread.Sleep(1000);
+            Assert.True(service.Call(TargetFunction.IsReady).Ok);
+        }
+
+        [Fact]
         public void WithoutSeededUrlsLoginAsksTheConfigService()
         {
             using var cloud = new CloudFixture();
