@@ -18,6 +18,16 @@ namespace Commonlib
     /// </summary>
     public class Register
     {
+        public Register()
+        {
+        }
+
+        public Register(string subKey, RegDomain domain)
+        {
+            SubKey = subKey;
+            Domain = domain;
+        }
+
         public string SubKey { get; set; }
 
         public RegDomain Domain { get; set; }
@@ -31,6 +41,23 @@ namespace Commonlib
             using (RegistryKey key = root.OpenSubKey(SubKey))
             {
                 return key == null ? null : key.GetValue(name);
+            }
+        }
+
+        /// <summary>
+        /// The (Default) value of the key, null when the key or the value does not exist.
+        /// </summary>
+        public object ReadDefaultRegeditKey()
+        {
+            return ReadRegeditKey("");
+        }
+
+        public bool IsSubKeyExist()
+        {
+            using (RegistryKey root = OpenBase(Domain))
+            using (RegistryKey key = root.OpenSubKey(SubKey))
+            {
+                return key != null;
             }
         }
 

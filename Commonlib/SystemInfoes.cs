@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 
@@ -39,7 +40,25 @@ namespace Commonlib
         /// </summary>
         public static string GetCurrentLanguageForPic()
         {
+            if (!string.IsNullOrEmpty(CurrentLanguageNameForPic))
+            {
+                return CurrentLanguageNameForPic;
+            }
             return CurrentLanguageName == "SimplifiedChinese" ? "SimplifiedChinese" : "English";
+        }
+
+        /// <summary>
+        /// The language of the pictures when the client has set it with the language; empty
+        /// lets GetCurrentLanguageForPic follow CurrentLanguageName.
+        /// </summary>
+        public static string CurrentLanguageNameForPic { get; set; }
+
+        /// <summary>
+        /// This PC's name, as the phone shows it.
+        /// </summary>
+        public static string GetHostName()
+        {
+            return Dns.GetHostName();
         }
 
         /// <summary>

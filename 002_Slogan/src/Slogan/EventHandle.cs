@@ -1,5 +1,3 @@
-using Slogan.PhoneConnectCore.Interface;
-using Slogan.PhoneConnectCore.Util;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -9,8 +7,6 @@ using System.Net.NetworkInformation;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Windows;
-using Brimevo.PC.Connect.Com;
-using Brimevo.PC.Connect.Com.UI;
 
 namespace Slogan
 {
@@ -668,7 +664,7 @@ namespace Slogan
                 try
                 {
                     // Any failure here is swallowed, so the watcher stays active.
-                    Win32ControlInWpfWindow.NativeMethods.MoveFileEx(FilePath + FileName, null, 4);
+                    Commonlib.NativeMethods.MoveFileEx(FilePath + FileName, null, 4);
                 }
                 catch
                 {

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.Entity.Message;
-using Slogan.Util;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -16,7 +15,7 @@ using Commonlib;
 
 namespace Slogan.View
 {
-    public class BaseWindow : Slogan.Util.GlobalBaseWindow, INotifyPropertyChanged
+    public class BaseWindow : Slogan.GlobalBaseWindow, INotifyPropertyChanged
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(BaseWindow));
 
@@ -30,7 +29,7 @@ namespace Slogan.View
 
         private string _flowDirection;
         private System.Windows.FlowDirection _direction;
-        private short _verArea = Slogan.Util.ConstDefine.VerArea;
+        private short _verArea = Slogan.ConstDefine.VerArea;
         protected Thread OnWindowCounter;
         private uint windowStyle = 0;
         protected bool CloseDirect = false;
@@ -251,7 +250,7 @@ namespace Slogan.View
                     {
                         // 提示消息   有电话，就不展示了。
                         // 如果处于激活状态。那么也不需要展示
-                        if (Slogan.Util.ConstDefine.CurrentLevel == NotifyLevel.PHONECALL)
+                        if (Slogan.ConstDefine.CurrentLevel == NotifyLevel.PHONECALL)
                         {
                             // 有电话 提示消息干扰到电话，就不提示消息
                             return false;
@@ -290,7 +289,7 @@ namespace Slogan.View
         {
             // A direct close leaves NotifyFocused as it is.
             if (!this.CloseDirect)
-                Slogan.Util.ConstDefine.NotifyFocused = false;
+                Slogan.ConstDefine.NotifyFocused = false;
             // 判断是否需要更改 当前的消息等级
             if (ConstDefine.CurrentLevel == NotifyLevel.PHONECALL)
             {
@@ -304,7 +303,7 @@ namespace Slogan.View
                 if (ConstDefine.NotifyTicker == CurrentTicker)
                 {
                     // 说明自己结束后，真没有其他消息了
-                    Slogan.Util.ConstDefine.CurrentLevel = NotifyLevel.NONE;
+                    Slogan.ConstDefine.CurrentLevel = NotifyLevel.NONE;
                 }
             }
         }
@@ -327,7 +326,7 @@ namespace Slogan.View
                     Thread.Sleep(500);
                     // This runs on the counter thread, so the close is marshalled to the UI thread
                     // in CalcDwonForClose.
-                    Slogan.Util.ConstDefine.NotifyFocused = false;
+                    Slogan.ConstDefine.NotifyFocused = false;
                     this.CalcDwonForClose();
                 }
                 catch { }

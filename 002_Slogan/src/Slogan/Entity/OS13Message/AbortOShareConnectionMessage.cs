@@ -1,6 +1,5 @@
 using System.Security.Policy;
 using System.Windows.Media;
-using Slogan.Common;
 
 namespace Slogan.Entity.OS13Message
 {
