@@ -1,7 +1,6 @@
 using log4net.Config;
 using ovmWebSocketService;
 using Slogan.Utils;
-using Slogan.Utils.Extension;
 using Slogan.View;
 using System;
 using System.Collections;
@@ -10,10 +9,7 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 using Slogan.View.View_OS13._1;
-using NetUniHelper;
 using OShare;
-using Slogan.AppUpdater;
-using Pronama.Milou.Common;
 using OShare_WPF;
 using System.Security.Policy;
 

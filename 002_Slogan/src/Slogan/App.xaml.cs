@@ -9,7 +9,7 @@ using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Dll;
 using Slogan.Entity.Message;
-using Slogan.Models;
+using SetUp.Models;
 using Slogan.Model;
 using Slogan.View;
 using System;

@@ -1,7 +1,6 @@
 using log4net;
 using Microsoft.Win32;
 using Slogan.CommManager;
-using Slogan.Manager;
 using Slogan.Model.JsonMedol;
 using System;
 using System.IO;

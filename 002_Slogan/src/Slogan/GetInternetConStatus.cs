@@ -10,7 +10,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Commonlib;
-using Common4W;
 
 namespace Slogan
 {

@@ -5,7 +5,6 @@ using System.Windows.Interop;
 using System.Windows.Shell;
 using Slogan;
 using Commonlib;
-using Slogan.Net;
 using Newtonsoft.Json;
 using GalaSoft.MvvmLight.Messaging;
 namespace DragMaskHelper.DragMask

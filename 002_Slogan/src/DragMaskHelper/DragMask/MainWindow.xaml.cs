@@ -9,7 +9,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shell;
 using Slogan;
 using Commonlib;
-using Slogan.Net;
 using System.IO;
 using System.Windows.Media.Effects;
 using System.Threading;

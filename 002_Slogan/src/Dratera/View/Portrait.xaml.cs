@@ -6,8 +6,6 @@ using Dratera.Config;
 using Dratera.Dll;
 using Dratera.Entity;
 using Dratera.Entity.Message;
-using Dratera.Util;
-using DrateraBT;
 using System;
 using System.Diagnostics;
 using System.Windows;

@@ -5,7 +5,6 @@ using log4net;
 using Slogan;
 using Slogan.Entity.Message;
 using Slogan.View;
-using Slogan.View.script;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -4,31 +4,18 @@ using System.IO.Compression;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 
-using Commonlib.MarsFlowMessage;
-using Commonlib.Transbyte;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using InTheHand.Net;
-using InTheHand.Net.Sockets;
 using Newtonsoft.Json;
 using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Model.FileTranInfo;
-using Slogan.Model.LYTerminals;
 using Commonlib;
-using OVMService;
-using Slogan.Entity.LotteModel;
-using ovmWebSocketService.Models;
 using System.Collections.Concurrent;
-using ovmWebSocketService.Service;
 using ManagedWifi;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using OVM_PC.UserControls;
 using Google.Protobuf;
-using Slogan.Utilities;
-using OVM_PC.Common;
-using Slogan.ViewModels;
 
 namespace Slogan.CommManager
 {

@@ -14,27 +14,16 @@ using Slogan.CommManager;
 using Slogan.CommManager.AudioEncoder;
 using Slogan.CommManager.FileManager;
 using Slogan.CommManager.Server;
-using Slogan.CommManager.Service.DragShareFile;
-using Slogan.CommManager.VideoDecoder;
-using Slogan.CommManager.WirelessCommunication;
-using Slogan.Constant;
 using Slogan.Entity;
 using Slogan.Entity.ConMessage;
-using Slogan.Entity.DragShareMesssage;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Model.JsonMedol;
-using Slogan.newUIpages;
-using Slogan.PhoneData;
-using Slogan.UI;
-using Slogan.Resources.Language;
 using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using Slogan.UI.CommonCtrl;
 using PCConnect;
-using Slogan.newUIpages.ShareCastWindows;
 using log4net;
 
 namespace Slogan.CommManager

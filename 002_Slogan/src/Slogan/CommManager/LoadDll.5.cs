@@ -16,7 +16,6 @@ using Slogan.Dll;
 using Slogan.Entity.OS13Message;
 using Slogan.Entity.OS14Message;
 using Slogan.UColorPickerLib;
-using Slogan.VideoPip;
 using Slogan.Utils;
 using Newtonsoft.Json;
 using System.Net.WebSockets;

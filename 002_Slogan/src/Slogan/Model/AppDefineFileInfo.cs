@@ -1,5 +1,3 @@
-using Common.Log;
-using Common.ServiceDiscovery.Utils;
 
 namespace Slogan.Model
 {

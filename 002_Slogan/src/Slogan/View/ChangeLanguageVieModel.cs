@@ -4,16 +4,13 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using GalaSoft.MvvmLight.Command;
-using Slogan.MiniClient;
 using Slogan.CommManager.JsonMedol;
 
-using Slogan.GTPC.MarkServer;
 using System.Windows;
 using Slogan.CommManager;
 
 
 
-using GlobalLib;
 using Microsoft.Win32;
 using Commonlib;
 
@@ -22,8 +19,6 @@ using GalaSoft.MvvmLight.Messaging;
 using System.Threading.Tasks;
 
 using Slogan.View.View_OS140;
-using Slogan.View.View_OS140.Dialog;
-using LCPCPC;
 using Microsoft.Win32.SafeHandles;
 
 namespace Slogan.View

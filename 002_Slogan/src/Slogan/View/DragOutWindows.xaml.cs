@@ -14,12 +14,8 @@ using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using Slogan.CommManager.JsonMedol;
 
-using Slogan.GTPC.MarkServer;
-using Slogan.View.MainView;
 using Slogan.View;
-using Slogan.MiniClient;
 
-using PC_Connect.PersonallDialog;
 
 namespace Slogan.View
 {

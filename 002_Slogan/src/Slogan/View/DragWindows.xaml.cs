@@ -14,12 +14,8 @@ using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using Slogan.CommManager.JsonMedol;
 
-using Slogan.GTPC.MarkServer;
-using Slogan.View.MainView;
 using Slogan.View;
-using Slogan.MiniClient;
 
-using PC_Connect.PersonallDialog;
 
 namespace Slogan.View
 {
@@ -31,7 +27,7 @@ namespace Slogan.View
 
         private System.Windows.Threading.DispatcherTimer _timer = null;
 
-        private HomeWindow mv;
+        private NewHomeWindow mv;
 
         private PortraitWindow pw;
         public string filePath;
@@ -54,7 +50,7 @@ namespace Slogan.View
             IsHome = isHome;
             if (isHome)
             {
-                mv = (HomeWindow)ta;
+                mv = (NewHomeWindow)ta;
             }
             else
             {
@@ -130,9 +126,9 @@ namespace Slogan.View
         {
             if (IsHome)
             {
-                // This only checks that HomeWindow.Instance exists. The position itself is
+                // This only checks that NewHomeWindow.Instance exists. The position itself is
                 // computed from mv, the window passed to the constructor.
-                if (HomeWindow.Instance != null)
+                if (NewHomeWindow.Instance != null)
                 {
 
                     System.Drawing.Point cursor;

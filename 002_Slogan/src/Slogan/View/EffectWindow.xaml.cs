@@ -1,6 +1,5 @@
 namespace Slogan.View
 {
-	using PCMediaPlayer.Control.Lyric;
 	using Slogan.ViewModel;
 	using System;
 	using System.Collections.Generic;

@@ -91,10 +91,10 @@ namespace Slogan.View
                 {
                     // Environment.Exit skips normal disposal, so the tray icon has to be disposed
                     // first or it lingers in the tray.
-                    if (HomeWindow.notifyIcon != null)
+                    if (NewHomeWindow.notifyIcon != null)
                     {
-                        HomeWindow.notifyIcon.Dispose();
-                        HomeWindow.notifyIcon = null;
+                        NewHomeWindow.notifyIcon.Dispose();
+                        NewHomeWindow.notifyIcon = null;
                     }
                     (System.Windows.Application.Current as App).KillOaf();
                     System.Environment.Exit(0);

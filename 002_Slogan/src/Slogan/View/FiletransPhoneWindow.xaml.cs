@@ -433,7 +433,7 @@ namespace Slogan.View
                                                 }
                                                 else
                                                 {
-                                                    FiletransWindow.Instance.Owner = HomeWindow.Instance;
+                                                    FiletransWindow.Instance.Owner = NewHomeWindow.Instance;
                                                 }
                                                 FiletransWindow.Instance.ShowDialog();
                                             }
@@ -643,7 +643,7 @@ namespace Slogan.View
                                              }
                                              else
                                              {
-                                                 FiletransWindow.Instance.Owner = HomeWindow.Instance;
+                                                 FiletransWindow.Instance.Owner = NewHomeWindow.Instance;
                                              }
                                              FiletransWindow.Instance.ShowDialog();
                                          }

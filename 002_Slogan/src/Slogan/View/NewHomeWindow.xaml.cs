@@ -1,14 +1,9 @@
 using CefSharp.Wpf;
-using CommonData.Entity;
-using CommonData.Entity.OAF;
-using CommonData.Entity.OAF.PhoneCmd;
-using Common4W;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
-using Slogan.CommManager.OShare;
 using Slogan.Dll;
 using Slogan.Entity;
 using Slogan.Entity.ConMessage;
@@ -18,13 +13,12 @@ using Slogan.Entity.newUIMessage;
 using Slogan.Entity.OS13Message;
 using Slogan.Model;
 using Slogan.Model.Notice;
-using Slogan.Models;
+using SetUp.Models;
 using Slogan.View;
 using Slogan.View.MaskWindows;
 using Slogan.View.NewViewControl;
 using Slogan.View.ViewControl;
 using Slogan.View.View_OS13._1;
-using Slogan.View.Win32ControlInWpfWindow;
 using SetUp.Windows;
 using System;
 using System.CodeDom.Compiler;
@@ -242,11 +236,27 @@ namespace Slogan.View
         private Thread oworkThread;
         private object webLocker = new object();
 
-        private NewHomeWindow()
+        /// <summary>
+        /// Public, so that App's StartupUri can create the main window.
+        /// </summary>
+        public NewHomeWindow()
         {
             InitializeComponent();
             init();
             InitView();
+        }
+
+        /// <summary>
+        /// Makes this window the one NewHomeWindow.Instance returns and joins its Loaded (which
+        /// registers the messages and restores the login) and Closing (which only hides it).
+        /// </summary>
+        private void init()
+        {
+            log = LogManager.GetLogger(typeof(NewHomeWindow));
+            instance = this;
+            exist = true;
+            Loaded += NewHomeWindow_Loaded;
+            Closing += NewHomeWindow_Closing;
         }
 
         private AboutWindow about = null;
@@ -1608,7 +1618,7 @@ namespace Slogan.View
                 bool isOk = pw.ShowDialog().Value;
                 if (isOk)
                 {
-                    Win32ControlInWpfWindow.NativeMethods.ExplorerFile(obj.FullPath);
+                    Commonlib.NativeMethods.ExplorerFile(obj.FullPath);
                 }
             }));
         }

@@ -1,4 +1,3 @@
-using CommLib.Entity;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
@@ -6,12 +5,7 @@ using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Entity;
 using Slogan.Entity.Message;
-using Slogan.Entity.Message.Cef;
-using Slogan.Entity.Message.ChildTacticModel;
-using Slogan.Entity.Message.Global;
-using Slogan.MHelper;
 using Slogan.Models;
-using Slogan.Statictools;
 using Slogan.View.GlobalArrange;
 using Slogan.View.MaskWindows;
 using System;

@@ -5,8 +5,6 @@ using log4net;
 using Newtonsoft.Json;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
-using Slogan.ComPresenter;
-using Slogan.Component;
 using Slogan.View.GlobalArrange;
 using System;
 using System.Diagnostics;

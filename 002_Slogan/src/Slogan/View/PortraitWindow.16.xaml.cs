@@ -1,9 +1,7 @@
 using Commonlib;
 using Newtonsoft.Json;
 using Slogan.CommManager;
-using Slogan.CommManager.Constants;
 using Slogan.CommManager.JsonMedol;
-using Slogan.CommManager.Message;
 using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
@@ -11,8 +9,6 @@ using Slogan.Entity.newUIMessage;
 using Slogan.Model.FileTranInfo;
 using Slogan.Utils;
 using Slogan.View;
-using Slogan.View.Browser;
-using Slogan.View.Message;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -34,7 +30,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Slogan.View.GlobalArrange;
 using Color = System.Windows.Media.Color;
 using MessageBox = System.Windows.MessageBox;
-using ConsoleApplication1;
 using System.Windows.Threading;
 using Message = Slogan.Entity.Message;
 

@@ -10,7 +10,6 @@ using Slogan.CommManager.JsonMedol;
 using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
-using Slogan.Manager.MultiScreen;
 using Slogan.Models;
 using Slogan.View.GlobalArrange;
 

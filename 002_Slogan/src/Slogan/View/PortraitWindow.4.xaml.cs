@@ -13,7 +13,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using NAudio.CoreAudioApi;
 using GalaSoft.MvvmLight.Messaging;
-using Slogan.Entity.SynergyMessages;
 using System.Threading.Tasks;
 
 using Commonlib;

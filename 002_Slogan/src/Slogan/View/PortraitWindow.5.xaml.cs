@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Entity.ConMessage;
-using Slogan.Entity.getHDAxisMessage;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Entity.OS13Message;

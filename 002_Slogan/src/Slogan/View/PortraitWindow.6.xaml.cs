@@ -15,10 +15,6 @@ using CefSharp.Wpf;
 using Slogan.Dll;
 using Slogan.Entity;
 using Slogan.Entity.Message;
-using Slogan.Message;
-using Slogan.TransManager;
-using Slogan.TransManager.Packet;
-using Slogan.TransManager.Util;
 using Slogan.View.GlobalArrange;
 
 namespace Slogan.View

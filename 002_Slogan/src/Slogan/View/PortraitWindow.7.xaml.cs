@@ -1,8 +1,6 @@
 using CefSharp;
 using log4net;
-using Reborn;
 using Slogan.View.GlobalArrange;
-using Slogan.View.TurnScreenAnim;
 using Slogan.ViewModel;
 using System;
 using System.Management;

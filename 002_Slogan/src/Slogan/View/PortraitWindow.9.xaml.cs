@@ -6,31 +6,13 @@ using log4net;
 using Microsoft.Win32;
 using NAudio.Wave;
 using Newtonsoft.Json;
-using OpchatEx;
-using OvmWebSocketService;
-using PerfectHD.PPT.Control;
 using SetUp.Windows;
 using Slogan.CommManager;
-using Slogan.Communication.TouchPortraitControl;
 using Slogan.Entity;
-using Slogan.Entity.AppInfoMessages;
 using Slogan.Entity.FileTranMessages;
-using Slogan.Entity.FileTranPhoneMessages;
 using Slogan.Entity.Message;
-using Slogan.Entity.ServerMessages;
 using Slogan.Model;
 using Slogan.Model.FileTranInfo;
-using Slogan.Sdk.Common;
-using Slogan.Tools;
-using Slogan.ViewModels.CastMain;
-using Slogan.ViewModels.ClipBoard;
-using Slogan.ViewModels.Device;
-using Slogan.ViewModels.File_Trans;
-using Slogan.ViewModels.PhoneConnectDeviceInfomation;
-using Slogan.ViewModels.Setting;
-using Slogan.ViewModels.Toast;
-using Slogan.ViewModels.Tools;
-using Slogan.ViewModels.WifiConnect;
 using System;
 using System.Diagnostics;
 using System.Drawing;
@@ -721,10 +703,10 @@ namespace Slogan.View
                 // handler itself returns before this runs.
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (HomeWindow.Instance.window != null)
+                    if (NewHomeWindow.Instance.window != null)
                     {
-                        HomeWindow.Instance.window.Close();
-                        HomeWindow.Instance.window = null;
+                        NewHomeWindow.Instance.window.Close();
+                        NewHomeWindow.Instance.window = null;
                     }
                     if (maskWindows != null)
                     {
@@ -770,14 +752,14 @@ namespace Slogan.View
                                 });
                             }
                             // The transfer window is owned by ConstDefine.CaseWindow when one
-                            // exists, otherwise by HomeWindow.Instance.
+                            // exists, otherwise by NewHomeWindow.Instance.
                             if (ConstDefine.CaseWindow != null)
                             {
                                 FiletransWindow.Instance.Owner = ConstDefine.CaseWindow;
                             }
                             else
                             {
-                                FiletransWindow.Instance.Owner = HomeWindow.Instance;
+                                FiletransWindow.Instance.Owner = NewHomeWindow.Instance;
                             }
                             // The window is set Hidden before Show, so Show runs without making it
                             // visible here.

@@ -1,16 +1,8 @@
 using log4net;
 using NAudio.Wave;
-using Slogan.AutoUpdate;
-using Slogan.ConnectModule;
-using Slogan.ConnectModule.Bluetooth;
 using Slogan.Dll;
 using Slogan.Entity;
-using Slogan.Entity.Enum;
 using Slogan.Entity.Message;
-using Slogan.Entity.Protocol;
-using Slogan.Entity.Static;
-using Slogan.Manager;
-using Slogan.Player;
 using System;
 using System.Diagnostics;
 using System.Drawing;

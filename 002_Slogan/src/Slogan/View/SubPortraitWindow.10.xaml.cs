@@ -1,23 +1,11 @@
 using CefSharp.Wpf;
-using CommManager.Entity;
 using Commonlib;
-using Commonlib.SMM;
 using Google.Protobuf;
-using Hardcodet.Wpf.TaskbarNotification;
 using log4net;
 using ManagedWifi;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Slogan.CommManager;
-using Slogan.CommunicationManager.NetServer;
-using Slogan.CommunicationManager.ProcessManager;
-using Slogan.CommunicationManager.ProjectCast;
-using Slogan.CommunicationManager.ProtocolBuf;
-using Slogan.CommunicationManager.ProtocolBuf_Process;
-using Slogan.CommunicationManager.SocketPipeProcess;
-using Slogan.CommunicationManager.SSLProcess;
-using Slogan.CommunicationManager.WSService;
-using Slogan.DataOperation;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -477,10 +465,10 @@ namespace Slogan.View
 						// blocks.
 						Dispatcher.BeginInvoke(new Action(() =>
 						{
-							if (HomeWindow.Instance.window != null)
+							if (NewHomeWindow.Instance.window != null)
 							{
-								HomeWindow.Instance.window.Close();
-								HomeWindow.Instance.window = null;
+								NewHomeWindow.Instance.window.Close();
+								NewHomeWindow.Instance.window = null;
 							}
 							maskWindows.Hide();
 							CloasAndBuild();
@@ -519,7 +507,7 @@ namespace Slogan.View
 								}
 								else
 								{
-									FiletransWindow.Instance.Owner = HomeWindow.Instance;
+									FiletransWindow.Instance.Owner = NewHomeWindow.Instance;
 								}
 								FiletransWindow.Instance.ShowDialog();
 							}

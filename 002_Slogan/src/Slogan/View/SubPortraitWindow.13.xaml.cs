@@ -18,16 +18,9 @@ using GalaSoft.MvvmLight.Messaging;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Entity;
-using Slogan.Entity.Common;
-using Slogan.Entity.Enums;
-using Slogan.Entity.JsonMedol;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.FlashMoveiPlayer;
 using Slogan.Model.JsonMedol;
-using Slogan.Module.Animation;
-using Slogan.Util.Uitl;
-using Slogan.Entity.StaticResource;
 using Slogan.View.GlobalArrange;
 
 namespace Slogan.View

@@ -15,26 +15,14 @@ using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
-using Slogan.Common;
-using Slogan.Common.Localization;
-using Slogan.CommSynergy;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Entity.OS13Message;
-using Slogan.Log;
 using Slogan.Model.FileTranInfo;
 using Slogan.Model.JsonMedol;
-using Slogan.Model.XMLMedol;
-using Slogan.View.Fun;
 using Slogan.View.GlobalArrange;
 using Slogan.View.MaskWindows;
-using Slogan.View.View_OS10;
-using Slogan.View.View_OS10.Keyboard;
 using Slogan.View.View_OS13._1;
-using Slogan.View.View_OS13.LyCastView;
-using Slogan.View.View_OS13.PhoneRendler;
-using Slogan.View.View_OS13.Settings;
-using Win32Api;
 
 namespace Slogan.View
 {

@@ -1,7 +1,6 @@
 using Commonlib;
 using log4net;
 
-using Slogan.Command;
 using Slogan.Dll;
 
 using System;
@@ -14,7 +13,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Drawing;
 using System.Windows.Interop;
-using Slogan.View.CustomView;
 using System.Management;
 using System.Diagnostics;
 using System.Windows.Media.Effects;

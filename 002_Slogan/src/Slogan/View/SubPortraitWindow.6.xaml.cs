@@ -12,8 +12,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
-using Slogan.Contants.Context;
-using Slogan.Dao;
 using Slogan.Entity;
 using Slogan.Entity.Message;
 using Slogan.Utils;

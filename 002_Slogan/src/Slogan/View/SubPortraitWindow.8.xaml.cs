@@ -1,11 +1,6 @@
-using DIYTreeView;
 using Commonlib;
 using log4net;
 using Newtonsoft.Json.Linq;
-using PCConnect.Communication;
-using PCConnect.CustomCtrl;
-using Slogan.BLL;
-using Slogan.BLL.WiFiBox;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.View;

@@ -2,7 +2,6 @@ using CefSharp;
 using CefSharp.Wpf;
 using log4net;
 using Slogan.CommManager;
-using Slogan.Data;
 using Slogan.Util;
 using Slogan.View.GlobalArrange;
 using Slogan.ViewModel;

@@ -1,11 +1,6 @@
-using CommonLib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
-using Slogan.Common;
 using Slogan.CommManager;
-using Slogan.Resources;
-using Slogan.Service;
-using Slogan.View.Resources;
 using Slogan.View.ViewControl;
 using System;
 using System.Runtime.InteropServices;

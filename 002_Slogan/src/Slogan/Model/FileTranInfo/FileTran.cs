@@ -1,7 +1,6 @@
 using System.IO;
 using System.Runtime.InteropServices;
 
-using Slogan.Common;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Collections.Generic;

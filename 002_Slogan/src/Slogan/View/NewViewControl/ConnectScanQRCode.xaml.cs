@@ -7,7 +7,6 @@ using Slogan.Entity;
 using Slogan.Entity.ConMessage;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.Entity.QuickResponse;
 using Slogan.JsonMedol;
 using Slogan.View.ViewControl;
 using Slogan.CommManager;

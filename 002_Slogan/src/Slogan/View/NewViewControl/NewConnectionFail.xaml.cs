@@ -1,5 +1,4 @@
 using Commonlib;
-using Slogan.Common;
 using Slogan.Entity.newUIMessage;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;

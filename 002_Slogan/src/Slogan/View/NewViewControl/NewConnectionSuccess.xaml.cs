@@ -17,10 +17,7 @@ using Slogan.Entity.OS13Message;
 using GalaSoft.MvvmLight.Messaging;
 using ManagedWifi;
 using Slogan.Dll;
-using Sodao.FastSocket.Server;
-using Slogan.SesFileLib;
 using Slogan.Entity;
-using CefSharp.Internals;
 using CefSharp.Wpf;
 using System.Windows.Media.Animation;
 

@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
-using Slogan.Entity.Analytics;
 using Slogan.Entity.Message;
-using Slogan.Manager;
 using Slogan.Model;
 using Slogan.Util;
 using System;

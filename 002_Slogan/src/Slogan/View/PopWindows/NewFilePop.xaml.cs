@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
-using Slogan.Entity.Analytics;
 using Slogan.Entity.Message;
-using Slogan.Manager;
 using Slogan.Util;
 using System;
 using System.Net.Sockets;

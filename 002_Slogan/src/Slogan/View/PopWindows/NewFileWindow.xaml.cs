@@ -10,8 +10,6 @@ using Slogan.Entity.MessageModol;
 using Slogan.Function.ModularManagement;
 using Slogan.Model;
 using Slogan.Model.JsonMedol;
-using Slogan.Toolbox;
-using SocketModel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

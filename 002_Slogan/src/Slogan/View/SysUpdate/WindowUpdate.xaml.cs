@@ -35,7 +35,6 @@ using Point = System.Windows.Point;
 using ProgressBar = System.Windows.Controls.ProgressBar;
 using SystemColors = System.Windows.SystemColors;
 using System.Windows.Interop;
-using ShareCpIPC;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using Slogan.Utility;

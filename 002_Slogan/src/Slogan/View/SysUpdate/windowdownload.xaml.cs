@@ -7,8 +7,6 @@ using Slogan.Entity.Message;
 using Slogan.Model;
 using Slogan.Utility;
 using Slogan.View;
-using Slogan.View.MessageBox;
-using Slogan.View.vmirror;
 using Slogan.ViewModel;
 using System;
 using System.Net;

@@ -3,14 +3,12 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.Multilingual;
 using Slogan.View.PopWindows;
 using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using PCGoNotePhoneNumberMatch.NewUI;
 
 namespace Slogan.View.ViewControl
 {

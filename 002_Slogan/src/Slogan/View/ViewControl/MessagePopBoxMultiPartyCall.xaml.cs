@@ -9,8 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Timers;
-using Slogan.Entity.MessageExtension;
-using Hardcodet.Wpf.TaskbarNotification;
 
 namespace Slogan.View.ViewControl
 {

@@ -1,15 +1,11 @@
-using CommonLog;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
-using Slogan.Config.ModelConfig;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
-using Slogan.Effect;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Util;
-using Slogan.View.Windows;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

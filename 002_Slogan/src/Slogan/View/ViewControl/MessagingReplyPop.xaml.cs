@@ -15,8 +15,6 @@ using log4net;
 using Google.Protobuf.WellKnownTypes;
 using Slogan.CommManager;
 using Slogan.View.SysUpdate.WindowDownload;
-using IcdfMsgCenter.Util;
-using deviceInfo_umeng;
 
 namespace Slogan.View.ViewControl
 {

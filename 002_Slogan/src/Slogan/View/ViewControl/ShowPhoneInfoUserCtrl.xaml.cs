@@ -191,7 +191,7 @@ namespace Slogan.View.ViewControl
             Messenger.Default.Unregister(this);
 
             //矩阵不显示
-            HomeWindow.Instance.ImMenu.Visibility = System.Windows.Visibility.Hidden;
+            NewHomeWindow.Instance.ImMenu.Visibility = System.Windows.Visibility.Hidden;
         }
         private void ShowPhoneInfoUserCtrl_Loaded(object sender, RoutedEventArgs e)
         {

@@ -16,13 +16,11 @@ using System.Windows.Media.TextFormatting;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
-using Ovm.Resource;
 using Slogan.CommManager;
 using Slogan.Entity;
 using Slogan.Entity.Message;
 using Slogan.Entity.OS13Message;
 using Slogan.Model.Notice;
-using SubWin;
 
 namespace Slogan.View.View_OS13._1
 {

@@ -5,7 +5,6 @@ using Commonlib;
 using Slogan.CommManager;
 using Slogan.Entity.Message;
 using log4net;
-using Slogan.Controller.PhoneManage;
 using System.Windows.Media.Effects;
 
 namespace Slogan.View.View_OS13._1

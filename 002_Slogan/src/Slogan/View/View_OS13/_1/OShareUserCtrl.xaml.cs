@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CommonUtil;
 using log4net;
 using Slogan.View.ViewControl;
 using Slogan.CommManager;

@@ -1,4 +1,3 @@
-using PixelSearch;
 using Slogan.Models;
 using System.Windows;
 using System.Windows.Controls;
