@@ -1,3 +1,5 @@
+using Slogan.CommManager.JsonMedol;
+using Slogan.Entity.Message;
 using Slogan.Model.FileTranInfo;
 
 namespace Slogan.Entity.FileTranMessages

@@ -1,0 +1,10 @@
+namespace OShare
+{
+    /// <summary>
+    /// A sink for the OShare log lines (LogUtils.registLogCallback).
+    /// </summary>
+    public interface ILogCallback
+    {
+        void onMessage(string message);
+    }
+}

@@ -1,0 +1,17 @@
+namespace Slogan.CommManager.JsonMedol
+{
+    /// <summary>
+    /// A file the phone writes to this PC: its name (Info), size, phone-side Uri, and the chunk
+    /// just received.
+    /// </summary>
+    public class FileData
+    {
+        public long Length { get; set; }
+
+        public string Info { get; set; }
+
+        public string Uri { get; set; }
+
+        public byte[] Buffer { get; set; }
+    }
+}
