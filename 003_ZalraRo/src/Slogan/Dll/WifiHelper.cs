@@ -1,6 +1,6 @@
 namespace Slogan.Dll
 {
-    public static class WifiHelper
+    public static partial class WifiHelper
     {
         /// <summary>
         /// True when the PC has a Wi-Fi adapter.
