@@ -21,12 +21,12 @@ namespace Commonlib
             return JsonConvert.SerializeObject(o);
         }
 
-        public static T DeserializeJsonToObject<T>(string json) where T : class
+        public static T DeserializeJsonToObject<T>(string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
 
-        public static List<T> DeserializeJsonToList<T>(string json) where T : class
+        public static List<T> DeserializeJsonToList<T>(string json)
         {
             return JsonConvert.DeserializeObject<List<T>>(json);
         }

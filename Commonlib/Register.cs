@@ -8,7 +8,12 @@ namespace Commonlib
     public enum RegDomain
     {
         CurrentUser,
-        LocalMachine
+        LocalMachine,
+        /// <summary>
+        /// The current user's settings on this machine (HKEY_CURRENT_USER), where the installer
+        /// writes the per-user values such as DataFileName.
+        /// </summary>
+        CurrentLocalMachine
     }
 
     /// <summary>

@@ -148,4 +148,50 @@ namespace Commonlib
         WECHAT,
         APP_WECHAT
     }
+
+    /// <summary>
+    /// Result codes of the pairing and QR-code calls of the native bridge (cast from its int
+    /// codes): each family's success is 0.
+    /// </summary>
+    public enum QcodeErrCode_t
+    {
+        ERR_SUCCEED = 0,
+        QcodeErrCode_SUCCESS = 0,
+        FORM_HI_APP_SUC = 0,
+        ERR_UNEXPECTED = 1,
+        ERR_TIMEOUT,
+        ERR_WIFI_ADAPTER_FAULT,
+        ERR_WIFI_UNAVAILABLE,
+        ERR_INDUSTRIAL_MODE_INTERRUPT,
+        ERR_EXCHANGE_HEALTHIP_FAIL,
+        ERR_REJECTED_BY_USER_NOT_LANBETEC,
+        ERR_PAIRING_TIMEOUT_NOT_LANBETEC,
+        ERR_PAIRING_USER_AUTH_CANCELLED_NOT_LANBETEC,
+        QcodeErrCode_WiFi_FailToGetClientNum,
+        QcodeErrCode_error_ip,
+        QcodeErrCode_qcodecannotbeConnected,
+        QcodeErrCode_BlueTooth_NOTSupportBLE,
+        QcodeErrCode_UsedByOtherBleOnLocalService,
+        FORM_HI_APP_AUTH_FAIL,
+        FORM_HI_APP_IP_CONFLICT,
+        FORM_HI_APP_ACCOUNT_INVAILD,
+        FORM_HI_APP_BIND_ACCOUNT_FAIL,
+        FROM_HI_APP_ACCOUNT_INVALID
+    }
+
+    /// <summary>
+    /// How a Bluetooth connection attempt that the PC cancelled ended: the native bridge's code,
+    /// which the client only logs.
+    /// </summary>
+    public enum CancelBleEvt
+    {
+    }
+
+    /// <summary>
+    /// Kinds of notice the client shows; a notice window's message token is "Notice_" + the name.
+    /// </summary>
+    public enum MsgType
+    {
+        AppRelay
+    }
 }

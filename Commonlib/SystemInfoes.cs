@@ -1,8 +1,11 @@
+using System;
+using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 
 namespace Commonlib
 {
@@ -13,6 +16,31 @@ namespace Commonlib
     {
         [DllImport("kernel32.dll")]
         private static extern ushort GetUserDefaultUILanguage();
+
+        [DllImport("kernel32.dll")]
+        private static extern int GetUserDefaultLCID();
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct SHFILEINFO
+        {
+            public IntPtr hIcon;
+            public int iIcon;
+            public uint dwAttributes;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            public string szDisplayName;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
+            public string szTypeName;
+        }
+
+        [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+        private static extern IntPtr SHGetFileInfo(string path, uint fileAttributes, ref SHFILEINFO info, uint size, uint flags);
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr icon);
+
+        private const uint SHGFI_ICON = 0x100;
+        private const uint SHGFI_LARGEICON = 0x0;
+        private const uint SHGFI_SMALLICON = 0x1;
 
         private static string currentLanguageName;
 
@@ -83,6 +111,43 @@ namespace Commonlib
         public static bool IsWireless80211Network()
         {
             return NetworkInterface.GetAllNetworkInterfaces().Any(n => n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211);
+        }
+    
+        /// <summary>
+        /// The LCID of the user's regional format, e.g. 0x0804 for zh-CN.
+        /// </summary>
+        public static int GetUserDefaultLocalCode()
+        {
+            return GetUserDefaultLCID();
+        }
+
+        /// <summary>
+        /// The PC's model as its firmware names it ("" when it names none).
+        /// </summary>
+        public static string PCMODEL
+        {
+            get
+            {
+                object model = Registry.GetValue(@"HKEY_LOCAL_MACHINE\HARDWARE\DESCRIPTION\System\BIOS", "SystemProductName", "");
+                return model == null ? "" : model.ToString();
+            }
+        }
+
+        /// <summary>
+        /// The icon Explorer shows for the file, large (32 px) or small (16 px); null when it has
+        /// none.
+        /// </summary>
+        public static Icon GetFileIcon(string path, bool large)
+        {
+            SHFILEINFO info = new SHFILEINFO();
+            SHGetFileInfo(path, 0, ref info, (uint)Marshal.SizeOf(info), SHGFI_ICON | (large ? SHGFI_LARGEICON : SHGFI_SMALLICON));
+            if (info.hIcon == IntPtr.Zero)
+            {
+                return null;
+            }
+            Icon icon = (Icon)Icon.FromHandle(info.hIcon).Clone();
+            DestroyIcon(info.hIcon);
+            return icon;
         }
     }
 }

@@ -1,5 +1,6 @@
 using Slogan.View.Animation;
 using Slogan.View.GlobalArrange;
+using Slogan.View;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

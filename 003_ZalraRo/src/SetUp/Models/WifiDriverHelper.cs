@@ -24,7 +24,7 @@ namespace SetUp.Models
     /// Driver checks for wireless adapters. The adapter list is queried once and cached in
     /// wifiDevices.
     /// </summary>
-    public class WifiDriverHelper
+    public partial class WifiDriverHelper
     {
         /// <summary>
         /// CheckDriver passes an adapter whose driver date is on or after this cutoff.
