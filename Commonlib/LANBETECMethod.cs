@@ -6,7 +6,8 @@ namespace Commonlib
     public static class LANBETECMethod
     {
         /// <summary>
-        /// The text of key in the current language, or "" when the table has no such key.
+        /// The text of key in the current language, else in English, or "" when neither table has
+        /// the key.
         /// </summary>
         public static string GetLanguageText(string key)
         {
@@ -15,7 +16,11 @@ namespace Commonlib
                 LanguageMethod.InitLanguageFile();
             }
             string text;
-            return LanguageMethod.Texts.TryGetValue(key, out text) ? text : "";
+            if (LanguageMethod.Texts.TryGetValue(key, out text) || LanguageMethod.DefaultTexts.TryGetValue(key, out text))
+            {
+                return text;
+            }
+            return "";
         }
 
         /// <summary>

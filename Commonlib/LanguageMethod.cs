@@ -7,7 +7,8 @@ namespace Commonlib
 {
     /// <summary>
     /// Loads the language table of SystemInfoes.CurrentLanguageName. The tables ship inside this
-    /// assembly (Language/*.txt); a language without a table falls back to English.
+    /// assembly (Language/*.txt); a language without a table falls back to English, and so does
+    /// a key that the language's table lacks.
     /// </summary>
     public static class LanguageMethod
     {
@@ -20,15 +21,29 @@ namespace Commonlib
 
         internal static Dictionary<string, string> Texts = new Dictionary<string, string>();
 
+        /// <summary>
+        /// The English table, for the keys that the current table lacks.
+        /// </summary>
+        internal static Dictionary<string, string> DefaultTexts = new Dictionary<string, string>();
+
         public static void InitLanguageFile()
         {
+            string defaultPath = "Commonlib.Language." + DefaultLanguage + ".txt";
             string path = "Commonlib.Language." + SystemInfoes.CurrentLanguageName + ".txt";
             Stream stream = typeof(LanguageMethod).Assembly.GetManifestResourceStream(path);
             if (stream == null)
             {
-                path = "Commonlib.Language." + DefaultLanguage + ".txt";
+                path = defaultPath;
                 stream = typeof(LanguageMethod).Assembly.GetManifestResourceStream(path);
             }
+            Dictionary<string, string> texts = ReadTable(stream);
+            DefaultTexts = path == defaultPath ? texts : ReadTable(typeof(LanguageMethod).Assembly.GetManifestResourceStream(defaultPath));
+            Texts = texts;
+            CurrentLanPath = path;
+        }
+
+        private static Dictionary<string, string> ReadTable(Stream stream)
+        {
             Dictionary<string, string> texts = new Dictionary<string, string>();
             using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
             {
@@ -43,8 +58,7 @@ namespace Commonlib
                     }
                 }
             }
-            Texts = texts;
-            CurrentLanPath = path;
+            return texts;
         }
     }
 }

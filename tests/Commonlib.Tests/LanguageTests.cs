@@ -3,7 +3,7 @@ using Xunit;
 namespace Commonlib.Tests
 {
     /// <summary>
-    /// The installer's texts: the table of the current language, English where a language has none.
+    /// The texts: the table of the current language, English where a language or a key has none.
     /// </summary>
     public class LanguageTests
     {
@@ -26,6 +26,13 @@ namespace Commonlib.Tests
         {
             Assert.Equal("Install now", TextIn("zh-TW", "Button_SetUp"));
             Assert.Equal("Commonlib.Language.English.txt", LanguageMethod.CurrentLanPath);
+        }
+
+        [Fact]
+        public void KeyMissingFromTheCurrentTableComesFromEnglish()
+        {
+            Assert.Equal("Scan to connect", TextIn("SimplifiedChinese", "QR_CONNECT_TITLE"));
+            Assert.Equal("Commonlib.Language.SimplifiedChinese.txt", LanguageMethod.CurrentLanPath);
         }
 
         [Fact]
