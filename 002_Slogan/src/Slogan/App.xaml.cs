@@ -1133,6 +1133,24 @@ namespace Slogan
                 AudioDeviceHelper.GetInstance().RegisterDeviceWatcher();
                 ConstDefine.IsEnabledWindowCorner = false;
 
+                // First run shows the welcome page, which opens the main window; later runs open
+                // the main window at once.
+                if (ConfigDataInfoHelper.IsFirst())
+                {
+                    if (ConstDefine.VerArea == (int)ConstDefine.AREA_TYPE.EU)
+                    {
+                        new View.View_OS13._1.WelcomePage_EU().Show();
+                    }
+                    else
+                    {
+                        new View.View_OS13._1.WelcomePage().Show();
+                    }
+                }
+                else
+                {
+                    new NewHomeWindow().Show();
+                }
+
 
 
             }

@@ -149,6 +149,46 @@ namespace Slogan
         /// </summary>
         public static short VerArea = string.IsNullOrEmpty(ConfigurationManager.AppSettings["VerArea"]) ? (short)0 : short.Parse(ConfigurationManager.AppSettings["VerArea"]);
 
+        /// <summary>
+        /// The areas that VerArea names: 0 is the version with the account login, 1 the one without
+        /// the browser login.
+        /// </summary>
+        public enum AREA_TYPE
+        {
+            EU = 2
+        }
+
+        /// <summary>
+        /// The "INSTANCE" application setting (0 when unset): 1 lists the mirroring windows in the
+        /// taskbar.
+        /// </summary>
+        public static int INSTANCE = string.IsNullOrEmpty(ConfigurationManager.AppSettings["INSTANCE"]) ? 0 : int.Parse(ConfigurationManager.AppSettings["INSTANCE"]);
+
+        /// <summary>
+        /// Message token of the native bridge's diagnostic texts (shown by the test panel).
+        /// </summary>
+        public const string ShowONetMsg = "ShowONetMsg";
+
+        /// <summary>
+        /// The name the drag logs give the saved window position.
+        /// </summary>
+        public const string VarNameDragOldLeft = "DragOldLeft";
+
+        /// <summary>
+        /// Set while a file preview sent from the cast window is being opened.
+        /// </summary>
+        public static bool isOperationCastcasePhoneSend;
+
+        /// <summary>
+        /// The title of a mirroring window that shows no single app: the phone's name.
+        /// </summary>
+        public static string AppName => oafPeerDevName;
+
+        /// <summary>
+        /// True when the phone's brand (Global.PhoneModel, from its brand info) is realme.
+        /// </summary>
+        public static bool IsRealmePhone => "realme".Equals(Commonlib.Global.PhoneModel, StringComparison.OrdinalIgnoreCase);
+
         public static bool ConnectByQR = false;//当前是否通过二维码连接
 
         public static DateTime? lastCheckTime;
