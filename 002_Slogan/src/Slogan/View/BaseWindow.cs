@@ -17,7 +17,7 @@ namespace Slogan.View
 {
     public class BaseWindow : Slogan.GlobalBaseWindow, INotifyPropertyChanged
     {
-        private static readonly ILog log = LogManager.GetLogger(typeof(BaseWindow));
+        protected static readonly ILog log = LogManager.GetLogger(typeof(BaseWindow));
 
         public static double DefaultScreeenWidth = 1920.0;
         public static double DefaultScreeenHeight = 1040.0;
