@@ -27,7 +27,7 @@ namespace CameraView
         {
             // A plain "static" control is enough as the surface, since SDL only needs an HWND to
             // draw into. Its size comes from the element's Width and Height when it is built.
-            handler = Win32ControlInWpfWindow.NativeMethods.CreateWindowEx(
+            handler = Commonlib.NativeMethods.CreateWindowEx(
                 0, "static", "",
                 (int)(Win32ControlInWpfWindow.WindowStyles.WS_CHILD
                     | Win32ControlInWpfWindow.WindowStyles.WS_VISIBLE)
@@ -53,7 +53,7 @@ namespace CameraView
         /// <param name="hwnd">The child window handle to destroy.</param>
         protected override void DestroyWindowCore(HandleRef hwnd)
         {
-            Win32ControlInWpfWindow.NativeMethods.DestroyWindow(hwnd.Handle);
+            Commonlib.NativeMethods.DestroyWindow(hwnd.Handle);
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ using Slogan.Entity.FileTranMessages;
 using Slogan.Model.FileTranInfo;
 using Commonlib;
 using System.Collections.Concurrent;
-using ManagedWifi;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using Google.Protobuf;

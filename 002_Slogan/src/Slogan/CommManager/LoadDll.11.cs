@@ -435,7 +435,7 @@ namespace Slogan.CommManager
                                            // Windows to delete the file at the next restart. The
                                            // return value is not checked, so the write goes ahead
                                            // either way.
-                                           Win32ControlInWpfWindow.NativeMethods.MoveFileEx(image, null, (uint)Win32ControlInWpfWindow.NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);
+                                           Commonlib.NativeMethods.MoveFileEx(image, null, (uint)Commonlib.NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);
                                        }
                                        catch { }
 
@@ -635,7 +635,7 @@ namespace Slogan.CommManager
                                 }
                                 try
                                 {
-                                    Win32ControlInWpfWindow.NativeMethods.MoveFileEx(Png, null, (uint)Win32ControlInWpfWindow.NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);
+                                    Commonlib.NativeMethods.MoveFileEx(Png, null, (uint)Commonlib.NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);
                                 }
                                 catch { }
 
@@ -719,7 +719,7 @@ namespace Slogan.CommManager
                                         }
                                         try
                                         {
-                                            Win32ControlInWpfWindow.NativeMethods.MoveFileEx(Png, null, (uint)Win32ControlInWpfWindow.NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);
+                                            Commonlib.NativeMethods.MoveFileEx(Png, null, (uint)Commonlib.NativeMethods.MoveFileFlags.MOVEFILE_DELAY_UNTIL_REBOOT);
                                         }
                                         catch { }
 

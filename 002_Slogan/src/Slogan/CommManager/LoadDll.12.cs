@@ -9,11 +9,7 @@ using System.Windows.Forms.Integration;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using Slogan;
-using Slogan.BasePages;
 using Slogan.CommManager;
-using Slogan.CommManager.AudioEncoder;
-using Slogan.CommManager.FileManager;
-using Slogan.CommManager.Server;
 using Slogan.Entity;
 using Slogan.Entity.ConMessage;
 using Slogan.Entity.Message;
@@ -58,7 +54,7 @@ namespace Slogan.CommManager
                         // MoveFileEx with a null target and flag 4 (MOVEFILE_DELAY_UNTIL_REBOOT)
                         // asks Windows to delete this path at the next restart. Any failure is
                         // ignored and the write goes ahead.
-                        Win32ControlInWpfWindow.NativeMethods.MoveFileEx(picFilePath, null, 4);
+                        NativeMethods.MoveFileEx(picFilePath, null, 4);
                     }
                     catch
                     {

@@ -12,7 +12,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Commonlib;
-using Commonlib.Notification;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Newtonsoft.Json;
@@ -24,7 +23,6 @@ using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.JsonMedol;
 using Slogan.Model.JsonMedol;
-using Slogan.Protocol;
 using Slogan.View;
 
 namespace Slogan.CommManager

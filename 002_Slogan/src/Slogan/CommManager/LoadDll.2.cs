@@ -1,5 +1,4 @@
 using Commonlib;
-using DeviceComManager;
 using GalaSoft.MvvmLight.Messaging;
 using Google.Protobuf;
 using log4net;
@@ -25,7 +24,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using ManagedWifi;
 using System.Xml.Linq;
 
 namespace Slogan.CommManager

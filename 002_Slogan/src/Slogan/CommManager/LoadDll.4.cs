@@ -10,7 +10,6 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using CommHelperSpace;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
@@ -24,8 +23,6 @@ using Slogan.Entity.OS13Message;
 using Slogan.Model;
 using Slogan.Model.JsonMedol;
 using Slogan.Model.Notice;
-using Slogan.O2O;
-using PCLink;
 
 namespace Slogan.CommManager
 {

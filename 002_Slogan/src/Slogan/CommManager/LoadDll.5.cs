@@ -8,20 +8,15 @@ using System.Collections.Concurrent;
 using Commonlib;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
-using Slogan.Actions;
 using Slogan.Entity;
 using Slogan.Entity.Message;
 using Slogan.Model;
 using Slogan.Dll;
 using Slogan.Entity.OS13Message;
-using Slogan.Entity.OS14Message;
-using Slogan.UColorPickerLib;
-using Slogan.Utils;
 using Newtonsoft.Json;
 using System.Net.WebSockets;
 using System.Threading.Tasks;
 using Google.Protobuf;
-using Slogan.Entity.OS17Message;
 
 namespace Slogan.CommManager
 {

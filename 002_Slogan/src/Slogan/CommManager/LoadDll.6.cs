@@ -6,11 +6,8 @@ using Slogan.Entity;
 using Slogan.Entity.ConMessage;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.Entity.OAFMessage;
 using Slogan.Entity.OS13Message;
-using Slogan.Entity.UIMessage;
 using Slogan.Model.JsonMedol;
-using Slogan.Rpc;
 using Slogan.View.View_OS140;
 using System;
 using System.Diagnostics;
@@ -245,7 +242,7 @@ namespace Slogan.CommManager
         /// <summary>
         /// The cancel message is sent only when CancelBleType is 0. Other values just log.
         /// </summary>
-        private void OnONetCancelBleStatus(IntPtr ctx, CancelBleEvt cancelEvt, ErrCode_t errCode)
+        private void OnONetCancelBleStatus(IntPtr ctx, CancelBleEvt cancelEvt, QcodeErrCode_t errCode)
         {
             log.Info($"OnONetCancelBleStatus callback： cancelEvt:{cancelEvt.ToString()}; errCode:{errCode.ToString()}");
 

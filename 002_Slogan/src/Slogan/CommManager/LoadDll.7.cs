@@ -13,8 +13,6 @@ using log4net;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Model;
-using Slogan.Model.DevStates;
-using Slogan.Model.DeviceCommon;
 using Slogan.Model.Notice;
 using Slogan.View;
 
@@ -49,7 +47,7 @@ namespace Slogan.CommManager
             {
                 onONetAcceptPair_Handle = new onONetAcceptPair_Del(onONetAcceptPairCallback);
             }
-            return acceptONetPair(0, onNotifyONetAccountLoginStatus_Handle);
+            return acceptONetPair(0, onONetAcceptPair_Handle);
         }
         public void onONetAcceptPairCallback(IntPtr ctx, int result)
         {

@@ -1,14 +1,9 @@
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
-using Slogan.Defines;
 using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.newUIMessage;
-using Slogan.Enum;
-using Slogan.Models;
-using Slogan.Util;
 using Slogan.View;
-using Slogan.ViewModel;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -21,11 +21,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using WindowsFormsApp2.Slogan.Dll;
 using System.Windows.Input;
 using System.Collections.Concurrent;
-using Slogan.Model.NotifyData;
-using Slogan.Comm;
 using Commonlib;
 using Slogan.CommManager.JsonMedol;
 using Newtonsoft.Json.Linq;
@@ -239,7 +236,7 @@ namespace Slogan.CommManager
                     ConstDefine.lastMessageTime = DateTime.Now;
                 }
                 catch { }
-                if (Enum.TryParse(info.msg_type, out msg_type mt))
+                if (System.Enum.TryParse(info.msg_type, out msg_type mt))
                 {
                     switch (mt)
                     {

@@ -2,7 +2,7 @@ namespace Slogan.CommManager.JsonMedol
 {
     /// <summary>
     /// A file the phone writes to this PC: its name (Info), size, phone-side Uri, and the chunk
-    /// just received.
+    /// just received. Flag 8 marks a file the PC opens once it has arrived.
     /// </summary>
     public class FileData
     {
@@ -13,5 +13,7 @@ namespace Slogan.CommManager.JsonMedol
         public string Uri { get; set; }
 
         public byte[] Buffer { get; set; }
+
+        public int Flag { get; set; }
     }
 }
