@@ -6,7 +6,8 @@ using pb = global::Google.Protobuf;
 using pbc = global::Google.Protobuf.Collections;
 using pbr = global::Google.Protobuf.Reflection;
 
-namespace PCConnect.Services {
+// In the global namespace, with the rest of the notification schema: IcdfNotification and
+// notification_manager.cs name these three as global::GroupState, ... .
   #region Messages
   /// <summary>
   /// Grouping details for one notification. Every field is nullable, so "not sent" stays distinct
@@ -789,4 +790,3 @@ namespace PCConnect.Services {
     private static readonly pb::FieldCodec<string> _single_bitText_codec = pb::FieldCodec.ForClassWrapper<string>(26);
   }
   #endregion
-}

@@ -12,7 +12,7 @@ using Slogan.Model;
 using Commonlib;
 using log4net;
 using GalaSoft.MvvmLight.Messaging;
-using Slogan.View.SysUpdate.WindowDownload;
+using static Slogan.View.SysUpdate.WindowDownload;
 using Slogan.View.PopWindows;
 using System.Diagnostics;
 using Slogan.CommManager;
@@ -669,6 +669,16 @@ namespace Slogan.Dll
                                          return;
                                      }
 
+                                     // A chat notification gets the reply banner, which
+                                     // CloseReplyPopMessage closes; the others the default one
+                                     // (CloseDefaultPopMessage).
+                                     if (icdfNotification.expandedChild.notificationStyle == NotificationStyleCRedef.MESSAGING_STYLE)
+                                     {
+                                         Slogan.View.ViewControl.MessagingReplyPop replyPop = new Slogan.View.ViewControl.MessagingReplyPop(icdfNotification);
+                                         replyPop.TopForm = SystemParameters.WorkArea.Height;
+                                         replyPop.Show();
+                                         return;
+                                     }
                                      PopPhoneMessageBox popPhoneMessageBox = new PopPhoneMessageBox(icdfNotification);
                                      popPhoneMessageBox.Show();
                                  }));

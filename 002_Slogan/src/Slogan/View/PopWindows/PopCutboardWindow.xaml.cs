@@ -79,6 +79,24 @@ namespace Slogan.View.PopWindows
             this.ThisLevel = NotifyLevel.NORMAL;
         }
 
+        /// <summary>
+        /// Receiver of CutboardMessage (LoadDll, when the phone's clipboard reaches the PC): shows this banner.
+        /// </summary>
+        public static void ShowCutboardPop(CutboardMessage cm)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                try
+                {
+                    new PopCutboardWindow(cm).Show();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("PopCutboardWindow.ShowCutboardPop:" + ex.Message);
+                }
+            }));
+        }
+
         #region InitVew
         private void InitVew()
         {

@@ -78,6 +78,24 @@ namespace Slogan.View.PopWindows
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Receiver of CutboardMessageTips (LoadDll, when the phone's clipboard reaches the PC): shows this banner.
+        /// </summary>
+        public static void ShowCutboardTipsPop(CutboardMessageTips cm)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                try
+                {
+                    new PopCutboardWindowTips(cm).Show();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("PopCutboardWindowTips.ShowCutboardTipsPop:" + ex.Message);
+                }
+            }));
+        }
+
         #region InitVew
         private void InitVew()
         {

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using static Slogan.View.mirror20.MirrorControl;
 using Slogan.Entity.newUIMessage;
 using System.Diagnostics;
 using System.Windows.Controls;
@@ -252,7 +251,7 @@ namespace Slogan.View.PopWindows
         {
             // Marks a press. A mouse-up with no move in between counts as a click, because
             // grid_MouseMove clears the mark.
-            SetDownEventTag(sender);
+            SetDownEventTag(sender, true);
             try
             {
                 Border grid = sender as Border;

@@ -5,8 +5,6 @@ using PelveFen.Entity.Message;
 using Slogan.CommManager;
 using Slogan.Entity.Message;
 using Slogan.Model;
-using Slogan.ViewModel;
-using Slogan.ViewModel.Message;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -892,6 +890,29 @@ namespace Slogan.View.ViewControl
             {
             }
 
+        }
+
+        //通知的操作按钮：把按下的操作告诉手机
+        private void ActionButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                var action = (sender as FrameworkElement)?.DataContext as IcdfActionCRedef;
+                if (action == null)
+                {
+                    return;
+                }
+                IcdfAction icdfAction = new IcdfAction();
+                icdfAction.NotificationKey = action.notificationKey;
+                icdfAction.ActionId = action.actionId;
+                icdfAction.Label = action.label;
+                icdfAction.SmartReply = action.smartReply;
+                LoadDll.GetInstance().ReadActionClicked(icdfAction);
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex.Message.ToString());
+            }
         }
 
         //拖动删除通知

@@ -543,6 +543,151 @@ namespace Slogan.View.ViewControl
             }
         }
 
+        #region 来电窗口
+        private static readonly ILog log = LogManager.GetLogger(typeof(PhoneCallHelper));
+
+        /// <summary>
+        /// Receiver of PhoneCallMessage (the older incall_info form): a ringing call opens
+        /// MessagePopBox; any other state closes the one that is open (from API level 1300 up
+        /// LoadDll sends an IDLE message while MessagePopBox is shown).
+        /// </summary>
+        public void ShowPhoneCallWin(PhoneCallMessage phone)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                try
+                {
+                    if (phone == null) return;
+                    if (phone.state == PhoneState.RINGING)
+                    {
+                        if (MessagePopBox.self != null || PhoneInfoMessages.phoneCall != null) return;
+                        PhoneInfoMessages.phoneCall = phone;
+                        new MessagePopBox(phone).Show();
+                    }
+                    else if (MessagePopBox.self != null)
+                    {
+                        MessagePopBox box = MessagePopBox.self;
+                        NoticeManager.Instance.DirectCloseNotice(box, () => { box.Close(); });
+                        PhoneInfoMessages.phoneCall = null;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    log.Error("PhoneCallHelper.ShowPhoneCallWin:" + ex.Message);
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Receiver of PhoneCallMessageV2 (incallui_info): a ringing call opens MessagePopBoxPhone,
+        /// unless the pop-up of that call id is already open (or hidden after a mute or ignore).
+        /// </summary>
+        public void ShowPhoneCallWin(PhoneCallMessageV2 phone)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                try
+                {
+                    if (phone == null || phone.callState != PhoneCallState.RINGING) return;
+                    if (MessagePopBoxPhone.self != null && MessagePopBoxPhone.self.Phone?.id == phone.id) return;
+                    if (PhoneInfoMessages.phoneCallV2 != null && PhoneInfoMessages.phoneCallV2.id == phone.id) return;
+                    PhoneInfoMessages.phoneCallV2 = phone;
+                    new MessagePopBoxPhone(phone).Show();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("PhoneCallHelper.ShowPhoneCallWin(V2):" + ex.Message);
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Receiver of PhoneCallingMessage with the token "OpenWindow": opens the in-call window for
+        /// PhoneInfoMessages.phoneCallingV2 (or the current call) when none is open.
+        /// </summary>
+        public void OpenPhoneCallingWin(PhoneCallingMessage obj)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                try
+                {
+                    if (MessagePopBoxPhoneCalling.self != null) return;
+                    PhoneCallMessageV2 phone = PhoneInfoMessages.phoneCallingV2 ?? ConstDefine.GetCurrentCall();
+                    if (phone == null) return;
+                    new MessagePopBoxPhoneCalling(phone).Show();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("PhoneCallHelper.OpenPhoneCallingWin:" + ex.Message);
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Receiver of ShowMultCallMessage: opens the multi-party window for the calls on the stack.
+        /// </summary>
+        public void ShowMultCallWin(ShowMultCallMessage obj)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                try
+                {
+                    if (MessagePopBoxMultiPartyCall.self != null || ConstDefine.GetCurrentCall() == null) return;
+                    new MessagePopBoxMultiPartyCall(ConstDefine.GetCurrentCallSum()).Show();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("PhoneCallHelper.ShowMultCallWin:" + ex.Message);
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Receiver of PhoneCallErrMsg: shows why a call could not be taken on the PC.
+        /// </summary>
+        public void ShowPhoneCallErrWin(PhoneCallErrMsg errMsg)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                try
+                {
+                    if (errMsg == null || MessagePopBoxPhoneErrMsg.self != null) return;
+                    PhoneInfoMessages.phoneCallErrMsg = errMsg;
+                    new MessagePopBoxPhoneErrMsg(errMsg).Show();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("PhoneCallHelper.ShowPhoneCallErrWin:" + ex.Message);
+                }
+            }));
+        }
+
+        /// <summary>
+        /// Receiver of ClosePhoneCallMsg with the token "ClosePhoneCallWin": Flag 1 closes the
+        /// ringing pop-up (MessagePopBoxPhone, with the message's reason and delay), Flag 2 the
+        /// in-call window (MessagePopBoxPhoneCalling).
+        /// </summary>
+        public void ClosePhoneCallWin(ClosePhoneCallMsg param)
+        {
+            try
+            {
+                if (param == null) return;
+                if (1 == param.Flag)
+                {
+                    MessagePopBoxPhone.self?.CloseWindow(param);
+                }
+                else if (2 == param.Flag)
+                {
+                    MessagePopBoxPhoneCalling.self?.CloseWindow();
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("PhoneCallHelper.ClosePhoneCallWin:" + ex.Message);
+            }
+        }
+        #endregion
+
         #region 发送命令
         /// <summary>
         /// Fire-and-forget on the thread pool, so separate calls may reach the socket in any order.

@@ -14,7 +14,7 @@ using System.Threading;
 using log4net;
 using Google.Protobuf.WellKnownTypes;
 using Slogan.CommManager;
-using Slogan.View.SysUpdate.WindowDownload;
+using static Slogan.View.SysUpdate.WindowDownload;
 
 namespace Slogan.View.ViewControl
 {
@@ -226,7 +226,7 @@ namespace Slogan.View.ViewControl
                          while (!isFirstPop && !DataContainer.IsGetReplyFocused)
                          {
                              System.Threading.Thread.Sleep(50);
-                             if (PhoneInfoMessages.phoneCall != null && !isFirstPop)
+                             if (Entity.Message.PhoneInfoMessages.phoneCall != null && !isFirstPop)
                              {
                                  // Invoke blocks until the UI thread has run the delegate, so
                                  // isFirstPop is already true on the next loop check.
