@@ -25,6 +25,12 @@ namespace Slogan.View.ViewControl
             {
                 _powerinfo = value;
                 NotifyPropertyChanged("Powerinfo");
+                // The bar is filled to the percent, e.g. 85 on the 24 px card gives 20.4 px. The
+                // value comes from the phone's message thread, so the bar is set on the UI thread.
+                Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    ForeRe.Width = ActualWidth * System.Math.Max(0, System.Math.Min(100, _powerinfo)) / 100.0;
+                }));
             } 
         }
 
