@@ -14,7 +14,6 @@ using System.Windows.Media.Effects;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using Slogan.View;
-using Slogan.Util;
 using Slogan.View.DragMask;
 using System.Windows.Threading;
 using System.Text;
@@ -192,7 +191,7 @@ namespace DragMaskHelper.DragMask
         /// Dispatches on the command code in arg1; unknown codes are ignored. Called on the UI
         /// thread from the messenger and from WndProc.
         /// </summary>
-        public void ActioinInfo(CommManager.PosMessageArgs msg1, string windowTag)
+        public void ActioinInfo(Slogan.CommManager.PosMessageArgs msg1, string windowTag)
         {
             switch (msg1.arg1)
             {
@@ -259,7 +258,7 @@ namespace DragMaskHelper.DragMask
         /// 设置显示的UI
         /// </summary>
         /// <param name="args"></param>
-        private void SetUI(CommManager.PosMessageArgs args)
+        private void SetUI(Slogan.CommManager.PosMessageArgs args)
         {
             if (!IsHardDecode)
             {
@@ -327,7 +326,7 @@ namespace DragMaskHelper.DragMask
                         string file_path = Encoding.UTF8.GetString(Convert.FromBase64String(fileName));
 
                         // TargetUC is passed as the host grid for the transfer view.
-                        NewFiletransWindow newFiletransWindow = new NewFiletransWindow(TargetUC, file_path, "",  filesize, false);
+                        Slogan.View.DragMask.NewFiletransWindow newFiletransWindow = new Slogan.View.DragMask.NewFiletransWindow(TargetUC, file_path, "",  filesize, false);
 
                     }));
                 }
@@ -346,10 +345,10 @@ namespace DragMaskHelper.DragMask
             {
                 case WM_COPYDATA:
                     // 处理消息
-                    COPYDATASTRUCT mystr = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                    Slogan.CommManager.COPYDATASTRUCT mystr = (Slogan.CommManager.COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(Slogan.CommManager.COPYDATASTRUCT));
                     // lpdata carries the XML form of PosMessageArgs.
                     string receiveStr = mystr.lpdata;
-                    CommManager.PosMessageArgs msg1 = XmlHelper.Deserialze<CommManager.PosMessageArgs>(receiveStr);
+                    Slogan.CommManager.PosMessageArgs msg1 = XmlHelper.Deserialze<Slogan.CommManager.PosMessageArgs>(receiveStr);
 
                     ActioinInfo(msg1,Windowtag);
                     break;

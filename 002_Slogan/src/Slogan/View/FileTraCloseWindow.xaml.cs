@@ -96,7 +96,7 @@ namespace Slogan.View
                         NewHomeWindow.notifyIcon.Dispose();
                         NewHomeWindow.notifyIcon = null;
                     }
-                    (System.Windows.Application.Current as App).KillOaf();
+                    (System.Windows.Application.Current as App).KillAllProcess();
                     System.Environment.Exit(0);
                 }));
 

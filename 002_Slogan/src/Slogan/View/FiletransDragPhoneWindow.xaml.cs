@@ -23,6 +23,7 @@ using System.Windows.Shell;
 using Slogan.Entity.FileTranMessages;
 using Slogan.CommManager.JsonMedol;
 using log4net;
+using FileInfo = Slogan.CommManager.MessageIntefaces.FileInfo;
 
 namespace Slogan.View
 {

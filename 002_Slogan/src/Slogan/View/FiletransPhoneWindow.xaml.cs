@@ -24,6 +24,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using FileInfo = Slogan.CommManager.MessageIntefaces.FileInfo;
 
 
 namespace Slogan.View

@@ -19,6 +19,7 @@ using Slogan.Entity.Message;
 using Slogan.Model;
 using Slogan.Model.FileTranInfo;
 using Slogan.CommManager.JsonMedol;
+using FileInfo = Slogan.CommManager.MessageIntefaces.FileInfo;
 
 
 namespace Slogan.View

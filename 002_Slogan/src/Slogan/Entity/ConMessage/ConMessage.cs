@@ -138,7 +138,7 @@ namespace Slogan.Entity.ConMessage
 
     public class FiletransMessage
     {
-        private Slogan.Model.FileTranInfo.FileTran.FileStatus _FileStatus;
+        private Slogan.Model.FileTranInfo.FileStatus _FileStatus;
         /// <summary>
         /// 文件是否是从手机发送到PC
         /// </summary>
@@ -147,7 +147,7 @@ namespace Slogan.Entity.ConMessage
         /// <summary>
         /// 文件发送状态
         /// </summary>
-        public Model.FileTranInfo.FileTran.FileStatus FileStatus { get => _FileStatus; set => _FileStatus = value; }
+        public Model.FileTranInfo.FileStatus FileStatus { get => _FileStatus; set => _FileStatus = value; }
         /// <summary>
         /// 文件方向
         /// </summary>

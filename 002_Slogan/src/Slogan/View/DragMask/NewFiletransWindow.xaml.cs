@@ -15,7 +15,7 @@ using DragMaskHelper.DragMask;
 
 namespace Slogan.View.DragMask;
 
-public class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChanged, IComponentConnector
+public partial class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChanged
 {
 	private FrameworkElement _placementTarget;
 
@@ -30,18 +30,6 @@ public class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChanged, ICom
 	private long _TotalSize;
 
 	private long _CurrentSize;
-
-	internal Border jld;
-
-	internal Border contentBorder;
-
-	internal Border borfail;
-
-	internal ProgressBar jlld;
-
-	internal Image ImColse;
-
-	private bool _contentLoaded;
 
 	public double dpi = LANBETECMethod.GetSystemDPI();
 
@@ -282,7 +270,7 @@ public class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChanged, ICom
 
 	private void AutoCloseStart()
 	{
-		AutoClostThread = new Thread(delegate
+		AutoClostThread = new Thread(delegate ()
 		{
 			Thread.Sleep(3000);
 			base.Dispatcher.BeginInvoke((Action)delegate
@@ -366,7 +354,7 @@ public class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChanged, ICom
 	private void Grid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 	{
 		SetCancel();
-		Thread thread = new Thread(delegate
+		Thread thread = new Thread(delegate ()
 		{
 			Thread.Sleep(1000);
 			base.Dispatcher.BeginInvoke((Action)delegate
@@ -469,60 +457,6 @@ public class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChanged, ICom
 		}
 		catch
 		{
-		}
-	}
-
-	[System.Diagnostics.DebuggerNonUserCode]
-	[System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	public void InitializeComponent()
-	{
-		if (!_contentLoaded)
-		{
-			_contentLoaded = true;
-			Uri resourceLocator = new Uri("/PC Connect;component/view/dragmask/newfiletranswindow.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-	}
-
-	[System.Diagnostics.DebuggerNonUserCode]
-	[System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	internal Delegate _CreateDelegate(Type delegateType, string handler)
-	{
-		return Delegate.CreateDelegate(delegateType, this, handler);
-	}
-
-	[System.Diagnostics.DebuggerNonUserCode]
-	[System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void IComponentConnector.Connect(int connectionId, object target)
-	{
-		switch (connectionId)
-		{
-		case 1:
-			jld = (Border)target;
-			break;
-		case 2:
-			contentBorder = (Border)target;
-			break;
-		case 3:
-			borfail = (Border)target;
-			break;
-		case 4:
-			jlld = (ProgressBar)target;
-			jlld.ValueChanged += jld_ValueChanged;
-			break;
-		case 5:
-			((Grid)target).MouseEnter += Grid_MouseEnter;
-			((Grid)target).MouseLeave += Grid_MouseLeave;
-			((Grid)target).MouseLeftButtonDown += ImColse_MouseLeftButtonDown;
-			((Grid)target).MouseLeftButtonUp += Grid_MouseLeftButtonUp;
-			break;
-		case 6:
-			ImColse = (Image)target;
-			break;
-		default:
-			_contentLoaded = true;
-			break;
 		}
 	}
 }

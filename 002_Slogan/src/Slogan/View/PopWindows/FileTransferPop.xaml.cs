@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.Entity.Message;
 using Slogan.Model;
-using Slogan.Util;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

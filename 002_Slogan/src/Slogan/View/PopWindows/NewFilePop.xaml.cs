@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.Entity.Message;
-using Slogan.Util;
 using System;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;

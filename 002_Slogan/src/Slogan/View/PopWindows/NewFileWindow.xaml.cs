@@ -3,11 +3,8 @@ using Google.Protobuf;
 using log4net;
 using Slogan.CommManager;
 using Slogan.Entity;
-using Slogan.Entity.Events;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
-using Slogan.Entity.MessageModol;
-using Slogan.Function.ModularManagement;
 using Slogan.Model;
 using Slogan.Model.JsonMedol;
 using System;
@@ -26,7 +23,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Win32ControlInWpfWindow;
 using Commonlib;
-using CTTransfer.Entity;
 using SetUp.Windows;
 
 namespace Slogan.View.PopWindows
@@ -40,7 +36,7 @@ namespace Slogan.View.PopWindows
         [DllImport("User32.dll", EntryPoint = "GetWindowLong")]
         public static extern uint GetWindowLong(IntPtr handle, int oldStyle);
 
-        public JsonMedol.NewFileBody NewFileData { get; set; }
+        public Model.JsonMedol.NewFileBody NewFileData { get; set; }
 
         private ILog log = LogManager.GetLogger(typeof(NewFileWindow));
         private string save;
@@ -403,7 +399,7 @@ namespace Slogan.View.PopWindows
                     ActionResult ar = new ActionResult();
                     ConstDefine.CurrentFile = new DragFileInfo() { fileSize = filesize, fileName = filename, TargetStream = stream, CurrentActionReulst = ar };
                     stream.SetLength(0);
-                    Slogan.FileTran.FileInfo fi = new Slogan.FileTran.FileInfo();
+                    Slogan.CommManager.MessageIntefaces.FileInfo fi = new Slogan.CommManager.MessageIntefaces.FileInfo();
                     fi.Length = filesize;
                     fi.Uri = fileuri;
                     byte[] buf = new byte[fi.CalculateSize()];
@@ -538,7 +534,7 @@ namespace Slogan.View.PopWindows
                                 currentSize += currentPackageSize;
                                 ConstDefine.CurrentFile.currentSize = currentSize;
                                 GetPhoneWriteFileMessage message = new GetPhoneWriteFileMessage();
-                                message.FileData = new JALDEVIO.PCConnect.Protobuf.FileData();
+                                message.FileData = new Slogan.CommManager.JsonMedol.FileData();
                                 message.FileData.Length = ConstDefine.CurrentFile.fileSize;
                                 message.ReceiveLen = ConstDefine.CurrentFile.currentSize;
                                 message.FileData.Info = ConstDefine.CurrentFile.fileName;
@@ -982,7 +978,7 @@ namespace Slogan.View.PopWindows
                                 ActionResult ar = new ActionResult();
                                 stream.SetLength(0);
                                 ConstDefine.CurrentFile = new DragFileInfo() { fileSize = ff.filesize, fileName = ff.filename, TargetStream = stream, CurrentActionReulst = ar };
-                                Slogan.FileTran.FileInfo fi = new Slogan.FileTran.FileInfo();
+                                Slogan.CommManager.MessageIntefaces.FileInfo fi = new Slogan.CommManager.MessageIntefaces.FileInfo();
                                 fi.Length = ff.filesize;
                                 fi.Uri = ff.fileuri;
                                 byte[] buf = new byte[fi.CalculateSize()];
