@@ -483,6 +483,62 @@ namespace Slogan.View
         }
 
         /// <summary>
+        /// Explorer "send to phone" (App.ProcessMemoryNotifyAct): the files go to the phone the way
+        /// files dropped on the cast window do, marked as sent from the shell. Registered by the
+        /// home window for the whole session.
+        /// </summary>
+        public static void ShellSendFileAct(ShellSendFileMessage obj)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (ConstDefine.ConningState != ConnState.Ok && ConstDefine.ConningState != ConnState.Working)
+                {
+                    log.Debug("ShellSendFileAct: not connected, " + ConstDefine.ConningState);
+                    return;
+                }
+                if (instance != null && instance.IsShow)
+                {
+                    Messenger.Default.Send<ShowToastMessage>(new ShowToastMessage()
+                    {
+                        ContentStr = Commonlib.LANBETECMethod.GetLanguageText("HOME_FILE_TRANS_ING")
+                    });
+                    return;
+                }
+                try
+                {
+                    foreach (string file in obj.ShellSendFileList)
+                    {
+                        System.IO.FileInfo f_info = new System.IO.FileInfo(file);
+                        if ((f_info.Attributes & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory)
+                        {
+                            Messenger.Default.Send<ShowToastMessage>(new ShowToastMessage()
+                            {
+                                ContentStr = Commonlib.LANBETECMethod.GetLanguageText("HOME_FILE_TRANS_ERROR_DIC")
+                            });
+                            Instance = null;
+                            return;
+                        }
+                        Instance.LfileInfos.Add(new AppDefineFileInfo() { TargetFileInfo = f_info, IsFromShell = true });
+                    }
+                    if (ConstDefine.CaseWindow != null)
+                    {
+                        Instance.Owner = ConstDefine.CaseWindow;
+                    }
+                    else
+                    {
+                        Instance.Owner = NewHomeWindow.Instance;
+                    }
+                    Instance.Visibility = Visibility.Hidden;
+                    Instance.Show();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("ShellSendFileAct" + ex.ToString());
+                }
+            }));
+        }
+
+        /// <summary>
         /// 获取撤销对话框
         /// </summary>
         /// <param name="obj"></param>

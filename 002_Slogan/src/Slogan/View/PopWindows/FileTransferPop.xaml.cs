@@ -73,6 +73,25 @@ namespace Slogan.View.PopWindows
         }
 
         /// <summary>
+        /// The outcome of a file transfer (FileTransferOk): shows its notice. Registered by the
+        /// home window for the whole session.
+        /// </summary>
+        public static void FileTransferOkAct(FileTransferOk obj)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    new FileTransferPop(obj).Show();
+                }
+                catch (Exception ex)
+                {
+                    LogManager.GetLogger(typeof(FileTransferPop)).Error("FileTransferOkAct" + ex.ToString());
+                }
+            }));
+        }
+
+        /// <summary>
         /// Builds the visuals only, with no Loaded or Closed handler and no message registration.
         /// Such an instance is never shown through NoticeManager and never closes itself.
         /// </summary>

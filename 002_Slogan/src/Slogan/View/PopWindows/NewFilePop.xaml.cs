@@ -69,6 +69,25 @@ namespace Slogan.View.PopWindows
             }
         }
         /// <summary>
+        /// A file from the phone was saved (NewFileOk): shows its notice; a click opens it.
+        /// Registered by the home window for the whole session.
+        /// </summary>
+        public static void NewFileOkAct(NewFileOk obj)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    new NewFilePop(obj).Show();
+                }
+                catch (Exception ex)
+                {
+                    LogManager.GetLogger(typeof(NewFilePop)).Error("NewFileOkAct" + ex.ToString());
+                }
+            }));
+        }
+
+        /// <summary>
         /// Builds the visuals only, with no Loaded or Closed handler and no message registration.
         /// Such an instance is never shown through NoticeManager and never closes itself.
         /// </summary>
@@ -91,6 +110,7 @@ namespace Slogan.View.PopWindows
                 }
                 clickFileName = Commonlib.LANBETECMethod.GetLanguageText("NEWSTRING_0020");
                 fileResult = ft;
+                FilePath = ft.FilePath;
                 // This is registered last, so if reading a text above throws, this window never
                 // listens for the shared close message.
                 Messenger.Default.Register<CloseFileTranPop>(this, CloseFileTranPop);

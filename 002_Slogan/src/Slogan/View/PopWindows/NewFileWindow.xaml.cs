@@ -89,6 +89,28 @@ namespace Slogan.View.PopWindows
             this.Closed += NotifyWindow_Closed;
         }
 
+        /// <summary>
+        /// A new picture or video on the phone (LoadDll.DealNewFileCmd): shows its notice with the
+        /// thumbnail. Registered by the home window for the whole session.
+        /// </summary>
+        public static void NewFileAct(NewFileMessage obj)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    NewFileWindow newFileWindow = new NewFileWindow();
+                    newFileWindow.NewFileData = obj.NewFileData;
+                    newFileWindow.ImFilePath = obj.Filepath;
+                    newFileWindow.Show();
+                }
+                catch (Exception ex)
+                {
+                    LogManager.GetLogger(typeof(NewFileWindow)).Error("NewFileAct" + ex.ToString());
+                }
+            }));
+        }
+
         private string imFilePath;
         public string ImFilePath
         {
