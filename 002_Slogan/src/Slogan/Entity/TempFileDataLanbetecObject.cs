@@ -90,7 +90,8 @@ namespace Slogan.Entity
         }
 
         /// <summary>
-        /// Data of a named format: a file list (DataFormats.FileDrop, string[]) or text.
+        /// Data of a named format: a file list (DataFormats.FileDrop, string[]); anything else is
+        /// offered as text.
         /// </summary>
         public void SetData(string dataFormat, bool autoConvert, object data)
         {
@@ -102,10 +103,7 @@ namespace Slogan.Entity
             else
             {
                 bytes = Encoding.Unicode.GetBytes(Convert.ToString(data) + "\0");
-                if (autoConvert && dataFormat == DataFormats.Text)
-                {
-                    dataFormat = DataFormats.UnicodeText;
-                }
+                dataFormat = DataFormats.UnicodeText;
             }
             Add(dataFormat, TYMED.TYMED_HGLOBAL, index => ToHGlobal(bytes), null);
         }
@@ -117,10 +115,22 @@ namespace Slogan.Entity
         public static DragDropEffects DoDragDrop(DependencyObject dragSource, TempFileDataLanbetecObject dataObject, DragDropEffects allowedEffects)
         {
             int effect;
-            int hr = NativeMethods.DoDragDrop(dataObject, new DropSource(), (int)allowedEffects, out effect);
-            if (hr < 0)
+            // A thread made for the drag has no OLE yet; on the UI thread this only counts up.
+            int init = NativeMethods.OleInitialize(IntPtr.Zero);
+            try
             {
-                Marshal.ThrowExceptionForHR(hr);
+                int hr = NativeMethods.DoDragDrop(dataObject, new DropSource(), (int)allowedEffects, out effect);
+                if (hr < 0)
+                {
+                    Marshal.ThrowExceptionForHR(hr);
+                }
+            }
+            finally
+            {
+                if (init >= 0)
+                {
+                    NativeMethods.OleUninitialize();
+                }
             }
             if (!dataObject.inOperation)
             {
@@ -564,6 +574,12 @@ namespace Slogan.Entity
                 [PreserveSig]
                 int GiveFeedback(int dwEffect);
             }
+
+            [DllImport("ole32.dll")]
+            public static extern int OleInitialize(IntPtr pvReserved);
+
+            [DllImport("ole32.dll")]
+            public static extern void OleUninitialize();
 
             [DllImport("ole32.dll")]
             public static extern int DoDragDrop(ComIDataObject pDataObj, IDropSource pDropSource, int dwOKEffects, out int pdwEffect);
