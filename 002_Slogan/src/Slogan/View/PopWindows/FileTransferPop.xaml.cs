@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.Entity.Message;
 using Slogan.Model;
-using Slogan.Util;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
@@ -71,6 +70,25 @@ namespace Slogan.View.PopWindows
             catch (Exception ex)
             {
             }
+        }
+
+        /// <summary>
+        /// The outcome of a file transfer (FileTransferOk): shows its notice. Registered by the
+        /// home window for the whole session.
+        /// </summary>
+        public static void FileTransferOkAct(FileTransferOk obj)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    new FileTransferPop(obj).Show();
+                }
+                catch (Exception ex)
+                {
+                    LogManager.GetLogger(typeof(FileTransferPop)).Error("FileTransferOkAct" + ex.ToString());
+                }
+            }));
         }
 
         /// <summary>
