@@ -1,4 +1,4 @@
-// Stand-in for CefSharp (not served): the process-wide browser setup that 002's App calls. No browser engine runs.
+// Stand-in for CefSharp (not served): the process-wide browser setup and cookie store that 002's App and login windows call. No browser engine runs.
 using System;
 using System.Runtime.InteropServices;
 
@@ -34,6 +34,27 @@ namespace CefSharp
         public static void Shutdown()
         {
             IsInitialized = false;
+        }
+
+        /// <summary>
+        /// The cookie store shared by every browser of the process.
+        /// </summary>
+        public static ICookieManager GetGlobalCookieManager()
+        {
+            return new CookieManager();
+        }
+
+        private class CookieManager : ICookieManager
+        {
+            // No page runs, so no cookie is ever stored and deleting always succeeds.
+            public bool DeleteCookies(string url = null, string name = null)
+            {
+                return true;
+            }
+
+            public void Dispose()
+            {
+            }
         }
     }
 
