@@ -174,11 +174,11 @@ namespace Slogan.View
             {
                 // The result is base + "/" + language code + "/agreement", opened with the default
                 // handler for the URL.
-                System.Diagnostics.Process.Start(string.Concat(new object[]
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Concat(new object[]
                    {
                            ConstDefine.GetUrlByLoactionR() +
                            "/"+ LANBETECMethod.GetLanguageText("LANGUAGE_CODE") +"/" + "agreement"
-                   }));
+                   })) { UseShellExecute = true });
             }
             catch (Exception)
             {

@@ -3,19 +3,16 @@ using GalaSoft.MvvmLight.Messaging;
 using Slogan.DLL.faad;
 using Slogan.Dll;
 using Slogan.CommManager;
-using Slogan.ControlClass;
 using Slogan.Entity;
 using Slogan.Entity.ConMessage;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Entity.OS13Message;
-using Slogan.Entity.ServerMessages.ServerMessageEntity;
 using Slogan.Model.Notice;
 using Slogan.View.MaskWindows;
 using Slogan.View.NewViewControl;
 using Slogan.View.View_OS13._1;
-using Slogan.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -35,7 +32,6 @@ using SetUp.Windows;
 using static Slogan.CommManager.LoadDll;
 using Point = System.Windows.Point;
 using Task = System.Threading.Tasks.Task;
-using TopButtonName = Slogan.Entity.ConMessage.TopButtonName;
 
 namespace Slogan.View
 {
@@ -1228,7 +1224,7 @@ namespace Slogan.View
             // Whitespace-only text sends nothing. The text is trimmed before use.
             if (!string.IsNullOrWhiteSpace(tb_Relay.Text))
             {
-                Messenger.Default.Send(new OpenRelaySubViewMessage("测试", tb_Relay.Text.Trim()));
+                Messenger.Default.Send(new OpenRelaySubViewMessage("测试", tb_Relay.Text.Trim(), null));
             }
         }
 

@@ -83,7 +83,7 @@ namespace Slogan.View
             // Reporting runs off the UI thread so a slow report never delays showing the window.
             Task.Run(() =>
             {
-                Commonlib.DataReportHelper.ReportS017(LocationType);
+                DataReportHelper.ReportS017(LocationType);
             });
             // Computed before LoadQas because LoadFromFile picks EUOrder or Order based on this
             // flag; moving it later would sort EU users by the wrong order.
@@ -232,7 +232,7 @@ namespace Slogan.View
             {
                 // This call is not guarded, so an exception from Process.Start here propagates out
                 // of the click handler.
-                Process.Start(hlAnswer.NavigateUri.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(hlAnswer.NavigateUri.AbsoluteUri) { UseShellExecute = true });
             }
         }
         private void OpenCustomerServiceWebPage()
@@ -241,12 +241,12 @@ namespace Slogan.View
             // the page opens successfully.
             Task.Run(() =>
             {
-                Commonlib.DataReportHelper.ReportS018(LocationType);
+                DataReportHelper.ReportS018(LocationType);
             });
             var serverUrl = @"https://chat.support.example/chat/pc/v2/index.html?sysnum=YOUR_SYSNUM&channelid=3";
             try
             {
-                Process.Start(serverUrl);
+                Process.Start(new ProcessStartInfo(serverUrl) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -260,7 +260,7 @@ namespace Slogan.View
             var hintUrl = ConstDefine.GetUrlByLoactionR() + @"/" + LANBETECMethod.GetLanguageText("LANGUAGE_CODE") + @"/adaptedModels";
             try
             {
-                Process.Start(hintUrl);
+                Process.Start(new ProcessStartInfo(hintUrl) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -1,4 +1,3 @@
-using DataAccessDll;
 using log4net;
 using Newtonsoft.Json.Linq;
 using Slogan.CommManager;
@@ -21,7 +20,6 @@ using System.Drawing;
 using System.Configuration;
 using System.Windows.Input;
 using System.Threading;
-using System.Runtime.Remoting.Messaging;
 using Commonlib;
 
 namespace Slogan.View

@@ -4,6 +4,7 @@ using log4net;
 using Slogan.CommManager;
 using Slogan.View.Animation;
 using Slogan.View.ViewControl;
+using Slogan.WebSdk;
 using System;
 using System.Configuration;
 using System.Diagnostics;

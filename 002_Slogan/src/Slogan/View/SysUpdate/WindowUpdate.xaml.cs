@@ -37,7 +37,6 @@ using SystemColors = System.Windows.SystemColors;
 using System.Windows.Interop;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using Slogan.Utility;
 using System.Windows.Threading;
 using Slogan.Entity.Message;
 using Slogan.View;

@@ -5,9 +5,7 @@ using Newtonsoft.Json;
 using Slogan.Entity;
 using Slogan.Entity.Message;
 using Slogan.Model;
-using Slogan.Utility;
 using Slogan.View;
-using Slogan.ViewModel;
 using System;
 using System.Net;
 using System.Threading;
@@ -71,6 +69,11 @@ namespace Slogan.View.SysUpdate
         public string DownLoadStr = "";
         public string RetryStr = "";
         public string DownloadFailStr2 = "";
+        /// <summary>
+        /// Set when the user closes the window: a download still running then ends without
+        /// starting the installer.
+        /// </summary>
+        private volatile bool isClosedByUser = false;
 
         /// <summary>
         /// 初始化
@@ -146,6 +149,10 @@ namespace Slogan.View.SysUpdate
                     MaxValueS = totalBytes;
                 }
                 bool state = LanbetecUpdate.UpdateCheckHelper.DownloadFile(downloadUrl, fileFullName, callback);
+                if (state && isClosedByUser)
+                {
+                    return;
+                }
                 if (state)
                 {
                     App.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new SuccessFunc(FuncDownLoadSuccess));
@@ -174,6 +181,8 @@ namespace Slogan.View.SysUpdate
             System.Diagnostics.ProcessStartInfo pro = new System.Diagnostics.ProcessStartInfo();
             pro.FileName = exepath;
             pro.Verb = "RunAs";
+            // The verb takes effect only through the shell.
+            pro.UseShellExecute = true;
             pro.Arguments = "/update";//下载任务，完成安装
             using (System.Diagnostics.Process process = new System.Diagnostics.Process())
             {
@@ -207,7 +216,9 @@ namespace Slogan.View.SysUpdate
         {
             try
             {
-                downloadThread.Abort();
+                // A thread cannot be aborted on .NET; the flag keeps its download from starting
+                // anything.
+                isClosedByUser = true;
             }
             catch
             {

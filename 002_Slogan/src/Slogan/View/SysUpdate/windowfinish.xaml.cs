@@ -86,6 +86,8 @@ namespace Slogan.View.SysUpdate
             System.Diagnostics.ProcessStartInfo pro = new System.Diagnostics.ProcessStartInfo();
             pro.FileName = exePath;
             pro.Verb = "RunAs";
+            // The verb takes effect only through the shell.
+            pro.UseShellExecute = true;
             using (System.Diagnostics.Process process = new System.Diagnostics.Process())
             {
                 try

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using Slogan.Entity.newUIMessage;
 using Slogan.Entity.OS13Message;
-using Slogan.Util;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using Commonlib;
-using Slogan.Models;
 using Slogan.Entity.Message;
 using System;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using LottieSharp.WPF;
 using Slogan.CommManager;
-using Slogan.Custom;
 using Slogan.Entity.OS13Message;
 using Slogan.Utils;
 using System;
