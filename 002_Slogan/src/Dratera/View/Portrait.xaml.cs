@@ -2,10 +2,9 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using Dratera.Config;
-using Dratera.Dll;
-using Dratera.Entity;
-using Dratera.Entity.Message;
+using Slogan.Dll;
+using Slogan.Entity;
+using Slogan.Entity.Message;
 using System;
 using System.Diagnostics;
 using System.Windows;
@@ -14,7 +13,7 @@ using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
-namespace Dratera.View
+namespace Slogan.View
 {
     /// <summary>
     /// 竖屏界面

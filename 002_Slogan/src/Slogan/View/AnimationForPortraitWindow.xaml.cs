@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;
-using Slogan.PC.Business.CTRL;
 using Slogan.Dll;
 using Slogan.View.ViewControl;
 using log4net;
@@ -14,8 +13,6 @@ using System.Diagnostics;
 using System.Windows.Threading;
 using Slogan.Entity.Message;
 using GalaSoft.MvvmLight.Messaging;
-using Slogan.Entity.INterface;
-using Slogan.View.MessageView;
 
 namespace Slogan.View
 {

@@ -1,6 +1,5 @@
 namespace Slogan.View
 {
-	using Slogan.ViewModel;
 	using System;
 	using System.Collections.Generic;
 	using System.Runtime.InteropServices;

@@ -7,18 +7,14 @@ using Newtonsoft.Json;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Entity;
-using Slogan.Entity.Context;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.Entity.Rtsp;
-using Slogan.Entity.Settings;
 using Slogan.Model;
 using Slogan.Model.FileTranInfo;
 using Slogan.View;
 using Slogan.View.DragMask;
 using Slogan.View.GlobalArrange;
-using Slogan.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -70,7 +66,6 @@ using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 using Size = System.Drawing.Size;
 using Timer = System.Windows.Forms.Timer;
 using Commonlib;
-using Slogan.Net.EventChannel;
 using WmPoint = System.Drawing.Point;
 
 namespace Slogan.View {
@@ -336,7 +331,7 @@ namespace Slogan.View {
 						{
 							List<string> allFileNames = new List<string>();
 							allFileNames.AddRange(paths);
-							TempFileDataLanbetecObject virtualFileDataObject = VirtualFileDataObject.CreateFileDataObject(
+							TempFileDataLanbetecObject virtualFileDataObject = TempFileDataLanbetecObject.CreateFileDataObject(
 								allFileNames.ToArray());
 							virtualFileDataObject.SetData(DataFormats.FileDrop, true, paths.ToArray());
 							try
@@ -393,6 +388,86 @@ namespace Slogan.View {
 					}
 
 					break;
+			}
+		}
+		/// <summary>
+		/// DFM mode: hands the phone's files to the drag mask one at a time, from index i on. Each
+		/// is posted under MaskToken with its CheckboxStates entry set, and the next one follows
+		/// once the entry is cleared (the file is written) or the file fails; a user cancel or the
+		/// end of the drag stops the loop.
+		/// </summary>
+		private void SendFileToLanbeTecApp(List<FilesContentFormPhone> FS, int i)
+		{
+			while (ConstDefine.IsDrog && i < FS.Count)
+			{
+				if (ConstDefine.DragCancelByUser)
+				{
+					break;
+				}
+				ConstDefine.CurrentFile.CheckboxStates[i] = true;
+				Messenger.Default.Send(FS[i], MaskToken);
+				while (ConstDefine.CurrentFile.CheckboxStates[i])
+				{
+					if (ConstDefine.DragCancelByUser || ConstDefine.CurrentFile.IsError)
+					{
+						try
+						{
+							ConstDefine.CurrentFile.TargetStream.Close();
+							ConstDefine.CurrentFile.TargetStream.Dispose();
+							ConstDefine.CurrentFile.TargetStream = null;
+						}
+						catch
+						{
+						}
+						ConstDefine.CurrentFile.CheckboxStates[i] = false;
+						break;
+					}
+					Thread.Sleep(50);
+				}
+				i++;
+			}
+		}
+
+		/// <summary>
+		/// Runs beside a drag out of the window until ConstDefine.IsDrog turns false. A cancel (a
+		/// cancle.tag in the temp folder, written by the drag mask, or a failed drag) stops the native
+		/// read, clears the drag state and puts the window back where the drag started.
+		/// </summary>
+		private void CheckWinDraging()
+		{
+			string tmpFlag = executeFlag;
+			string cancleFileName = Path.Combine(Path.GetTempPath(), "TempDirectory") + "\\cancle.tag";
+			while (true)
+			{
+				if (File.Exists(cancleFileName) || ConstDefine.DragFailed)
+				{
+					ConstDefine.DragCancelByUser = true;
+					LoadDll.GetInstance().ICDF_ReadFile_Cancle();
+					ConstDefine.IsDrogTransfing = false;
+					File.Delete(cancleFileName);
+					ConstDefine.DragTotalNum = 0;
+					ConstDefine.DragDoneNum = 0;
+					ConstDefine.DragZeroNum = 0;
+					ConstDefine.IsDrog = false;
+					Dispatcher.BeginInvoke((Action<double, double>)((double oldLeft, double oldTop) =>
+					{
+						this.Left = oldLeft;
+						this.Top = oldTop;
+						try
+						{
+							FiletransDragPhoneWindow.Instance.LfileInfos.Clear();
+						}
+						catch
+						{
+						}
+						Messenger.Default.Send(new ChangeHitEventStatusMessage() { IsHitEvent = true, CurDisplayID = this.CurrentDisplayId, ExecuteFlag = tmpFlag });
+					}), this.DragOldLeft, this.DragOldTop);
+				}
+				if (!ConstDefine.IsDrog)
+				{
+					break;
+				}
+				Thread.Sleep(100);
 			}
 		}
 		private static void DoDragDropOrClipboardSetDataObject(DependencyObject dragSource, TempFileDataLanbetecObject virtualFileDataObject, DragDropEffects allowedEffects) {

@@ -5,7 +5,7 @@ using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Entity;
 using Slogan.Entity.Message;
-using Slogan.Models;
+using SetUp.Models;
 using Slogan.View.GlobalArrange;
 using Slogan.View.MaskWindows;
 using System;

@@ -3,12 +3,8 @@ using GalaSoft.MvvmLight.Messaging;
 using InTheHand.Net.Bluetooth;
 using log4net;
 using Slogan.CommManager;
-using Slogan.CommManager.CommSynergy;
-using Slogan.CommManager.FileTransManger;
+using ScreenGrabInfo = Slogan.CommManager.CommSynergy.ScreenGrabInfo;
 using Slogan.CommManager.JsonMedol;
-using Slogan.CommManager.OScreenCapture;
-using Slogan.CommManager.Socket;
-using Slogan.CommManager.WinApiClass;
 using Slogan.Entity;
 using Slogan.Entity.ConMessage;
 using Slogan.Entity.FileTranMessages;
@@ -35,6 +31,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using RECT = Slogan.View.SubPortraitWindow.RECT;
 
 namespace Slogan.View
 {

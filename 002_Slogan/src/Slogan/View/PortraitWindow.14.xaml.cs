@@ -1,12 +1,9 @@
 using CefSharp;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
-using ovmWebSocketService;
 using Slogan.CommManager;
-using Slogan.CommManager.CommType;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.View.CefStretchScrollCtrl;
 using Slogan.View.ViewControl;
 using System;
 using System.Collections.Generic;
@@ -96,6 +93,8 @@ namespace Slogan.View
 			ContentGrid.MouseRightButtonDown += ContentGrid_MouseRightButtonDown;
 			ContentGrid.MouseWheel += ContentGrid_MouseWheel;
 			ContentGrid.MouseMove += ContentGrid_MouseMove;
+			ContentGrid.MouseEnter += ContentGrid_MouseEnter;
+			ContentGrid.MouseLeave += ContentGrid_MouseLeave;
 			SPGrid.Children.Add(ContentGrid);
 
 			PhoneInput = new TextBox();
@@ -228,6 +227,20 @@ namespace Slogan.View
 			GridMain.Children.Add(MaskGrid);
 
 			Content = GridMain;
+
+			// The window's own events: life cycle, keys to the phone, double-click on the title
+			// bar and dragging the window.
+			Loaded += PortraitWindow_Loaded;
+			Unloaded += PortraitWindow_Unloaded;
+			Activated += PortraitWindow_Activated;
+			Deactivated += PortraitWindow_Deactivated;
+			StateChanged += PortraitWindow_StateChanged;
+			Closing += PortraitWindow_Closing;
+			Closed += PortraitWindow_Closed;
+			KeyDown += WinScreen_KeyDown;
+			KeyUp += WinScreen_KeyUp;
+			MouseDoubleClick += WinScreen_MouseDoubleClick;
+			MouseMove += Window_MouseMove;
 		}
 
 		/// <summary>
@@ -402,7 +415,7 @@ namespace Slogan.View
 							}
 							subReqEvent29CastParam.p2pStartTime = DateTime.Now;
 							log.Debug("btconnected start p2p connect");
-							int num = LoadDll.GetInstance().StartConnectP2P(auto_reconnect: true);
+							int num = LoadDll.GetInstance().StartConnectP2P(true);
 							// -1 sends the window back to the broken-link state and ends the
 							// attempt. -2 closes the cast and reports it, then carries on to the
 							// P2P check below.

@@ -17,11 +17,9 @@ namespace Slogan.View
     using Slogan.Model;
     using Slogan.Model.FileTranInfo;
     using Slogan.Model.JsonMedol;
-    using Slogan.Setting;
     using Slogan.View.DragMask;
     using Slogan.View.GlobalArrange;
     using Slogan.View.MaskWindows;
-    using Slogan.ViewModel;
     using System;
     using System.Diagnostics;
     using System.Threading;
@@ -44,9 +42,9 @@ namespace Slogan.View
         private void InitOnLoaded()
         {
             this.IsOnloaded = true;
-            base.EndMessageCount = 0;
+            this.EndMessageCount = 0;
             this.sdlhandle = this.VideoCtrl1.Handle;
-            base.RegisterReBackMessage();
+            this.RegisterReBackMessage();
             Messenger.Default.Register<PhoneControlByBackButtonClickMessage>(this, new Action<PhoneControlByBackButtonClickMessage>(this.OnRecvBackBtnClickMsg));
             Messenger.Default.Register<AppInfoUpdateMessage>(this, new Action<AppInfoUpdateMessage>(this.AppInfoUpdateAct));
             Messenger.Default.Register<BeginDoubleAnimMessage>(this, new Action<BeginDoubleAnimMessage>(this.BeginDoubleAnimMessageAct));
@@ -229,7 +227,7 @@ namespace Slogan.View
             {
                 base.Top = 0.0;
             }
-            base.ResetHideTimer(false);
+            this.ResetHideTimer(false);
             DataReportHelper.ReportH002();
             this.startTime = DateTime.Now;
             this.IntView();

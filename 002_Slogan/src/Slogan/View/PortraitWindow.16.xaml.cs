@@ -7,7 +7,6 @@ using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Model.FileTranInfo;
-using Slogan.Utils;
 using Slogan.View;
 using System;
 using System.Collections.Generic;
@@ -728,15 +727,6 @@ namespace Slogan.View
         }
 
 
-        private Point mousePoint = new Point();
-
-        private double DragOldLeft = 0;
-        private double DragOldTop = 0;
-
-        private void CheckUP(Point point)
-        {
-        }
-
         /// <summary>
         /// 生成位于临时目录内的文件路径，名称中的目录部分会被去掉
         /// </summary>
@@ -765,119 +755,6 @@ namespace Slogan.View
             return null;
         }
 
-        /*将Window内容保存为图片,Path是图片文件存放至电脑目录路径*/
-        private string SaveImageToFile(System.Windows.Media.Imaging.BitmapSource image, string path)
-        {
-            // The image is written and the given path is returned even when saving fails. Errors
-            // are only logged.
-            BitmapEncoder encoder = new JpegBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(image));
-            string url = path;
-            url = System.IO.Path.GetFullPath(url);
-            if (!Directory.Exists(System.IO.Path.GetDirectoryName(url)))
-                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(url));
-            try
-            {
-                FileStream fs = (new FileInfo(path)).OpenWrite();
-                encoder.Save(fs);
-                fs.Close();
-            }
-            catch (Exception ex)
-            {
-                log.Debug("save image to file error:" + ex.Message);
-            }
-            return path;
-        }
-
         #endregion
-
-        private string executeFlag;
-        // 拖动的鼠标状态
-        private void Lv_QueryContinueDrag(object sender, QueryContinueDragEventArgs e)
-        {
-            short state = GetAsyncKeyState(1);
-
-            switch (state)
-            {
-                // A state of 0 means the left button is no longer down, so the drop has happened.
-                // The counters are reset, and a watcher is started for the transfer that follows.
-                case 0:
-                    ConstDefine.DragTotalNum = 0;
-                    ConstDefine.DragDoneNum = 0;
-                    ConstDefine.DragZeroNum = 0;
-                    string originalFlag = executeFlag;
-
-                    // Launch file thread with action
-                    Commonlib.Task.TaskEx.Run(() =>
-                    {
-                        // The watcher polls every 100 ms until ConstDefine.IsDrog turns false.
-                        // Whichever part ends the transfer must clear IsDrog, or this loop keeps
-                        // running.
-                        string tmpFlag = executeFlag;
-                        string outFileTag = Path.Combine(Path.GetTempPath(), "TempDirectory");
-                        string cancleFileName = outFileTag + "\\cancle.tag";
-
-                        while (true)
-                        {
-                            // Either a cancle.tag file or ConstDefine.DragFailed counts as a
-                            // cancel. The native read is aborted, state is cleared, and the window
-                            // returns to its saved position on the UI thread.
-                            if (File.Exists(cancleFileName) || ConstDefine.DragFailed)
-                            {
-                                // Setting this makes any later StreamContents callback answer
-                                // ERROR_CANCELLED instead of reading from the phone.
-                                ConstDefine.DragCancelByUser = true;
-                                LoadDll.GetInstance().ICDF_ReadFile_Cancle();
-                                ConstDefine.IsDrogTransfing = false;
-                                File.Delete(cancleFileName);
-                                ConstDefine.DragTotalNum = 0;
-                                ConstDefine.DragDoneNum = 0;
-                                ConstDefine.DragZeroNum = 0;
-                                ConstDefine.IsDrog = false;
-                                // The old position is passed in as arguments, so the values are
-                                // taken when the cancel is seen, not when the dispatcher runs the
-                                // delegate.
-                                Dispatcher.BeginInvoke((Action<double, double>)((double oldLeft, double oldTop) =>
-                                {
-                                    this.Left = oldLeft;
-                                    this.Top = oldTop;
-                                    try
-                                    {
-                                        FiletransDragPhoneWindow.Instance.LfileInfos.Clear();
-                                    }
-                                    catch
-                                    {
-                                    }
-                                    Messenger.Default.Send<ChangeHitEventStatusMessage>(new ChangeHitEventStatusMessage() { IsHitEvent = true, CurDisplayID = this.CurrentDisplayId ,ExecuteFlag = tmpFlag});
-                                }), this.DragOldLeft, this.DragOldTop);
-                            }
-                            if (!ConstDefine.IsDrog)
-                            {
-                                break;
-                            }
-                                System.Threading.Thread.Sleep(100);
-                        }
-                    });
-
-                    // 可能一直都没有进行传输，这里只能注销一下
-                    Messenger.Default.Send<ChangeHitEventStatusMessage>(new ChangeHitEventStatusMessage() { IsHitEvent = true, CurDisplayID = this.CurrentDisplayId, ExecuteFlag = originalFlag});
-
-                    return;
-            }
-
-
-        }
-        private void Lv_PreviewQueryContinueDrag(object sender, QueryContinueDragEventArgs e)
-        {
-            // This always reports Continue and marks the event handled, whatever keys are pressed.
-            e.Action = DragAction.Continue;
-            e.Handled = true;
-        }
-
-        private void Lv_GiveFeedback(object sender, GiveFeedbackEventArgs e)
-        {
-            // Marking feedback as handled keeps WPF's default feedback handling from running.
-            e.Handled = true;
-        }              
     }
 }

@@ -10,7 +10,7 @@ using Slogan.CommManager.JsonMedol;
 using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
-using Slogan.Models;
+using SetUp.Models;
 using Slogan.View.GlobalArrange;
 
 namespace Slogan.View

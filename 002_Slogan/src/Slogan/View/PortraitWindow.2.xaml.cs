@@ -5,7 +5,6 @@ using log4net;
 using Newtonsoft.Json;
 using Slogan.Dll;
 using Slogan.Entity.Message;
-using Slogan.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,7 +13,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Resources;
 using Microsoft.Win32;
-using Slogan.ViewModel.Message;
 using System.Threading;
 using System.Runtime.Serialization.Formatters.Binary;
 using Slogan.View.GlobalArrange;
@@ -104,7 +102,7 @@ namespace Slogan.View
                                 if (obj.Bar_state == Navigationbar_state.BACK_OPEN)
                                 {
                                     Grid.SetRowSpan(ReconnectGrid, 2);
-                                    DataReport.DataReportHelper.ReportH008();
+                                    DataReportHelper.ReportH008();
                                     BottomGrid.Visibility = Visibility.Hidden;
                                     RightMenu.Visibility = Visibility.Hidden;
                                     HpBottmGrid.Visibility = Visibility.Hidden;
@@ -205,7 +203,7 @@ namespace Slogan.View
                                 {
 
                                     Grid.SetRowSpan(ReconnectGrid, 1);
-                                    DataReport.DataReportHelper.ReportH009();
+                                    DataReportHelper.ReportH009();
                                     BottomGrid.Visibility = Visibility.Visible;
                                     // Both bars are rounded to whole units before they are
                                     // subtracted. This keeps the sum of the three rows within the
@@ -309,7 +307,7 @@ namespace Slogan.View
                                 if (objState == Navigationbar_state.BACK_OPEN)
                                 {
                                     Grid.SetRowSpan(ReconnectGrid, 2);
-                                    DataReport.DataReportHelper.ReportH008();
+                                    DataReportHelper.ReportH008();
                                     
                                     RightMenu.Visibility = Visibility.Hidden;
                                     HpBottmGrid.Visibility = Visibility.Hidden;                                   
@@ -381,7 +379,7 @@ namespace Slogan.View
                                 else if (objState == Navigationbar_state.BACK_CLOSE)
                                 {
                                     Grid.SetRowSpan(ReconnectGrid, 2);
-                                    DataReport.DataReportHelper.ReportH009();
+                                    DataReportHelper.ReportH009();
 
                                     // When ConstDefine.IsHighOpen is set, the bottom row stays
                                     // hidden even with the bar closed. The navigation keys then
@@ -489,7 +487,7 @@ namespace Slogan.View
                                 if (obj.Bar_state == Navigationbar_state.BACK_OPEN)
                                 {
                                     Grid.SetRowSpan(ReconnectGrid, 2);
-                                    DataReport.DataReportHelper.ReportH008();
+                                    DataReportHelper.ReportH008();
 
                                     BottomGrid.Visibility = Visibility.Hidden;
                                     RightMenu.Visibility = Visibility.Hidden;
@@ -563,7 +561,7 @@ namespace Slogan.View
                                 {
 
                                     Grid.SetRowSpan(ReconnectGrid, 1);
-                                    DataReport.DataReportHelper.ReportH009();
+                                    DataReportHelper.ReportH009();
                                     BottomGrid.Visibility = Visibility.Visible;
 
                                     // The portrait normal size keeps the same video height whether
@@ -638,7 +636,7 @@ namespace Slogan.View
                                 if (obj.Bar_state == Navigationbar_state.BACK_OPEN)
                                 {
                                     Grid.SetRowSpan(ReconnectGrid, 2);
-                                    DataReport.DataReportHelper.ReportH008();
+                                    DataReportHelper.ReportH008();
                                     RightMenu.Visibility = Visibility.Hidden;
                                     HpBottmGrid.Visibility = Visibility.Hidden;
                                     BottomGrid.Visibility = Visibility.Hidden;
@@ -700,7 +698,7 @@ namespace Slogan.View
                                 if (obj.Bar_state == Navigationbar_state.BACK_CLOSE)
                                 {
                                     Grid.SetRowSpan(ReconnectGrid, 2);
-                                    DataReport.DataReportHelper.ReportH009();
+                                    DataReportHelper.ReportH009();
               
                                     // Here the bottom row shows only when
                                     // ConstDefine.IsHighMachine() is true. The enlarged rotated

@@ -32,7 +32,6 @@ using static Slogan.ConstDefine;
 using System.Diagnostics.PerformanceData;
 using System.Management;
 using System.Windows.Threading;
-using Slogan.ViewModel;
 using System.Threading;
 using Slogan.View.MaskWindows;
 using System.Threading.Tasks;
@@ -121,7 +120,7 @@ namespace Slogan.View
                     }
                 });
             });
-            CurrentObj = CommSynergy.GetInstance(LoadDll.GetInstance());
+            CurrentObj = CommSynergy.GetInstance();
 
             dpi = LANBETECMethod.GetSystemDPI();
             try
@@ -147,8 +146,8 @@ namespace Slogan.View
             this.GridMain.Background = new SolidColorBrush(Colors.Transparent);
             VB.Opacity = 0;
             this.Title = Commonlib.SystemInfoes.PCMODEL;
-            CanMaxWin = false;
-            AppName = ConstDefine.CurrentAppInfo != null ? ConstDefine.CurrentAppInfo.appname : ConstDefine.AppName;
+            canBeMax = false;
+            AppName = ConstDefine.CurrentAppInfo != null ? ConstDefine.CurrentAppInfo.app_name : ConstDefine.AppName;
 
             // The work area excludes the taskbar. The primary-screen sizes do not.
             W = SystemParameters.WorkArea.Width;
@@ -185,9 +184,43 @@ namespace Slogan.View
                 currentHwnd = new WindowInteropHelper(this).Handle;
             };
         }
+
+        /// <summary>
+        /// NewHomeWindow opens the cast window so; isCastFromPhone tells that the phone started
+        /// the cast, and InitOnLoaded then connects P2P without notifying the phone. The report
+        /// parameters of this cast start here.
+        /// </summary>
+        public PortraitWindow(bool isCastFromPhone) : this()
+        {
+            IsCastFromPhone = isCastFromPhone;
+            CreateSubReqEvent29CastParam();
+        }
         ~PortraitWindow()
         {
             log.Debug("dispose PortraitWindow");
+        }
+
+        /// <summary>
+        /// The window's own handle, known once the window is initialised.
+        /// </summary>
+        private IntPtr currentHwnd;
+
+        /// <summary>
+        /// The screen state the window starts from: the phone's as last reported, until
+        /// ShowVirtualNavigationMessage brings a new one.
+        /// </summary>
+        private int IfUseGestureControl()
+        {
+            return Convert.ToInt32(ConstDefine.ScreenState);
+        }
+
+        /// <summary>
+        /// CloseCastDisMessages ends the cast; it may come from any thread, so the window closes on
+        /// its own.
+        /// </summary>
+        private void ExitCast()
+        {
+            this.Dispatcher.BeginInvoke(new Action(() => CloseCast()));
         }
 
         private void PortraitWindow_Activated(object sender, EventArgs e)
@@ -810,16 +843,16 @@ namespace Slogan.View
             //以下为自定义窗口圆角化
             WindowUIHelper.SetFormRoundRectRgn(this, radius, Convert.ToInt32(this.ActualWidth / dpixishu) + tempW, Convert.ToInt32(this.ActualHeight / dpixishu));
 
-            // The animation window covers the top and reconnect areas. aav runs only after the
-            // opening animation completes, while aas runs right away.
+            // The animation window covers the top and reconnect areas. InitOnShown runs only
+            // after the opening animation completes, while InitOnLoaded runs right away.
             animationForPortraitWindow = new AnimationForPortraitWindow(this, TopGrid, ReconnectGrid, TopGrid.Height);
             animationForPortraitWindow.Show();
             animationForPortraitWindow.OpenWithAnimation(() =>
             {
-                aav();
+                InitOnShown();
             });
 
-            aas();
+            InitOnLoaded();
         }
 
         private void OnSubPortraitWindowClosed(SubWindowClosedMsg obj)
@@ -1230,7 +1263,7 @@ namespace Slogan.View
         private List<Slogan.Model.FileTranInfo.FilesContent> LFCC;
         #endregion
 
-        private HideType hideType = HideType.None;
+        private int hideType = HideType.None;
         public bool OldTopMost = false;
 
         #region Member

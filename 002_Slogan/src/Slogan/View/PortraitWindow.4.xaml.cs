@@ -23,7 +23,6 @@ using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.newUIMessage;
 using Slogan.View.GlobalArrange;
 using Slogan.View.MaskWindows;
-using static Slogan.ajust.UI.Win32;
 namespace Slogan.View
 {
     /// <summary>
@@ -336,9 +335,6 @@ namespace Slogan.View
                 }
             });
         }
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern int SetForegroundWindow(IntPtr handler);
 
 
         /// <summary>

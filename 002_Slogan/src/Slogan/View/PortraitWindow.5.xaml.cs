@@ -9,7 +9,7 @@ using Slogan.Entity.ConMessage;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Entity.OS13Message;
-using Slogan.Models;
+using SetUp.Models;
 using Slogan.View.GlobalArrange;
 using System;
 using System.IO;
@@ -29,6 +29,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Color = System.Drawing.Color;
 using static Slogan.CommManager.CommSynergy;
+using LoadDll = Slogan.CommManager.LoadDll;
 
 namespace Slogan.View
 {

@@ -628,13 +628,13 @@ namespace Slogan.View
             if (animationForPortraitWindow != null)
             {
                 // Auto-hide is stopped and the toast and safe mask for CurrentDisplayId are
-                // dismissed before the close animation starts. abt is passed to CloseWithAnimation
-                // as its callback.
+                // dismissed before the close animation starts. CloseCastToIcon is passed to
+                // CloseWithAnimation as its callback.
                 StopAutoHide();
 
                 Messenger.Default.Send<CloseToastMessage>(new CloseToastMessage());
                 Messenger.Default.Send<HideSafeMaskMessage>(new HideSafeMaskMessage() { DisplayId = CurrentDisplayId });
-                animationForPortraitWindow.CloseWithAnimation(() => abt());
+                animationForPortraitWindow.CloseWithAnimation(() => CloseCastToIcon());
             }
         }
 

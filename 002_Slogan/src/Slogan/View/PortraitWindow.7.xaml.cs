@@ -1,7 +1,6 @@
 using CefSharp;
 using log4net;
 using Slogan.View.GlobalArrange;
-using Slogan.ViewModel;
 using System;
 using System.Management;
 using System.Threading;
@@ -24,7 +23,7 @@ namespace Slogan.View
 	/// <summary>
 	/// Interaction logic for Portrait.xaml
 	/// </summary>
-	public partial class PortraitWindow : BaseWindow, IGlobalArrageWindow, IComponentConnector
+	public partial class PortraitWindow : BaseWindow, IGlobalArrageWindow
 	{
 		/// <summary>
 		/// Uibcs the key down.

@@ -1,10 +1,6 @@
 using Commonlib;
-using ControlLib;
 using NAudio.Wave;
 using Newtonsoft.Json;
-using RemoteControlLib;
-using Slogan.BaseClass;
-using Slogan.DialogUI;
 using Slogan.Model;
 using System;
 using System.Diagnostics;

@@ -4,7 +4,6 @@ using Slogan.CommManager;
 using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
-using Slogan.Util;
 using Slogan.View.GlobalArrange;
 using Slogan.View.ViewControl;
 using System;
@@ -24,6 +23,7 @@ using System.Windows.Threading;
 using DragEventArgs = System.Windows.DragEventArgs;
 using MessageBox = System.Windows.MessageBox;
 using Point = System.Windows.Point;
+using RECT = Slogan.View.SubPortraitWindow.RECT;
 
 namespace Slogan.View
 {
@@ -212,50 +212,6 @@ namespace Slogan.View
         /// 是否是手机投屏过来的
         /// </summary>
         public bool IsCastFromPhone { get; private set; } = false;
-
-        internal PortraitWindow WinScreen;
-        internal TaskbarItemInfo taskBarItemInfo1;
-        internal Grid GridMain;
-        internal Grid SPGrid;
-        internal Grid ContentGrid;
-        internal System.Windows.Controls.TextBox PhoneInput;
-        internal PopupEx InputPopup;
-        internal Grid TBRoot;
-        internal TextBlock InputLabel;
-        internal Viewbox VB;
-        internal System.Windows.Forms.Integration.WindowsFormsHost wfhtp;
-        internal System.Windows.Forms.PictureBox VideoCtrl1;
-        internal System.Windows.Forms.Integration.WindowsFormsHost RightMenu;
-        internal System.Windows.Forms.Integration.ElementHost RightMenuIn;
-        internal Grid HpBottmGrid;
-        internal System.Windows.Controls.Image HpImCastNaBack;
-        internal System.Windows.Controls.Image HpImCastNaMain;
-        internal System.Windows.Controls.Image HpImCastNaApp;
-        internal Grid BackgroundBG;
-        internal TextBlock txtbox;
-        internal Grid TopGrid;
-        internal Grid LeftTip;
-        internal System.Windows.Controls.ToolTip TipPop;
-        internal WrapPanel wrapPanel1;
-        internal System.Windows.Controls.Image ImKeep1;
-        internal TextBlock TxtAppName;
-        internal Viewbox ImKeep;
-        internal TextBlock txtLogo;
-        internal System.Windows.Controls.Button Test;
-        internal Grid MinWin;
-        internal System.Windows.Controls.Image ImMin;
-        internal Grid MaxWin;
-        internal System.Windows.Controls.Image Immax;
-        internal Grid GrColse;
-        internal System.Windows.Controls.Image ImColse;
-        internal Grid BottomGrid;
-        internal System.Windows.Controls.Image ImCastNaApp;
-        internal System.Windows.Controls.Image ImCastNaMain;
-        internal System.Windows.Controls.Image ImCastNaBack;
-        internal Grid BottomGridMask;
-        internal Grid ReconnectGrid;
-        internal System.Windows.Controls.Image DragFile;
-        internal Grid MaskGrid;
 
         #region 窗体改变大小
         /// <summary>

@@ -2,7 +2,6 @@ using CefSharp.Wpf;
 using Commonlib;
 using Google.Protobuf;
 using log4net;
-using ManagedWifi;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Slogan.CommManager;

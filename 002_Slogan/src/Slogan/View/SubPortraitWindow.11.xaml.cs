@@ -12,7 +12,6 @@ using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
 using Slogan.Model;
 using Slogan.Model.FileTranInfo;
-using Slogan.View.DataReport;
 using Slogan.View.GlobalArrange;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using LottieSharp.WPF;
 using log4net;
 using NAudio.Wave;
 using Newtonsoft.Json;
-using NewUIEvent.Event;
 using Slogan;
 using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
@@ -16,11 +15,9 @@ using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.newUIMessage;
 using Slogan.Model.FileTranInfo;
-using Slogan.Util;
 using Slogan.View;
 using Slogan.View.DragMask;
 using Slogan.View.GlobalArrange;
-using Slogan.ViewModel;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -38,20 +35,12 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Commonlib;
 using System.Windows.Interop;
-using ManagedWifi;
-using Commonlib.DataManager;
 using static Commonlib.LANBETECMethod;
 using static Slogan.CommManager.LoadDll;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using static Slogan.CommManager.LoadDll.CSharpCallBackExDelegate;
-using static Slogan.Model.ConstDefine;
-using static Slogan.Util.FileConstDefine;
-using static S2T_802IOControl;
-using static VirtualMouseService.VirtualMouseServiceClient;
-using PC_SDK_B_FunctionWrapper.SocketDuplexService;
-using Slogan.CommManager.JsonMedol.Input;
+using static Slogan.ConstDefine;
 using Slogan.Model;
 using PointF = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
@@ -384,6 +373,49 @@ namespace Slogan.View
                 e.Handled = true;
                 this.Topmost = isTopMost;
                 SetAutoHide();
+            }
+        }
+
+        /// <summary>
+        /// Runs beside a drag out of the window until ConstDefine.IsDrog turns false. A cancel (a
+        /// cancle.tag in the temp folder, written by the drag mask, or a failed drag) stops the native
+        /// read, clears the drag state and puts the window back where the drag started.
+        /// </summary>
+        private void guandd()
+        {
+            string tmpFlag = executeFlag;
+            string cancleFileName = Path.Combine(Path.GetTempPath(), "TempDirectory") + "\\cancle.tag";
+            while (true)
+            {
+                if (File.Exists(cancleFileName) || ConstDefine.DragFailed)
+                {
+                    ConstDefine.DragCancelByUser = true;
+                    LoadDll.GetInstance().ICDF_ReadFile_Cancle();
+                    ConstDefine.IsDrogTransfing = false;
+                    File.Delete(cancleFileName);
+                    ConstDefine.DragTotalNum = 0;
+                    ConstDefine.DragDoneNum = 0;
+                    ConstDefine.DragZeroNum = 0;
+                    ConstDefine.IsDrog = false;
+                    Dispatcher.BeginInvoke((Action<double, double>)((double oldLeft, double oldTop) =>
+                    {
+                        this.Left = oldLeft;
+                        this.Top = oldTop;
+                        try
+                        {
+                            FiletransDragPhoneWindow.Instance.LfileInfos.Clear();
+                        }
+                        catch
+                        {
+                        }
+                        Messenger.Default.Send(new Slogan.Entity.Message.ChangeHitEventStatusMessage() { IsHitEvent = true, CurDisplayID = this.CurrentDisplayId, ExecuteFlag = tmpFlag });
+                    }), this.DragOldLeft, this.DragOldTop);
+                }
+                if (!ConstDefine.IsDrog)
+                {
+                    break;
+                }
+                Thread.Sleep(100);
             }
         }
 

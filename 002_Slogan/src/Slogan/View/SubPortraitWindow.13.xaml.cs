@@ -201,25 +201,25 @@ namespace Slogan.View
             this.TNotNotice = Commonlib.LANBETECMethod.GetLanguageText("POWI_MENU_THREE");
             this.TWinTop = Commonlib.LANBETECMethod.GetLanguageText("POWI_MENU_TWO");
             // Auto-hide and topmost follow the stored settings each time the view is initialised.
-            if (base.AutoHide)
+            if (this.AutoHide)
             {
-                base.SetAutoHide();
+                this.SetAutoHide();
             }
-            if (base.AutoTopmost)
+            if (this.AutoTopmost)
             {
                 base.Topmost = true;
                 this.isTopMost = true;
                 // OldTopMost is kept equal to isTopMost here so later comparisons start from the
                 // same state.
                 this.OldTopMost = true;
-                BaseWindow.log.Debug("AutoTopmost check :true");
+                log.Debug("AutoTopmost check :true");
             }
             else
             {
                 base.Topmost = false;
                 this.isTopMost = false;
                 this.OldTopMost = false;
-                BaseWindow.log.Debug("AutoTopmost check :false");
+                log.Debug("AutoTopmost check :false");
             }
             isClick = false;
         }
@@ -239,7 +239,7 @@ namespace Slogan.View
                 base.Topmost = false;
                 base.Topmost = true;
             }
-            base.SetAutoHide();
+            this.SetAutoHide();
         }
 
         private void Grid_MouseEnter2(object sender, MouseEventArgs e)
@@ -330,14 +330,14 @@ namespace Slogan.View
                         this.HideIME();
                         return;
                     }
-                    BaseWindow.log.Debug("update enable ime!");
+                    log.Debug("update enable ime!");
                     base.Dispatcher.BeginInvoke(new Action(delegate
                     {
                         lock (this.inputLockObj)
                         {
                             try
                             {
-                                BaseWindow.log.Debug("ShowInputLb:" + this.ShowInputLb.ToString() + ";InputIng:" + this.InputIng.ToString());
+                                log.Debug("ShowInputLb:" + this.ShowInputLb.ToString() + ";InputIng:" + this.InputIng.ToString());
                                 // If the box is already open and the user is typing, it is only
                                 // moved, so the text being composed is not lost.
                                 if (this.ShowInputLb && this.InputIng)
@@ -354,7 +354,7 @@ namespace Slogan.View
                                     // so the box is left where it was.
                                     if (num == 0 || num2 == 0)
                                     {
-                                        BaseWindow.log.Info("input method lose screen w h info");
+                                        log.Info("input method lose screen w h info");
                                     }
                                     else
                                     {
@@ -393,7 +393,7 @@ namespace Slogan.View
                                     int num6 = (ConstDefine.PhoneScreen == 0L) ? this.VideoHeight : Convert.ToInt32((double)(ConstDefine.PhoneScreen % 10000L));
                                     if (num5 == 0 || num6 == 0)
                                     {
-                                        BaseWindow.log.Info("input method lose screen w h info");
+                                        log.Info("input method lose screen w h info");
                                     }
                                     else
                                     {
@@ -402,7 +402,7 @@ namespace Slogan.View
                                         this.PhoneInput.Margin = new Thickness((double)num7, (double)num8, 0.0, 0.0);
                                         base.UpdateLayout();
                                         this.PhoneInput.Visibility = Visibility.Visible;
-                                        BaseWindow.log.Debug("ime x:" + num7.ToString() + ";y:" + num8.ToString());
+                                        log.Debug("ime x:" + num7.ToString() + ";y:" + num8.ToString());
                                         this.PhoneInput.IsEnabled = true;
                                         this.ShowInputLb = true;
                                         base.UpdateLayout();                                       
@@ -422,7 +422,7 @@ namespace Slogan.View
                 }
                 if (this.ShowInputLb)
                 {
-                    BaseWindow.log.Debug("disable ime!");
+                    log.Debug("disable ime!");
                     this.DisbledIME();
                 }
             }
@@ -478,7 +478,7 @@ namespace Slogan.View
         {
             if (!ConstDefine.UseNewInput || !this.ShowInputLb)
             {
-                BaseWindow.log.Debug("==================PhoneInput_PreviewKeyDown down key:" + e.Key.ToString());
+                log.Debug("==================PhoneInput_PreviewKeyDown down key:" + e.Key.ToString());
 
                 // Modifier combinations and non-character keys go to the phone as raw key events.
                 // They are marked handled so the TextBox never sees them. Character keys pass
@@ -496,7 +496,7 @@ namespace Slogan.View
             }
             else
             {
-                BaseWindow.log.Debug("==================PhoneInput_PreviewKeyDown down key:" + e.Key.ToString());
+                log.Debug("==================PhoneInput_PreviewKeyDown down key:" + e.Key.ToString());
                 // The new input path also lets Shift combinations pass as text, so shifted
                 // characters arrive as typed characters instead of raw keys.
                 if ((e.Key != Key.ImeProcessed && e.KeyboardDevice.Modifiers != ModifierKeys.None && (e.KeyboardDevice.Modifiers & ModifierKeys.Shift) != ModifierKeys.Shift) || !this.IsCharcode(e))
@@ -558,7 +558,7 @@ namespace Slogan.View
             // arrived during its 1 ms wait, so with inputs 5 and 6 queued back to back only the
             // text of 6 is sent.
             this.tempInput++;
-            BaseWindow.log.Debug("==================PhoneInput2_PreviewTextInput");
+            log.Debug("==================PhoneInput2_PreviewTextInput");
             if (this.PhoneInput.IsEnabled && !string.IsNullOrEmpty(e.Text))
             {
                 string inText = e.Text;
@@ -603,15 +603,15 @@ namespace Slogan.View
 
         private void TopGrid_MouseEnter(object sender, MouseEventArgs e)
         {
-            base.ResetHideTimer(true);
-            base.ResetTopHideTimer(true);
+            this.ResetHideTimer(true);
+            this.ResetTopHideTimer(true);
             e.Handled = true;
         }
 
         private void TopGrid_MouseLeave(object sender, MouseEventArgs e)
         {
-            base.ResetHideTimer(false);
-            base.ResetTopHideTimer(false);
+            this.ResetHideTimer(false);
+            this.ResetTopHideTimer(false);
             e.Handled = true;
         }
 
@@ -623,22 +623,22 @@ namespace Slogan.View
                 // maximized with VideoRotation 1.
                 if (this.isMax && this.VideoRotation == 1)
                 {
-                    base.ResetHideTimer(true);
-                    base.ResetTopHideTimer(true);
+                    this.ResetHideTimer(true);
+                    this.ResetTopHideTimer(true);
                     e.Handled = true;
                 }
             }
             else
             {
-                base.ResetHideTimer(true);
-                base.ResetTopHideTimer(true);
+                this.ResetHideTimer(true);
+                this.ResetTopHideTimer(true);
                 e.Handled = true;
             }
         }
 
         private void RightMenu_MouseEnter(object sender, MouseEventArgs e)
         {
-            base.ResetHideTimer(true);
+            this.ResetHideTimer(true);
         }
 
         private void Grid_MouseMove(object sender, MouseEventArgs e)
@@ -688,7 +688,7 @@ namespace Slogan.View
             cdj.category = "synergy";
             cdj.timestamp = Commonlib.LANBETECMethod.GetTimeStamp();
             string sendStr = Commonlib.JsonHelper.SerializeObject(cdj);
-            BaseWindow.log.Info("C# SendWindowStat" + sendStr);
+            log.Info("C# SendWindowStat" + sendStr);
             // The length passed is the string's character count.
             LoadDll.GetInstance().WebSocketSendMessage(sendStr, sendStr.Length, 1);
         }
@@ -702,8 +702,8 @@ namespace Slogan.View
             // The native buffer is copied into managed memory before anything reads it.
             byte[] bytes = new byte[length];
             System.Runtime.InteropServices.Marshal.Copy(data, bytes, 0, length);
-            BaseWindow.log.Debug("UIBC DATA:");
-            BaseWindow.log.Debug(bytes);
+            log.Debug("UIBC DATA:");
+            log.Debug(bytes);
             // A 3-byte packet is checked against the new-cast tag. A 4-byte packet is ignored.
             // Packets of 5 or more bytes are checked on their first 5 bytes against the new-UIBC
             // tag.
@@ -724,7 +724,7 @@ namespace Slogan.View
                     {
                         // These flags are only ever set here, never cleared.
                         ConstDefine.IsNewCast = true;
-                        BaseWindow.log.Debug("New Cast R");
+                        log.Debug("New Cast R");
                     }
                     return;
                 }
@@ -757,7 +757,7 @@ namespace Slogan.View
         private BitmapSource GetVideoPicWhenHardDecode()
         {
             BitmapSource result;
-            if (base.CurrentHandler == IntPtr.Zero)
+            if (this.CurrentHandler == IntPtr.Zero)
             {
                 result = null;
             }
@@ -769,7 +769,7 @@ namespace Slogan.View
             {
                 // Type -2 turns hard-decode mode off, any other nonzero type is logged as an
                 // error, and 0 means a frame is ready.
-                CommSynergy.ScreenGrabInfo screenGrabInfo = CommSynergy.CreateVideoPic(base.CurrentHandler, 0);
+                CommSynergy.ScreenGrabInfo screenGrabInfo = CommSynergy.CreateVideoPic(this.CurrentHandler, 0);
                 if (screenGrabInfo.type == -2)
                 {
                     ConstDefine.IsHardDecode = false;
@@ -777,7 +777,7 @@ namespace Slogan.View
                 }
                 else if (screenGrabInfo.type != 0)
                 {
-                    BaseWindow.log.Debug(string.Format("{0}() execute error, code:[{1}]", "CreateVideoPic", screenGrabInfo.type));
+                    log.Debug(string.Format("{0}() execute error, code:[{1}]", "CreateVideoPic", screenGrabInfo.type));
                     result = null;
                 }
                 else
@@ -795,7 +795,7 @@ namespace Slogan.View
                     {
                         rotation = angleToRotationMap[rotateAngle];
                     }
-                    BaseWindow.log.Debug(string.Format("{0}() execute success, pic.w:[{1}], pic.h:[{2}], pic.rotateAngle:[{3}], map image rotation = [{4}]", new object[]
+                    log.Debug(string.Format("{0}() execute success, pic.w:[{1}], pic.h:[{2}], pic.rotateAngle:[{3}], map image rotation = [{4}]", new object[]
                     {
                         "CreateVideoPic",
                         width,
@@ -843,7 +843,7 @@ namespace Slogan.View
             }
             catch (Exception exception)
             {
-                BaseWindow.log.Debug("GetCap() error, exception:", exception);
+                log.Debug("GetCap() error, exception:", exception);
                 result = null;
             }
             finally
@@ -997,14 +997,14 @@ namespace Slogan.View
             {
                 // Auto-hide is stopped and reset before the window is activated and restored, then
                 // re-armed. The restored window starts a fresh hide countdown.
-                base.StopAutoHide();
-                base.ResetHide();
+                this.StopAutoHide();
+                this.ResetHide();
                 base.Activate();
                 if (base.WindowState == WindowState.Minimized)
                 {
                     base.WindowState = WindowState.Normal;
                 }
-                base.SetAutoHide();
+                this.SetAutoHide();
             }), new object[0]);
         }
     }

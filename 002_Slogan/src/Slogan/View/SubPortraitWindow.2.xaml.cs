@@ -6,7 +6,6 @@ using Slogan;
 using Slogan.Dll;
 using Slogan.Entity;
 using Slogan.Entity.Message;
-using Slogan.Utils;
 using Slogan.View.GlobalArrange;
 using System;
 using System.Diagnostics;

@@ -118,6 +118,41 @@ namespace Slogan.View
 		{
 		}
 
+		/// <summary>
+		/// A window for one phone display, cast on the port of pc, which it holds until it closes.
+		/// mainWinRotationFlag is the rotation it opens in (1 landscape). An app relayed from the
+		/// phone (isRelay) also brings the resolution of its display (width * 10000 + height) and
+		/// its window size.
+		/// </summary>
+		public SubPortraitWindow(PortDefineClass pc, int mainWinRotationFlag, int resolution, bool isRelay, int winSize)
+		{
+			log = log4net.LogManager.GetLogger("WinForm");
+			PortClass = pc;
+			PortClass.InUsed = true;
+			port = (ushort)pc.Port;
+			VideoRotation = mainWinRotationFlag;
+			IsRelay = isRelay;
+			RelaySize = resolution;
+			RelayWinSize = winSize;
+			OpenTime = DateTime.Now;
+			InitializeComponent();
+			// Each sub window drives its own native cast handle.
+			CurrentObj = new CommSynergy();
+			CreateSubReqEvent29CastParam();
+
+			dpi = Commonlib.LANBETECMethod.GetSystemDPI();
+			dpixishu = dpi;
+			W = SystemParameters.WorkArea.Width;
+			H = SystemParameters.WorkArea.Height;
+			maxHeight = SystemParameters.PrimaryScreenHeight;
+			maxWidth = SystemParameters.PrimaryScreenWidth;
+			VW = SystemParameters.VirtualScreenWidth;
+			VH = SystemParameters.VirtualScreenHeight;
+			VL = SystemParameters.VirtualScreenLeft;
+			VT = SystemParameters.VirtualScreenTop;
+			MaskToken = Guid.NewGuid().ToString();
+		}
+
 		public void CreateSubReqEvent29CastParam()
 		{
 			subReqEvent29CastParam = new SubReqEvent29CastParam();
@@ -609,7 +644,7 @@ namespace Slogan.View
 			animationForPortraitWindow = new AnimationForPortraitWindow(this, this.TopGrid, this.ReconnectGrid, this.TopGrid.Height);
 			animationForPortraitWindow.Show();
 			animationForPortraitWindow.OpenWithAnimation(()=> { 
-				adj();
+				InitSubWindow();
 			});
 		}
 		private void CastOwnerWindow_Activated(object sender, EventArgs e)

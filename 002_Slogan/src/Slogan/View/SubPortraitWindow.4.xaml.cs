@@ -2,14 +2,11 @@ namespace Slogan.View
 {
     using Commonlib;
     using Slogan.CommManager;
-    using Slogan.Custom;
     using Slogan.Entity;
     using Slogan.Entity.Message;
-    using Slogan.Entity.Message.Filetrans;
     using Slogan.Entity.newUIMessage;
     using Slogan.Entity.OS13Message;
     using Slogan.View.GlobalArrange;
-    using Slogan.ViewModel;
     using System;
     using System.IO;
     using System.Management;
@@ -24,7 +21,6 @@ namespace Slogan.View
     using System.Windows.Interop;
     using System.Windows.Media.Animation;
     using static Slogan.CommManager.CommSynergy;
-    using static Slogan.pcclientlib.CommonIPLib;
 
     /// <summary>
     /// 需要随着横竖屏改变的UI，可以跟随着Page改变而改变

@@ -14,7 +14,6 @@ using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Entity;
 using Slogan.Entity.Message;
-using Slogan.Utils;
 using Slogan.View.GlobalArrange;
 using static Slogan.CommManager.LoadDll;
 
@@ -442,13 +441,13 @@ namespace Slogan.View
         private void Grid_MouseLeftButtonUp_3(object sender, MouseButtonEventArgs e)
         {
             // Without the animation object the close click does nothing. The safe mask for this
-            // display is hidden before the close animation starts, and adv runs once the animation
+            // display is hidden before the close animation starts, and CloseSubWindow runs once the animation
             // completes.
             if (animationForPortraitWindow != null)
             {
                 StopAutoHide();
                 Messenger.Default.Send(new HideSafeMaskMessage() { DisplayId = CurrentDisplayId });
-                this.animationForPortraitWindow.CloseWithAnimation(() => this.adv());
+                this.animationForPortraitWindow.CloseWithAnimation(() => this.CloseSubWindow());
             }
         }
         public void CloseWithSendCmd(Action CallBack)

@@ -1,6 +1,5 @@
 using Slogan.View.GlobalArrange;
 using Slogan.CommManager;
-using Slogan.Util;
 using System;
 using System.ComponentModel;
 using System.Threading;
@@ -25,7 +24,7 @@ using Control = System.Windows.Controls.Control;
 using DataFormats = System.Windows.DataFormats;
 using DataObject = System.Windows.DataObject;
 using Grid = System.Windows.Controls.Grid;
-using Image = Slogan.UserContol.Image;
+using Image = System.Windows.Controls.Image;
 using Label = System.Windows.Controls.Label;
 using KeyEventHandler = System.Windows.Input.KeyEventHandler;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
@@ -45,21 +44,8 @@ namespace Slogan.View
 	/// </summary>
 	public partial class SubPortraitWindow : BaseWindow, IGlobalArrageWindow
 	{
-		private double ScreenVedioWidth { get; set; }
-
-		int xz;
-		int yz;
-		int VideoRotation;
-		int VideoWidth;
-		int VideoHeight;
-		double screenVedioHeight;
-		/// <summary>
-		/// 对应的手机
-		/// </summary>
-		private CommSynergy CurrentObj;
 
 		#region 显示窗口
-		public bool ShowInputLb { get; set; }
 
 		/// <summary>
 		/// Turns a key release into one Android key-up packet, or into a named input command in the
@@ -625,8 +611,6 @@ namespace Slogan.View
 		#endregion
 
 		#region 控制
-		public bool ismouseOver = false;
-		public bool ismouseOverTop = false;
 
 		private void ContentGrid_MouseWheel(object sender, MouseWheelEventArgs e)
 		{
@@ -858,8 +842,6 @@ namespace Slogan.View
 			var point = e.GetPosition(ContentGrid);
 			ViewMouseMove(point, sender as UIElement);
 		}
-
-		System.Windows.Point moveP;
 
 		/// <summary>
 		/// Sends a touch MOVE only while isGragging is set and the sender is a UIElement. Each move

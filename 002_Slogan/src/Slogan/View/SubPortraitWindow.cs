@@ -2,9 +2,7 @@ using CefSharp;
 using CefSharp.Wpf;
 using log4net;
 using Slogan.CommManager;
-using Slogan.Util;
 using Slogan.View.GlobalArrange;
-using Slogan.ViewModel;
 using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
@@ -19,7 +17,7 @@ using System.Windows.Media.Effects;
 
 namespace Slogan.View
 {
-	public partial class SubPortraitWindow : BaseWindow, IGlobalArrageWindow, IComponentConnector
+	public partial class SubPortraitWindow : BaseWindow, IGlobalArrageWindow
 	{
 		private void UibcKeyDown(KeyEventArgs e, int timetick)
 		{

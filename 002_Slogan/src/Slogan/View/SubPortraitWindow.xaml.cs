@@ -57,16 +57,16 @@ namespace Slogan.View
 
         /// <summary>
         /// Sequential layout matches the native RECT, so GetWindowRect can fill it by ref. The
-        /// field order Left, Top, Right, Bottom must stay as is. Width is Right minus Left, so Left
-        /// 100 and Right 460 give 360 pixels.
+        /// field order left, top, right, bottom must stay as is. Width is right minus left, so left
+        /// 100 and right 460 give 360 pixels. PortraitWindow uses it too.
         /// </summary>
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]//声明结构体类型，使用顺序结构
         public struct RECT
         {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
+            public int left;
+            public int top;
+            public int right;
+            public int bottom;
         }
 
         #endregion
@@ -105,6 +105,10 @@ namespace Slogan.View
         /// message.
         /// </summary>
         const int WM_MOUSEHWHEEL = 0x020e;
+        /// <summary>
+        /// Win32 WM_COPYDATA, which hands the drag helper its data.
+        /// </summary>
+        const int WM_COPYDATA = 0x004A;
         #endregion
 
         /// <summary>

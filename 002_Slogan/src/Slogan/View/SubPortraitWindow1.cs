@@ -14,7 +14,6 @@ using Slogan.Model;
 using Slogan.Model.FileTranInfo;
 using Slogan.Model.JsonMedol;
 using Slogan.View.GlobalArrange;
-using Slogan.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

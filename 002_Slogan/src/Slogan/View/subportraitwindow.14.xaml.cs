@@ -264,7 +264,6 @@ namespace Slogan.View
             }
         }
 
-        Thread ReconndispatcherT = null;
         //停止上次连接
         private void StopReconndispatcherT()
         {
@@ -590,6 +589,8 @@ namespace Slogan.View
             ContentGrid.MouseRightButtonDown += ContentGrid_MouseRightButtonDown;
             ContentGrid.MouseWheel += ContentGrid_MouseWheel;
             ContentGrid.MouseMove += ContentGrid_MouseMove;
+            ContentGrid.MouseEnter += ContentGrid_MouseEnter;
+            ContentGrid.MouseLeave += ContentGrid_MouseLeave;
 
             PhoneInput = new TextBox();
             PhoneInput.PreviewKeyDown += PhoneInput2_PreviewKeyDown;
@@ -727,6 +728,20 @@ namespace Slogan.View
             GridMain.Children.Add(MaskGrid);
 
             this.Content = GridMain;
+
+            // The window's own events: life cycle, keys to the phone, double-click on the title
+            // bar and dragging the window.
+            Loaded += PortraitWindow_Loaded;
+            Unloaded += PortraitWindow_Unloaded;
+            Activated += PortraitWindow_Activated;
+            Deactivated += PortraitWindow_Deactivated;
+            StateChanged += PortraitWindow_StateChanged;
+            Closing += PortraitWindow_Closing;
+            Closed += PortraitWindow_Closed;
+            KeyDown += WinScreen_KeyDown;
+            KeyUp += WinScreen_KeyUp;
+            MouseDoubleClick += WinScreen_MouseDoubleClick;
+            MouseMove += Window_MouseMove;
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Win32 = Slogan.View.GlobalMask.Win32;
 
 namespace Slogan.View.MaskWindows
 {
