@@ -150,6 +150,8 @@ namespace Slogan.View
 			VH = SystemParameters.VirtualScreenHeight;
 			VL = SystemParameters.VirtualScreenLeft;
 			VT = SystemParameters.VirtualScreenTop;
+			// The phone's screen state as last reported, until a navigation message brings a new one.
+			screenstate = Convert.ToInt32(ConstDefine.ScreenState);
 			MaskToken = Guid.NewGuid().ToString();
 		}
 
