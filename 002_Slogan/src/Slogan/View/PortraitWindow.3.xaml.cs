@@ -186,9 +186,9 @@ namespace Slogan.View
         }
 
         /// <summary>
-        /// NewHomeWindow opens the cast window so; isCastFromPhone tells that the phone started
-        /// the cast, and InitOnLoaded then connects P2P without notifying the phone. The report
-        /// parameters of this cast start here.
+        /// The constructor NewHomeWindow opens the cast window with. isCastFromPhone tells that
+        /// the phone started the cast, and InitOnLoaded then connects P2P without notifying the
+        /// phone. The report parameters of this cast start here.
         /// </summary>
         public PortraitWindow(bool isCastFromPhone) : this()
         {
