@@ -1,6 +1,5 @@
 using log4net.Config;
 using ovmWebSocketService;
-using Slogan.Utils;
 using Slogan.View;
 using System;
 using System.Collections;

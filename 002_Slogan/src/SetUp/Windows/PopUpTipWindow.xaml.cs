@@ -62,6 +62,8 @@ namespace SetUp.Windows
 
         [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "SetForegroundWindow", SetLastError = true)]
         private static extern int SetForegroundWindow(IntPtr handler);
+        private const int GWL_EXSTYLE = -20;
+        private const uint WS_EX_TOOLWINDOW = 0x80;
         private void PopUpWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Texts are loaded when the window is shown, so they use the language active at that

@@ -1,6 +1,5 @@
 using log4net;
 using Slogan.Entity.Message;
-using Slogan.WebSdk;
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;

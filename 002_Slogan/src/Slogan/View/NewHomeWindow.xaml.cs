@@ -748,6 +748,9 @@ namespace Slogan.View
             Messenger.Default.Register<PoorNetworkMessage>(this, PoorNetworkMessageHandle);
             Messenger.Default.Register<ShowNewHomeTabMessage>(this, ShowNewHomeTab);
             Messenger.Default.Register<ToastToNewHomeWindowMessage>(this, ShowToast);
+            // The connection views report a failed QR request and ask for the wait cursor here.
+            Messenger.Default.Register<ShowErrorInfoMessage>(this, msg => ShowToast(new ToastToNewHomeWindowMessage(msg.ErrorMsg)));
+            Messenger.Default.Register<ShowCursorMessage>(this, msg => this.Dispatcher.Invoke(() => this.Cursor = msg.TaregCursor));
             Messenger.Default.Register<ShowDialogMsg>(this, "ShowDialogMsg", ShowDialogWin);
             Messenger.Default.Register<ShowNoticeMsg>(this, "ShowNoticeMsg", ShowNoticeWin);
             Messenger.Default.Register<int>(this, "OpenLoginView", OpenLoginView);

@@ -220,13 +220,13 @@ namespace Slogan.View.NewViewControl
             {
                 try
                 {
-                    if (!Models.SetupVerCheckHelper.CheckOsOk())
+                    if (!SetUp.Models.SetupVerCheckHelper.CheckOsOk())
                     {
                         NoticeVisiblity = Visibility.Visible;
                         NoticeTipText = LANBETECMethod.GetLanguageText("OS121NEWSTRING_00043");
                         return;
                     }
-                    if (!Models.SetupVerCheckHelper.CheckWifiDeviceSupport())
+                    if (!SetUp.Models.SetupVerCheckHelper.CheckWifiDeviceSupport())
                     {
                         NoticeVisiblity = Visibility.Visible;
                         NoticeTipText = LANBETECMethod.GetLanguageText("OS121NEWSTRING_00045");

@@ -3,7 +3,7 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.CommManager;
 using Slogan.Entity.Message;
-using Slogan.Models;
+using SetUp.Models;
 using System;
 using System.Management;
 using System.Threading;

@@ -15,7 +15,6 @@ using Slogan.Entity.newUIMessage;
 using Slogan.View.ViewControl;
 using Slogan.Entity.OS13Message;
 using GalaSoft.MvvmLight.Messaging;
-using ManagedWifi;
 using Slogan.Dll;
 using Slogan.Entity;
 using CefSharp.Wpf;

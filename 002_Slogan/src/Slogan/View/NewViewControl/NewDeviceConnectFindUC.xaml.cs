@@ -18,7 +18,6 @@ using Slogan.View.ViewControl;
 using Slogan.Entity.OS13Message;
 using Slogan.Entity;
 using Slogan.Dll;
-using Slogan.Util;
 
 namespace Slogan.View.NewViewControl
 {

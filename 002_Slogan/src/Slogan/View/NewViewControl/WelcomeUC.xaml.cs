@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight.Messaging;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.Models;
+using SetUp.Models;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

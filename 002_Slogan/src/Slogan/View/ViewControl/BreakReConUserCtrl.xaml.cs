@@ -1,4 +1,3 @@
-using CommMsgGen;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
@@ -14,7 +13,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Net.Sockets;
-using OnmpAPI.Enum;
 
 namespace Slogan.View.ViewControl
 {

@@ -1,4 +1,3 @@
-using CommMsgGen;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
@@ -15,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Net.Sockets;
-using OnmpAPI.Enum;
 
 namespace Slogan.View.ViewControl
 {

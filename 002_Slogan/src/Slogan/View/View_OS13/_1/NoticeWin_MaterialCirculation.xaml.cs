@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using Slogan.Dll;
 using Slogan.Entity.Message;
-using Slogan.Model.ConfigModule;
 using Slogan.Model.Notice;
 using System;
 using System.Collections.Generic;
@@ -434,7 +433,7 @@ namespace Slogan.View.View_OS13._1
                                         string msg = Commonlib.LANBETECMethod.GetLanguageText("SAVE_FAILED_COMMENT");
                                         string Rtn = Commonlib.LANBETECMethod.GetLanguageText("SAVE_FAILED_BUT");
 
-                                        Slogan.SetUp.Windows.PopUpWindow newMsgPopWindow = new Slogan.SetUp.Windows.PopUpWindow(tiltle, msg, Rtn, null, Visibility.Collapsed, true);
+                                        SetUp.Windows.PopUpWindow newMsgPopWindow = new SetUp.Windows.PopUpWindow(tiltle, msg, Rtn, null, Visibility.Collapsed, true);
                                         newMsgPopWindow.Topmost = true;
                                         newMsgPopWindow.ShowDialog();
                                     }));

@@ -144,6 +144,8 @@ namespace Slogan.View.View_OS13._1
             OShare_WPF.OShareServerManager.getInstance().registerIOShareSendFileCallback(this);
             WebSocketServerHandler.RegisterIOFileCallback(this);
             WebSocketServer.RegisterIOFileCallback(this);
+            // Accepting a phone's connection request (ConnectRequest) stops a running send first.
+            Messenger.Default.Register<AbortOShareConnectionMessage>(this, msg => CancelSend());
 
             if (receiverWindow == null)
             {

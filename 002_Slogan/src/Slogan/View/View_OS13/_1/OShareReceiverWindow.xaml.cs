@@ -13,10 +13,8 @@ using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using ovmWebSocketService;
 using Slogan.Entity.Message;
-using Slogan.View.Custom;
 using OShare_WPF;
 using System.Windows.Controls;
-using OShare_WPF.Message;
 
 namespace Slogan.View.View_OS13._1
 {
@@ -272,6 +270,15 @@ namespace Slogan.View.View_OS13._1
             WebSocketClientHandler.registerIOShareReceiveFileCallback(this);
 
             WebSocketClient.getInstance().registerIOShareReceiveFileCallback2(this);
+            // Accepting a phone's connection request (ConnectRequest) stops a running receive
+            // first.
+            Messenger.Default.Register<Slogan.Entity.OS13Message.AbortOShareConnectionMessage>(this, msg => Dispatcher.Invoke(() =>
+            {
+                if (onReceiving)
+                {
+                    CancelRecv();
+                }
+            }));
             // The folder is created up front so that OpenDirectory always has a folder to open.
             if (!Directory.Exists(receiveFilePath))
             {

@@ -1,4 +1,3 @@
-using Slogan.Models;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
