@@ -74,6 +74,7 @@ namespace ovmWebSocketService
                     {
                         client.Callback?.ReceiveError();
                     }
+                    await WebSocketServerHandler.CloseAsync(socket);
                     return;
                 }
                 string type = (string)message["type"];

@@ -142,7 +142,8 @@ namespace ovmWebSocketService
             {
                 if (socket.State == WebSocketState.Open || socket.State == WebSocketState.CloseReceived)
                 {
-                    await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, "done", CancellationToken.None);
+                    // Sends the close without waiting for the peer's answer.
+                    await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "done", CancellationToken.None);
                 }
             }
             catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException)
