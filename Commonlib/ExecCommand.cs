@@ -9,9 +9,9 @@ namespace Commonlib
     {
         /// <summary>
         /// Starts fileName with arguments in workDirectory ("" keeps the current one); with wait,
-        /// returns only when it has exited.
+        /// returns only when it has exited. Returns the started process.
         /// </summary>
-        public static void RunTargetAppDebug(string fileName, string arguments, string workDirectory = "", bool wait = false)
+        public static Process RunTargetAppDebug(string fileName, string arguments, string workDirectory = "", bool wait = false)
         {
             ProcessStartInfo info = new ProcessStartInfo(fileName, arguments)
             {
@@ -21,13 +21,12 @@ namespace Commonlib
             {
                 info.WorkingDirectory = workDirectory;
             }
-            using (Process process = Process.Start(info))
+            Process process = Process.Start(info);
+            if (wait && process != null)
             {
-                if (wait && process != null)
-                {
-                    process.WaitForExit();
-                }
+                process.WaitForExit();
             }
+            return process;
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ namespace Slogan
     /// </summary>
     public enum CallbackType
     {
-        QrCode
+        QrCode,
+        OShare
     }
 }

@@ -14,5 +14,17 @@ namespace Slogan
 
         public ActionResult CurrentActionReulst { get; set; }
 
+        /// <summary>
+        /// One entry per file of a drag to the phone app: true while that file is being written.
+        /// </summary>
+        public bool[] CheckboxStates { get; set; }
+
+        /// <summary>
+        /// The number of files in the drag.
+        /// </summary>
+        public int PaNum { get; set; }
+
+        public bool IsError { get; set; }
+
     }
 }

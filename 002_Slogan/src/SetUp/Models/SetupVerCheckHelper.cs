@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Net.NetworkInformation;
 
 namespace SetUp.Models
 {
@@ -14,6 +16,17 @@ namespace SetUp.Models
         public static bool CheckOsOk()
         {
             return Environment.OSVersion.Version >= new Version(10, 0, 18362);
+        }
+
+        /// <summary>
+        /// True when the PC's Wi-Fi link that is up runs below 100 Mbit/s, too slow for a smooth
+        /// mirror; false without a Wi-Fi link.
+        /// </summary>
+        public static bool CheckWifiSpeedIsLow()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .Where(p => p.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 && p.OperationalStatus == OperationalStatus.Up)
+                .Any(p => p.Speed > 0 && p.Speed < 100000000L);
         }
     }
 }

@@ -19,7 +19,6 @@ using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using PCConnect;
 using log4net;
 
 namespace Slogan.CommManager

@@ -814,7 +814,7 @@ namespace Slogan.CommManager
 
                 if (DataContainer.list != null)
                 {
-                    var item = DataContainer.list.FirstOrDefault(x => x.Key == key.Value);
+                    var item = DataContainer.list.FirstOrDefault(x => x.key == key.Value);
                     log.Debug("phone delete Message item:" + item?.ToString());
                     if (item != null)
                     {
@@ -824,7 +824,7 @@ namespace Slogan.CommManager
                         {
                             // The item is looked up again when the post runs, because it may
                             // already have been removed by then.
-                            var nc = DataContainer.list.FirstOrDefault(x => x.Key == key.Value);
+                            var nc = DataContainer.list.FirstOrDefault(x => x.key == key.Value);
                             if (nc != null)
                             {
                                 DataContainer.list.Remove(nc);
@@ -842,7 +842,7 @@ namespace Slogan.CommManager
                         // to the list in that window.
                         DelayWorker.DelayInvoke(1000, new Action(() =>
                         {
-                            var nc = DataContainer.list.FirstOrDefault(x => x.Key == key.Value);
+                            var nc = DataContainer.list.FirstOrDefault(x => x.key == key.Value);
                             if (nc != null)
                             {
                                 DataContainer.list.Remove(nc);

@@ -96,6 +96,14 @@ namespace Slogan.Dll
             return ShellLoadDll.GetInstance().FreeDll();
         }
 
+        /// <summary>
+        /// The kind of a message sent over the websocket; JSON is 1, as the other senders pass it.
+        /// </summary>
+        public enum ENUM_ST_MESSAGE_TYPE
+        {
+            ESMT_JSON = 1,
+        }
+
     }
 
 

@@ -340,7 +340,7 @@ namespace Slogan.View
 
                             if (!(obj.FileData?.Flag == 8) && !ConstDefine.OpenFile)
                             {
-                                Win32ControlInWpfWindow.NativeMethods.ExplorerFile(receivedFile);
+                                Commonlib.NativeMethods.ExplorerFile(receivedFile);
                                 this.OpenFile = false;
                             }
 
@@ -551,7 +551,7 @@ namespace Slogan.View
 
                         if (obj.FileData?.Flag != 8 && !ConstDefine.OpenFile)
                         {
-                            Win32ControlInWpfWindow.NativeMethods.ExplorerFile(receivedFile);
+                            Commonlib.NativeMethods.ExplorerFile(receivedFile);
                             this.OpenFile = false;
                         }
 

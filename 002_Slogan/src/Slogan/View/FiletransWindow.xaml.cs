@@ -611,7 +611,7 @@ namespace Slogan.View
                            }
                            else if (OpenFile && !obj.IsDragFromPhone)
                            {
-                               Win32ControlInWpfWindow.NativeMethods.ExplorerFile(filePath);
+                               Commonlib.NativeMethods.ExplorerFile(filePath);
                                OpenFile = false;
                            }
                            else if (ConstDefine.OpenFile)

@@ -211,6 +211,18 @@ namespace Slogan.View
             get { return instance; }
         }
 
+        /// <summary>
+        /// A window the home window shows over the cast window; the cast windows close it when
+        /// files are dropped on them. None is open unless one is set here.
+        /// </summary>
+        public Window window;
+
+        /// <summary>
+        /// The menu image of the home window's earlier layout, which the phone card hides when it
+        /// unloads; this layout's menu is MenuListBox, so the image stands on its own.
+        /// </summary>
+        public System.Windows.Controls.Image ImMenu { get; } = new System.Windows.Controls.Image();
+
         GlobalArrange.ArrangeWindowType GlobalArrange.IGlobalArrageWindow.WindowType => GlobalArrange.ArrangeWindowType.TripleWindow;
 
         protected ILog log;
@@ -1641,7 +1653,7 @@ namespace Slogan.View
             {
                 // A request from OShare breaks the session only if no Bluetooth link is up. Any
                 // other caller always breaks it before the radios are turned on.
-                if (obj.CallFrom != WiFiBlueToolFrom.OShare || !ConstDefine.IsBT_Connect)
+                if (obj.CallFrom != CallbackType.OShare || !ConstDefine.IsBT_Connect)
                 {
                     BreakReConDialog(new BreakReConMessage());
                 }

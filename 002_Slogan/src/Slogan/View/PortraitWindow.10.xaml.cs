@@ -10,6 +10,7 @@ using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
+using Slogan.Entity.Context;
 using Slogan.Model;
 using Slogan.Model.FileTranInfo;
 using Slogan.View;
@@ -331,7 +332,7 @@ namespace Slogan.View {
 						{
 							List<string> allFileNames = new List<string>();
 							allFileNames.AddRange(paths);
-							TempFileDataLanbetecObject virtualFileDataObject = TempFileDataLanbetecObject.CreateFileDataObject(
+							TempFileDataLanbetecObject virtualFileDataObject = VirtualFileDataObject.CreateFileDataObject(
 								allFileNames.ToArray());
 							virtualFileDataObject.SetData(DataFormats.FileDrop, true, paths.ToArray());
 							try

@@ -279,7 +279,7 @@ namespace Slogan.View
                                 // a cancel also stops the files that have not been read yet.
                                 if (ConstDefine.DragCancelByUser)
                                 {
-                                    result.ActionCode = Win32ControlInWpfWindow.NativeMethods.ERROR_CANCELLED;
+                                    result.ActionCode = Commonlib.NativeMethods.ERROR_CANCELLED;
                                     return;
                                 }
 

@@ -31,6 +31,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using Win32ControlInWpfWindow;
+using FileInfo = Slogan.CommManager.MessageIntefaces.FileInfo;
 
 namespace Slogan.View
 {

@@ -13,7 +13,7 @@ namespace SetUp.Models
     /// Static hardware checks for the setup launcher. The adapter list is filled once in the static
     /// constructor, and every member is static.
     /// </summary>
-    public class SetupVerCheckHelper
+    public partial class SetupVerCheckHelper
     {
         /// <summary>
         /// Starts empty. CheckMachineSupport compares exact, case-sensitive strings against it, so

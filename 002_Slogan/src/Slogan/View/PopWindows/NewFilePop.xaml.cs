@@ -234,7 +234,7 @@ namespace Slogan.View.PopWindows
             try
             {
                 //点击文件之后打开文件
-                Win32ControlInWpfWindow.NativeMethods.ExplorerFile(this.FilePath);
+                Commonlib.NativeMethods.ExplorerFile(this.FilePath);
             }
             catch 
             {

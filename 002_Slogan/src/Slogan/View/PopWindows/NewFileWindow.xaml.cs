@@ -744,7 +744,7 @@ namespace Slogan.View.PopWindows
                 }
                 paths.Add(filepath);
 
-                Win32ControlInWpfWindow.NativeMethods.MoveFileEx(filepath, null, Slogan.CommManager.PInvoke.MOVEFILE_DELAY_UNTIL_REBOOT);
+                Commonlib.NativeMethods.MoveFileEx(filepath, null, Slogan.CommManager.PInvoke.MOVEFILE_DELAY_UNTIL_REBOOT);
                 if (System.IO.File.Exists(filepath))
                 {
                     if (!(new System.IO.FileInfo(filepath).Length == this.NewFileData.filesize))
@@ -1563,7 +1563,7 @@ namespace Slogan.View.PopWindows
         {
             try
             {
-                Win32ControlInWpfWindow.NativeMethods.ExplorerFile(GetNewFilePath(ConstDefine.paths, this.NewFileData.filename));
+                Commonlib.NativeMethods.ExplorerFile(GetNewFilePath(ConstDefine.paths, this.NewFileData.filename));
 
             }
             catch

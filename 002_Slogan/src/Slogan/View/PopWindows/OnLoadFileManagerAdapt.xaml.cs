@@ -145,7 +145,7 @@ namespace Slogan.View.PopWindows
                 // The window closes before Explorer is asked to show the file. Any failure is
                 // swallowed, so the pop-up is gone either way.
                 Close();
-                Win32ControlInWpfWindow.NativeMethods.ExplorerFile(Path);
+                Commonlib.NativeMethods.ExplorerFile(Path);
             }
             catch
             {

@@ -291,6 +291,14 @@ namespace Slogan.View.ViewControl
         }
 
         /// <summary>
+        /// The call was answered from the PC: the ringing window closes.
+        /// </summary>
+        public void ClosePhoneWin(AnswerPhoneMsg param)
+        {
+            CloseWindow(new ClosePhoneCallMsg());
+        }
+
+        /// <summary>
         /// A null param is ignored. The work runs on the thread pool because UpdateMarkInfo may
         /// block for 3 s.
         /// </summary>

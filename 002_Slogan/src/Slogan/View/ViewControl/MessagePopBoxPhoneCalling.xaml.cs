@@ -5,7 +5,6 @@ using Slogan.CommManager;
 using Slogan.CommManager.JsonMedol;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.Util;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -9,7 +9,6 @@ using Slogan.CommManager;
 using Slogan.Entity.ConMessage;
 using Slogan.Entity.Message;
 using Commonlib;
-using Slogan.View.Views;
 
 namespace Slogan.View.ViewControl
 {

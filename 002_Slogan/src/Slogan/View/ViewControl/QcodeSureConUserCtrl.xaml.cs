@@ -5,7 +5,6 @@ using System.Windows.Media.Imaging;
 using GalaSoft.MvvmLight.Messaging;
 using Slogan.Entity.ConMessage;
 using Commonlib;
-using Slogan.View.Views;
 
 namespace Slogan.View.ViewControl
 {

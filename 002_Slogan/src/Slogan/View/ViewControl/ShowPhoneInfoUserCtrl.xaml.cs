@@ -17,7 +17,6 @@ using PelveFen.Entity.Message;
 using Slogan.Dll;
 using Slogan.Entity.ConMessage;
 using Slogan.Entity.Message;
-using Slogan.View.Dialog;
 using Slogan.Model;
 using CefSharp;
 using Newtonsoft.Json.Linq;

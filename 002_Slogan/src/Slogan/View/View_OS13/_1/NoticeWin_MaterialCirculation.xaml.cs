@@ -775,7 +775,7 @@ namespace Slogan.View.View_OS13._1
                     ActionResult rs = new ActionResult();
                     ConstDefine.CurrentFile = new DragFileInfo() { fileSize = filesize, fileName = filename, TargetStream = ms, CurrentActionReulst = rs };
                     ms.SetLength(0);
-                    Slogan.Model.GetSecureFile.FileInfo fi = new Slogan.Model.GetSecureFile.FileInfo();
+                    Slogan.CommManager.MessageIntefaces.FileInfo fi = new Slogan.CommManager.MessageIntefaces.FileInfo();
                     fi.Length = filesize;
                     fi.Uri = fileuri;
                     // The request is a protobuf FileInfo carrying Uri and Length, written into a
