@@ -1061,6 +1061,16 @@ namespace Slogan
             }
             else
             {
+                // Starts the ICDF/OAF service (CS_API_ICDF_OAF_Init) that App_Exit ends, the
+                // heartbeat to the phone, and the restart of the websocket when the library asks.
+                CommManager.LoadDll.GetInstance().Initdll();
+                StartHeartThread();
+                Messenger.Default.Register<RestartWebSocketMessage>(this, msg =>
+                {
+                    log.Info("RestartWebSocket!");
+                    CommManager.LoadDll.GetInstance().StopWebSocket();
+                    CommManager.LoadDll.GetInstance().CS_API_StartWebSocket(ConstDefine.CurrentPort, siginature, 7, 6);
+                });
                 log.Info("CheckService!");
                 // Clears leftover service processes before sylaraConnService is started again.
                 CheckService();

@@ -269,6 +269,7 @@ namespace Slogan.View
             exist = true;
             Loaded += NewHomeWindow_Loaded;
             Closing += NewHomeWindow_Closing;
+            InitTray();
         }
 
         private AboutWindow about = null;
@@ -548,7 +549,7 @@ namespace Slogan.View
                                     LANBETECMethod.GetLanguageText("OS121NEWSTRING_SetUpMessage11"),
                                     (obj) =>
                                     {
-                                        Process.Start("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6");
+                                        Process.Start(new ProcessStartInfo("https://support.microsoft.com/windows/update-drivers-in-windows-10-ec62f46c-ff14-c91d-eead-d7126dc1f7b6") { UseShellExecute = true });
                                     }, Visibility.Collapsed);
                         bool isOk = pw.ShowDialog().Value;
                         // Dismissing the driver dialog without confirming sends
@@ -780,7 +781,21 @@ namespace Slogan.View
             // Registered under a string token, so only sends with this token and a bool payload
             // reach the account-based view switch.
             Messenger.Default.Register<bool>(this, "SwitchViewByAccountStateAfterConnected", SwitchViewByAccountStateAfterConnected);
-            
+
+            // Phone calls and the phone's clipboard, as LoadDll reports them.
+            Messenger.Default.Register<Slogan.Entity.Message.PhoneCallMessage>(this, ConstDefine.PhoneCallHelper.ShowPhoneCallWin);
+            Messenger.Default.Register<PhoneCallMessageV2>(this, ConstDefine.PhoneCallHelper.ShowPhoneCallWin);
+            Messenger.Default.Register<PhoneCallingMessage>(this, "OpenWindow", ConstDefine.PhoneCallHelper.OpenPhoneCallingWin);
+            Messenger.Default.Register<ShowMultCallMessage>(this, ConstDefine.PhoneCallHelper.ShowMultCallWin);
+            Messenger.Default.Register<PhoneCallErrMsg>(this, ConstDefine.PhoneCallHelper.ShowPhoneCallErrWin);
+            Messenger.Default.Register<ClosePhoneCallMsg>(this, "ClosePhoneCallWin", ConstDefine.PhoneCallHelper.ClosePhoneCallWin);
+            Messenger.Default.Register<CutboardMessage>(this, PopWindows.PopCutboardWindow.ShowCutboardPop);
+            Messenger.Default.Register<CutboardMessageTips>(this, PopWindows.PopCutboardWindowTips.ShowCutboardTipsPop);
+            // Files: Explorer's "send to phone", new files from the phone and the transfer results.
+            Messenger.Default.Register<ShellSendFileMessage>(this, FiletransWindow.ShellSendFileAct);
+            Messenger.Default.Register<NewFileMessage>(this, PopWindows.NewFileWindow.NewFileAct);
+            Messenger.Default.Register<NewFileOk>(this, PopWindows.NewFilePop.NewFileOkAct);
+            Messenger.Default.Register<FileTransferOk>(this, PopWindows.FileTransferPop.FileTransferOkAct);
         }
 
         private void ShowFileMannageRemovedAct(ShowBackupWindowMessage obj)
@@ -1532,6 +1547,9 @@ namespace Slogan.View
                     else
                     {
                         LoadDll.GetInstance().Send2AcceptFileMessage(1);
+                        // The phone's files arrive in the phone transfer window.
+                        FiletransPhoneWindow.Instance.IsPcSend = false;
+                        FiletransPhoneWindow.Instance.ShowFileTran();
                     }
                 }));
             }
@@ -3054,7 +3072,7 @@ namespace Slogan.View
                         {
                             // The application is asked to close after the dialog in both cases.
                             // Confirming only opens the page first.
-                            Process.Start(ConstDefine.GetUrlByLoactionR());
+                            Process.Start(new ProcessStartInfo(ConstDefine.GetUrlByLoactionR()) { UseShellExecute = true });
                             System.Threading.Thread.Sleep(100);
                         }
                         Messenger.Default.Send<CloseDialogMessage>(new CloseDialogMessage());
@@ -3238,7 +3256,7 @@ namespace Slogan.View
                             // that setting is missing or empty.
                             url = "https://cloud.example/";
                         }
-                        Process.Start(url);
+                        Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
                     }
                     else
                     {
