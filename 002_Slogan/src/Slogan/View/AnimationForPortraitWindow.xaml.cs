@@ -12,6 +12,7 @@ using log4net;
 using System.Diagnostics;
 using System.Windows.Threading;
 using Slogan.Entity.Message;
+using Slogan.Entity.INterface;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace Slogan.View

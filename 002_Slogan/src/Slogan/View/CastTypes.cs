@@ -29,23 +29,4 @@ namespace Slogan.View
         public const int NONE = 0;
         public const int UsbOnly = 0;
     }
-
-    /// <summary>
-    /// The first byte of a control packet sent to the phone (CommSynergy.PhoneControl); a touch
-    /// event is 2.
-    /// </summary>
-    public enum control_type : byte
-    {
-        INJECT_KEYCODE = 0,
-        INJECT_SCROLL_EVENT = 3
-    }
-
-    /// <summary>
-    /// Rotation reported with a new cast's picture size, in degrees.
-    /// </summary>
-    public enum ASpectRatioTypeEnum
-    {
-        LandscapeLeft90 = 90,
-        LandscapeRight270 = 270
-    }
 }

@@ -1,4 +1,5 @@
 using CefSharp.Wpf;
+using CommonData.Entity;
 using Commonlib;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;

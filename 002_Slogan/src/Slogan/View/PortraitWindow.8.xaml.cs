@@ -1,4 +1,5 @@
 using Commonlib;
+using ControlLib;
 using NAudio.Wave;
 using Newtonsoft.Json;
 using Slogan.Model;

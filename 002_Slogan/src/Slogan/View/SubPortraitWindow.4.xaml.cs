@@ -4,6 +4,7 @@ namespace Slogan.View
     using Slogan.CommManager;
     using Slogan.Entity;
     using Slogan.Entity.Message;
+    using Slogan.Entity.Message.Filetrans;
     using Slogan.Entity.newUIMessage;
     using Slogan.Entity.OS13Message;
     using Slogan.View.GlobalArrange;
