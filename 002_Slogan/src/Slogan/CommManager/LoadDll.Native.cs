@@ -206,13 +206,6 @@ namespace Slogan.CommManager
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private delegate int CallbackType_MDDele(CallbackType_MD callBack);
 
-        /// <summary>
-        /// Named by the cast windows' drag code (using static); the native side hands no data
-        /// through it.
-        /// </summary>
-        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate void CSharpCallBackExDelegate();
-
         [UnmanagedFunctionPointer(CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
         private delegate void onDfmFileOpCallBack(int status, string file_path, string android_path);
 
