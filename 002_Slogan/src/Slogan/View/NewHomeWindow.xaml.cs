@@ -776,6 +776,9 @@ namespace Slogan.View
             Messenger.Default.Register<ShowNotLoginNotConnectViewMessage>(this, ShowNotLogin_NotConnectView_1);
 
             Messenger.Default.Register<object>(this, "StartMirror_131",StartMirror);
+            // The phone card, the notification list and the call pops ask for the cast with
+            // CastMessages; it goes on as the banner's cast request.
+            Messenger.Default.Register<CastMessages>(this, msg => Messenger.Default.Send<object>(null, MsgTokens.StartMirror_131));
             Messenger.Default.Register<NotifyLanguageChangedMessage>(this, LanguageChange);
 
             Messenger.Default.Register<GetLevelMessage>(this, GetLevelAct);
@@ -2271,6 +2274,8 @@ namespace Slogan.View
                     // Both success views set ConningState to Connected before swapping content.
                     // The views themselves are created once and reused on later connections.
                     ConstDefine.ConningState = ConnState.Connected;
+                    // A new phone card each time: it drops its registrations when it unloads.
+                    ConnectionSuccessWithLoginCtrl.phoneInfoHost.Content = new ShowPhoneInfoUserCtrl();
                     CastContent = ConnectionSuccessWithLoginCtrl;
                 }));
             }
@@ -2287,6 +2292,7 @@ namespace Slogan.View
                         ConnectSuccess = new NewConnectionSuccess();
                     }
                     ConstDefine.ConningState = ConnState.Connected;
+                    ConnectSuccess.phoneInfoHost.Content = new ShowPhoneInfoUserCtrl();
                     CastContent = ConnectSuccess;
                 }));
             }
