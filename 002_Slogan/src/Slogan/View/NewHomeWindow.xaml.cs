@@ -778,7 +778,7 @@ namespace Slogan.View
             Messenger.Default.Register<object>(this, "StartMirror_131",StartMirror);
             // The phone card, the notification list and the call pops ask for the cast with
             // CastMessages; it goes on as the banner's cast request.
-            Messenger.Default.Register<CastMessages>(this, msg => Messenger.Default.Send<object>(null, MsgTokens.StartMirror_131));
+            Messenger.Default.Register<CastMessages>(this, msg => Messenger.Default.Send<object>(null, "StartMirror_131"));
             Messenger.Default.Register<NotifyLanguageChangedMessage>(this, LanguageChange);
 
             Messenger.Default.Register<GetLevelMessage>(this, GetLevelAct);
