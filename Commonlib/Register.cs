@@ -18,8 +18,8 @@ namespace Commonlib
 
     /// <summary>
     /// Reads and writes the values of one key (SubKey under Domain). The product installs as a
-    /// 32-bit program (Program Files (x86)), so the 32-bit registry view is used: an earlier
-    /// install's Uninstall entry under WOW6432Node is found, and no second entry is written.
+    /// 32-bit program (Program Files (x86)), so its keys are in the 32-bit registry view (View): an
+    /// earlier install's Uninstall entry under WOW6432Node is found, and no second entry is written.
     /// </summary>
     public class Register
     {
@@ -36,6 +36,12 @@ namespace Commonlib
         public string SubKey { get; set; }
 
         public RegDomain Domain { get; set; }
+
+        /// <summary>
+        /// Registry64 for a key of Windows' own settings, which Windows reads in its native view (on
+        /// 32-bit Windows that is the 32-bit view).
+        /// </summary>
+        public RegistryView View { get; set; } = RegistryView.Registry32;
 
         /// <summary>
         /// Null when the key or the value does not exist.
@@ -86,10 +92,10 @@ namespace Commonlib
             }
         }
 
-        private static RegistryKey OpenBase(RegDomain domain)
+        private RegistryKey OpenBase(RegDomain domain)
         {
             RegistryHive hive = domain == RegDomain.LocalMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser;
-            return RegistryKey.OpenBaseKey(hive, RegistryView.Registry32);
+            return RegistryKey.OpenBaseKey(hive, View);
         }
     }
 }

@@ -59,7 +59,12 @@ namespace Commonlib
                 }
                 return currentLanguageName;
             }
-            set { currentLanguageName = value; }
+            set
+            {
+                currentLanguageName = value;
+                // The next lookup loads the table of the new language.
+                LanguageMethod.CurrentLanPath = "";
+            }
         }
 
         /// <summary>

@@ -58,7 +58,11 @@ namespace Cloud
         private readonly string _cert4Encrypt;
         private HttpListener _listener;
 
-        public long CertVersion { get; } = 1;
+        /// <summary>
+        /// Version of the certificates issued at start: the time they were issued, so that a restarted
+        /// stand-in's new certificates are newer than the ones a service stored.
+        /// </summary>
+        public long CertVersion { get; } = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
         /// <summary>
         /// Version of the base URLs that the config service hands out.

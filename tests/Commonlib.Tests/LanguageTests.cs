@@ -36,6 +36,15 @@ namespace Commonlib.Tests
         }
 
         [Fact]
+        public void LanguageSetAfterTheTableWasLoadedTakesEffect()
+        {
+            // The installer loads the table at start, then /lan sets the language.
+            TextIn("SimplifiedChinese", "Button_SetUp");
+            SystemInfoes.CurrentLanguageName = "English";
+            Assert.Equal("Install now", LANBETECMethod.GetLanguageText("Button_SetUp"));
+        }
+
+        [Fact]
         public void MissingKeyGivesEmptyText()
         {
             Assert.Equal("", TextIn("English", "NO_SUCH_KEY"));

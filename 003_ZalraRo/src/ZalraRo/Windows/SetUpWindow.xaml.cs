@@ -605,6 +605,7 @@ namespace ZalraRo.Windows
                 string SubKey = "SOFTWARE\\Microsoft\\PlayToReceiver\\";
                 re.SubKey = SubKey;
                 re.Domain = regdomain;
+                re.View = Microsoft.Win32.RegistryView.Registry64;
                 re.CreateSubKey(SubKey, re.Domain);
                 re.WriteRegeditKey("AutoEnabled", 0);
             }
