@@ -20,8 +20,11 @@ namespace Commonlib
 
         private static string DeriveKey()
         {
-            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "\\" + Environment.UserName));
-            return Convert.ToHexString(hash, 0, 16);
+            using (SHA256 sha = SHA256.Create())
+            {
+                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "\\" + Environment.UserName));
+                return BitConverter.ToString(hash, 0, 16).Replace("-", "");
+            }
         }
 
         /// <summary>
@@ -36,7 +39,10 @@ namespace Commonlib
                 aes.GenerateIV();
                 iv = Convert.ToBase64String(aes.IV);
                 byte[] data = Encoding.UTF8.GetBytes(plain);
-                return Convert.ToBase64String(aes.EncryptCbc(data, aes.IV));
+                using (ICryptoTransform encryptor = aes.CreateEncryptor())
+                {
+                    return Convert.ToBase64String(encryptor.TransformFinalBlock(data, 0, data.Length));
+                }
             }
         }
 
@@ -48,8 +54,12 @@ namespace Commonlib
             using (Aes aes = Aes.Create())
             {
                 aes.Key = Encoding.UTF8.GetBytes(key);
-                byte[] data = aes.DecryptCbc(Convert.FromBase64String(cipher.Trim()), Convert.FromBase64String(iv));
-                return Encoding.UTF8.GetString(data);
+                aes.IV = Convert.FromBase64String(iv);
+                byte[] data = Convert.FromBase64String(cipher.Trim());
+                using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                {
+                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, 0, data.Length));
+                }
             }
         }
 
@@ -58,7 +68,10 @@ namespace Commonlib
         /// </summary>
         public static string SHA256EncryptString(string text)
         {
-            return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+            using (SHA256 sha = SHA256.Create())
+            {
+                return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+            }
         }
     }
 }

@@ -82,7 +82,11 @@ namespace LanbetecUpdate
                     response.EnsureSuccessStatusCode();
                     File.WriteAllBytes(tempPath, response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
                 }
-                File.Move(tempPath, savePath, true);
+                if (File.Exists(savePath))
+                {
+                    File.Delete(savePath);
+                }
+                File.Move(tempPath, savePath);
                 return true;
             }
             catch (Exception ex)

@@ -1,5 +1,6 @@
 using log4net;
 using NAudio.CoreAudioApi;
+using NAudio.CoreAudioApi.Interfaces;
 using System;
 
 namespace Slogan
@@ -14,7 +15,7 @@ namespace Slogan
         private static readonly AudioDeviceHelper instance = new AudioDeviceHelper();
 
         private MMDeviceEnumerator enumerator;
-        private MMDeviceNotificationClient notificationClient;
+        private NotificationClient notificationClient;
 
         public static AudioDeviceHelper GetInstance()
         {
@@ -28,11 +29,8 @@ namespace Slogan
                 if (enumerator == null)
                 {
                     enumerator = new MMDeviceEnumerator();
-                    notificationClient = enumerator.CreateNotificationClient(false);
-                    notificationClient.DeviceStateChanged += (sender, e) => log.Info($"audio device {e.DeviceId} state: {e.NewState}");
-                    notificationClient.DeviceAdded += (sender, e) => log.Info($"audio device added: {e.DeviceId}");
-                    notificationClient.DeviceRemoved += (sender, e) => log.Info($"audio device removed: {e.DeviceId}");
-                    notificationClient.DefaultDeviceChanged += (sender, e) => log.Info($"default audio device ({e.Flow}, {e.Role}): {e.DeviceId}");
+                    notificationClient = new NotificationClient();
+                    enumerator.RegisterEndpointNotificationCallback(notificationClient);
                     log.Info("audio device watcher registered, output: " + ConstDefine.GetSoundCardType());
                 }
             }
@@ -48,7 +46,7 @@ namespace Slogan
             {
                 if (enumerator != null)
                 {
-                    notificationClient.Dispose();
+                    enumerator.UnregisterEndpointNotificationCallback(notificationClient);
                     notificationClient = null;
                     enumerator.Dispose();
                     enumerator = null;
@@ -57,6 +55,36 @@ namespace Slogan
             catch (Exception ex)
             {
                 log.Error("UnRegisterDeviceWatcher error: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Logs each endpoint change that Windows reports.
+        /// </summary>
+        private class NotificationClient : IMMNotificationClient
+        {
+            public void OnDeviceStateChanged(string deviceId, DeviceState newState)
+            {
+                log.Info($"audio device {deviceId} state: {newState}");
+            }
+
+            public void OnDeviceAdded(string pwstrDeviceId)
+            {
+                log.Info($"audio device added: {pwstrDeviceId}");
+            }
+
+            public void OnDeviceRemoved(string deviceId)
+            {
+                log.Info($"audio device removed: {deviceId}");
+            }
+
+            public void OnDefaultDeviceChanged(DataFlow flow, Role role, string defaultDeviceId)
+            {
+                log.Info($"default audio device ({flow}, {role}): {defaultDeviceId}");
+            }
+
+            public void OnPropertyValueChanged(string pwstrDeviceId, PropertyKey key)
+            {
             }
         }
     }

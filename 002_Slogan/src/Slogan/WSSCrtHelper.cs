@@ -15,7 +15,10 @@ namespace Slogan
         /// </summary>
         public static byte[] GetCRTI(string name)
         {
-            return SHA256.HashData(Encoding.UTF8.GetBytes(name ?? ""));
+            using (SHA256 sha = SHA256.Create())
+            {
+                return sha.ComputeHash(Encoding.UTF8.GetBytes(name ?? ""));
+            }
         }
     }
 }

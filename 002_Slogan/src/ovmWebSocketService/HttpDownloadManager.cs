@@ -70,7 +70,7 @@ namespace ovmWebSocketService
                 using (HttpResponseMessage response = await http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, source.Token))
                 {
                     response.EnsureSuccessStatusCode();
-                    using (Stream input = await response.Content.ReadAsStreamAsync(source.Token))
+                    using (Stream input = await response.Content.ReadAsStreamAsync())
                     using (FileStream output = File.Create(target))
                     {
                         byte[] buffer = new byte[64 * 1024];

@@ -439,7 +439,7 @@ namespace Slogan.CommManager
             if (lastIsLAN_Connect && !ConstDefine.IsLAN_Connect)
             {
                 log.Debug("LAN accessory disconnected ,invoke ONetDetailLANInfoNotify callback.");
-                onONetDetailLANInfoNotify(IntPtr.Zero, false, 0);
+                onONetDetailLANInfoNotify(IntPtr.Zero, false, IntPtr.Zero);
             }
             // Callbacks that repeat the same Wi-Fi/BT pair stop here, so connect messages,
             // statistics and business init run once per real change.

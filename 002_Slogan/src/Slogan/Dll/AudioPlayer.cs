@@ -20,14 +20,14 @@ namespace Slogan.Dll
     }
 
     /// <summary>
-    /// Plays PCM through the Windows audio output (NAudio WaveOut) from a buffer that
+    /// Plays PCM through the Windows audio output (NAudio WaveOutEvent) from a buffer that
     /// Play appends to.
     /// </summary>
     public class AudioPlayer : IAudioPlayer
     {
         private readonly object lockObj = new object();
         private readonly BufferedWaveProvider buffer;
-        private readonly WaveOut output;
+        private readonly WaveOutEvent output;
         private AAC aac;
 
         public AudioPlayer(uint sampleRate, int bitsPerSample = 16, int channels = 2, int deviceNumber = -1)
@@ -36,7 +36,7 @@ namespace Slogan.Dll
             {
                 DiscardOnBufferOverflow = true
             };
-            output = new WaveOut { DeviceNumber = deviceNumber };
+            output = new WaveOutEvent { DeviceNumber = deviceNumber };
             output.Init(buffer);
             output.Play();
         }

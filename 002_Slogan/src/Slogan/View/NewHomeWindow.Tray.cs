@@ -41,7 +41,7 @@ namespace Slogan.View
             menu.Items.Add(trayExitItem);
 
             notifyIcon = new Forms.NotifyIcon();
-            notifyIcon.Icon = System.Drawing.Icon.ExtractAssociatedIcon(Environment.ProcessPath);
+            notifyIcon.Icon = System.Drawing.Icon.ExtractAssociatedIcon(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             notifyIcon.ContextMenuStrip = menu;
             notifyIcon.MouseClick += (s, e) =>
             {

@@ -1,6 +1,11 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.Utilities.Encoders;
 
 namespace CommonData.Entity
 {
@@ -15,19 +20,22 @@ namespace CommonData.Entity
         /// </summary>
         public static string RSAEncrypt2(string publicKeyHex, string content)
         {
-            byte[] key = Convert.FromHexString(publicKeyHex);
+            byte[] key = Hex.Decode(publicKeyHex);
+            RsaKeyParameters publicKey;
+            try
+            {
+                publicKey = (RsaKeyParameters)PublicKeyFactory.CreateKey(key);
+            }
+            catch (Exception)
+            {
+                RsaPublicKeyStructure bare = RsaPublicKeyStructure.GetInstance(Asn1Object.FromByteArray(key));
+                publicKey = new RsaKeyParameters(false, bare.Modulus, bare.PublicExponent);
+            }
             using (RSA rsa = RSA.Create())
             {
-                try
-                {
-                    rsa.ImportSubjectPublicKeyInfo(key, out _);
-                }
-                catch (CryptographicException)
-                {
-                    rsa.ImportRSAPublicKey(key, out _);
-                }
+                rsa.ImportParameters(DotNetUtilities.ToRSAParameters(publicKey));
                 byte[] encrypted = rsa.Encrypt(Encoding.UTF8.GetBytes(content), RSAEncryptionPadding.Pkcs1);
-                return Convert.ToHexString(encrypted);
+                return BitConverter.ToString(encrypted).Replace("-", "");
             }
         }
     }
