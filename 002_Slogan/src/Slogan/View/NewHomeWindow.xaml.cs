@@ -635,6 +635,8 @@ namespace Slogan.View
             MenuBarItems.Add(new MenuBarItem() { Key = MENU_SETTING, Title = LANBETECMethod.GetLanguageText("OS130OSHARESTRING_0081"), Icon = null, Visibility = Visibility.Collapsed });
 
             txtLogo.Text = LANBETECMethod.GetLanguageText("HOME_TOOLTIP_TITILT");
+            // A second start finds the running window by this title (App.Report).
+            Title = txtLogo.Text;
 
             // When VerArea is 1 there is no login card setup, and the connection view is rebuilt
             // instead. A language change, which calls this method again, therefore rechecks the
