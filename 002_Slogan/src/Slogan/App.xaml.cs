@@ -1063,6 +1063,8 @@ namespace Slogan
             {
                 // Starts the ICDF/OAF service (CS_API_ICDF_OAF_Init) that App_Exit ends, the
                 // heartbeat to the phone, and the restart of the websocket when the library asks.
+                // The restart is a closure over siginature, which the Messenger would hold only
+                // weakly; keepTargetAlive (true) keeps it for the life of the application.
                 CommManager.LoadDll.GetInstance().Initdll();
                 StartHeartThread();
                 Messenger.Default.Register<RestartWebSocketMessage>(this, msg =>
@@ -1070,7 +1072,7 @@ namespace Slogan
                     log.Info("RestartWebSocket!");
                     CommManager.LoadDll.GetInstance().StopWebSocket();
                     CommManager.LoadDll.GetInstance().CS_API_StartWebSocket(ConstDefine.CurrentPort, siginature, 7, 6);
-                });
+                }, true);
                 log.Info("CheckService!");
                 // Clears leftover service processes before sylaraConnService is started again.
                 CheckService();
