@@ -1368,6 +1368,11 @@ namespace Slogan.View
                 // Notification and clipboard setup run only when the message asks for them. The
                 // device id is requested every time.
                 RegIcdfNotification();
+                // With the phone's info (its calls) come the call audio's callbacks, each
+                // registered once, so that a call's sound plays on the PC.
+                LoadDll.GetInstance().RegistInitPlayerCallback();
+                LoadDll.GetInstance().RegistClosePlayerCallback();
+                LoadDll.GetInstance().RegistGetPcPcmInfoData();
             }
             if (obj.IsNeedRegClipBoard)
             {
@@ -2607,11 +2612,13 @@ namespace Slogan.View
             {
                 Thread th = new Thread(new ThreadStart(() =>
                 {
-                    // All phone notifications are cancelled before the notification reader starts
-                    // on its own thread. RegisterGetPhoneInfo runs on the calling thread either
-                    // way.
+                    // All phone notifications are cancelled before the readers of added, removed
+                    // and re-ranked notifications start on their own thread. RegisterGetPhoneInfo
+                    // runs on the calling thread either way.
                     LoadDll.CS_API_CancleAllNotify();
                     LoadDll.GetInstance().ReadNotiFaction();
+                    LoadDll.GetInstance().ReadDelNotiFaction();
+                    LoadDll.GetInstance().ReadUpdateRanking();
                     log.Info("通知连接通道开启");
                 }));
                 th.Start();
