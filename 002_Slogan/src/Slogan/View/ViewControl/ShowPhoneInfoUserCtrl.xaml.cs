@@ -196,6 +196,12 @@ namespace Slogan.View.ViewControl
         {
             //清除消息集合
             NoticeMessage.Children.Clear();
+            // What the phone reported before the card was loaded (LoadDll keeps it in Global).
+            PhoneName = Global.PhoneName;
+            if (!string.IsNullOrEmpty(Global.Powerinfo))
+            {
+                PowerinfoDisalog(new PowerinfoMessages() { Powerinfo = Global.Powerinfo });
+            }
             //写入配置文件
             Messenger.Default.Send(new SaveConMessage() { Issave = Global.IsSavaPhoneInfo });
             log.Debug("Messenger.Default.Send<SaveConMessage>(new SaveConMessage() "+ Global.IsSavaPhoneInfo.ToString());
