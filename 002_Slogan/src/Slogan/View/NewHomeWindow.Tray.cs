@@ -26,7 +26,13 @@ namespace Slogan.View
         private Forms.ToolStripMenuItem trayExitItem;
 
         /// <summary>
-        /// Shows the tray icon and takes CloseDialogMessage, the request to end the program.
+        /// Whether the phone is connected, as the last IconChangeMessage said.
+        /// </summary>
+        private bool trayConnected;
+
+        /// <summary>
+        /// Shows the tray icon, its tip following IconChangeMessage, and takes CloseDialogMessage,
+        /// the request to end the program.
         /// </summary>
         private void InitTray()
         {
@@ -55,6 +61,11 @@ namespace Slogan.View
 
             Messenger.Default.Register<CloseDialogMessage>(this, CloseDialogAct);
             Messenger.Default.Register<NotifyLanguageChangedMessage>(this, msg => Dispatcher.Invoke(new Action(SetTrayText)));
+            Messenger.Default.Register<IconChangeMessage>(this, msg =>
+            {
+                trayConnected = msg.IsConnect;
+                Dispatcher.BeginInvoke(new Action(SetTrayText));
+            });
         }
 
         private void SetTrayText()
@@ -63,7 +74,8 @@ namespace Slogan.View
             {
                 return;
             }
-            string title = LANBETECMethod.GetLanguageText("HOME_TOOLTIP_TITILT");
+            string title = LANBETECMethod.GetLanguageText("HOME_TOOLTIP_TITILT") + " - "
+                + LANBETECMethod.GetLanguageText(trayConnected ? "CONNOK_USER_CENT" : "CBUC_BREAK_INFO");
             // The tray shows at most 127 characters of the tip.
             notifyIcon.Text = title.Length > 127 ? title.Substring(0, 127) : title;
             trayExitItem.Text = LANBETECMethod.GetLanguageText("HOME_MENU_EIXT");
