@@ -76,8 +76,8 @@ namespace Slogan.View
             }
             string title = LANBETECMethod.GetLanguageText("HOME_TOOLTIP_TITILT") + " - "
                 + LANBETECMethod.GetLanguageText(trayConnected ? "CONNOK_USER_CENT" : "CBUC_BREAK_INFO");
-            // The tray shows at most 127 characters of the tip.
-            notifyIcon.Text = title.Length > 127 ? title.Substring(0, 127) : title;
+            // On .NET Framework the tray tip takes at most 63 characters (a longer one throws).
+            notifyIcon.Text = title.Length > 63 ? title.Substring(0, 63) : title;
             trayExitItem.Text = LANBETECMethod.GetLanguageText("HOME_MENU_EIXT");
         }
 
