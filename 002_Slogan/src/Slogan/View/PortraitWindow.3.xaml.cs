@@ -510,8 +510,8 @@ namespace Slogan.View
         double dpixishu;
         private bool firstscrennstate = false;
         private System.Windows.Forms.Timer timerBar = null;
-        private int TopHight;
-        private int bottomHeight;
+        private int TopHight = 28;
+        private int bottomHeight = 48;
         private int rotationtype;
         private string MaskToken;
         private CommSynergy CurrentObj;
@@ -1178,7 +1178,7 @@ namespace Slogan.View
         private bool CurrentClosed = false;
 
         private bool IsWaitStartMirror;
-        private object startMirrorLocker;
+        private object startMirrorLocker = new object();
 
         private ResizeWindow resizeW;
 
@@ -1298,14 +1298,14 @@ namespace Slogan.View
         /// <summary>
         /// 默认的初始宽度，用于和当前默认初始宽度对比
         /// </summary>
-        double defaultW;
+        double defaultW = 1080;
         double _maxTop;
         double _maxLeft;
         double _minTop;
         double _minLeft;
 
-        double defaultS;//默认初始化比例，一般为0.7
-        double s, h;//屏的高/窗口高
+        double defaultS = 0.7;//默认初始化比例，一般为0.7
+        double s = 0.7, h = 0.7;//屏的高/窗口高
 
         #region bt connect
         private DateTime btLastTipTime;

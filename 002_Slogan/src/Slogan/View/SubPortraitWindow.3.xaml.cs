@@ -67,8 +67,8 @@ namespace Slogan.View
 		private double _maxLeft;
 		private double _minTop;
 		private double _minLeft;
-		private double s;
-		private double h;
+		private double s = 0.7;
+		private double h = 0.7;
 		private EffectOwnerWindow effectOwner;
 		public DateTime OpenTime;
 		private object ffplayLocker = new object();
