@@ -11,7 +11,6 @@ namespace Commonlib
         Connecting,
         Conning,
         Connected,
-        ConnOK,
         ConnTimeOut,
         CastConnected,
         CONN_START,
@@ -21,20 +20,15 @@ namespace Commonlib
         conned,
         connected,
         RESUMING,
-        PCRWCS_CONNECTED,
         Connectted,
         Conn_QRCodeSure,
         CONN_IDLE,
-        CONNECTED,
         BT_CONN_REMEBER_DEVICE,
         BT_CONN_AUTO_RECONNECT,
         ALERT,
         wifi,
         sleep,
         retryTimeoutDisconnect,
-        comm,
-        casting,
-        Working,
         WifiReconning,
         Welcome,
         WORKING,
@@ -44,20 +38,14 @@ namespace Commonlib
         Unconnected,
         SbIntelscreen,
         PipeConn,
-        PhoneScreenThenUSBOrWifi,
-        PCWLAN,
         PCRWCS_VERIFIED,
         PCRWCS_PAIRING,
         PCRWCS_PAIRED,
-        PCRWCS_DISCONNECTING,
-        PCRWCS_CONNECTING,
         OnLine,
-        Ok,
         Oaf_Connected,
         Mirror_finish,
         HiQRDisconnect,
         HiQRConnecting,
-        HeyCasting,
         Finished,
         FindmatchOAF,
         FindmatchAPK,
@@ -75,18 +63,35 @@ namespace Commonlib
         Conn_QRCode,
         Conn_AcceptConnect,
         ConnREADY,
-        Castting,
-        Casting,
         Cancel,
         CS_BREAK_RECONNING,
         CONN_DISCONNECTED,
         CONN_BREAK,
-        CONNECTING,
         BtConnecting,
         Break_connected,
         BT_RESPONSE,
         BT_PAIRED,
-        BT_HID
+        BT_HID,
+
+        // Names the code reads for a state that it sets under another name. The phone is
+        // connected: set as Connected, and as ConnOK when the phone card shows; casting, drops
+        // and touches happen in that state. The link's connect states are set as Connecting,
+        // Connected and Disconnecting. Working is the WORKING of the older connected view.
+        ConnOK = Connected,
+        Ok = ConnOK,
+        CONNECTED = Connected,
+        PCRWCS_CONNECTED = Connected,
+        PCWLAN = Connected,
+        PhoneScreenThenUSBOrWifi = Connected,
+        comm = Connected,
+        casting = Connected,
+        Castting = Connected,
+        Casting = Connected,
+        HeyCasting = Connected,
+        CONNECTING = Connecting,
+        PCRWCS_CONNECTING = Connecting,
+        PCRWCS_DISCONNECTING = Disconnecting,
+        Working = WORKING
     }
 
     /// <summary>
@@ -114,14 +119,16 @@ namespace Commonlib
 
     /// <summary>
     /// State of the phone's screen, as the phone names it in its screen_state info (parsed by
-    /// name).
+    /// name). The mirroring windows keep it as a number and read 0 as a screen that is off or
+    /// dark (no input goes to the phone) and 2 as one that is on: the cast window names these
+    /// screen_off/screen_on, the sub-window Black_screen/Bright_screen.
     /// </summary>
     public enum screen_state
     {
-        screen_on,
-        screen_off,
-        Bright_screen,
-        Black_screen,
+        screen_off = 0,
+        Black_screen = 0,
+        screen_on = 2,
+        Bright_screen = 2,
         strict_screen_encryption,
         screen_report,
         SN_SCREEN_STATE_FULL,

@@ -21,8 +21,8 @@ namespace Slogan.View
     }
 
     /// <summary>
-    /// Values of ConstDefine.OAFPairType: 0 is a phone joined without wireless pairing (by cable
-    /// or broadcast).
+    /// Values of ConstDefine.OAFPairType (the phone's verStatus: 0 P2P, 1 Bluetooth, -1 not
+    /// paired): with 0 the cast window uses the phone's link as it is and starts no P2P connect.
     /// </summary>
     public static class OAFPairType
     {

@@ -68,8 +68,8 @@ namespace Slogan.View
             Messenger.Default.Register<TipShowSrcIconMessage>(this, new Action<TipShowSrcIconMessage>(this.ShowLauncherTip));
             Messenger.Default.Register<CommonNoParamMessage>(this, CommonMVVMToken.InitDFM, new Action<CommonNoParamMessage>(this.ReStartInitDfm));
             Messenger.Default.Register<SubWindowClosedMsg>(this, new Action<SubWindowClosedMsg>(this.OnSubPortraitWindowClosed));
-            // StartMirror and P2P-conflict messages are subscribed only for wireless pairing not
-            // set up by QR. In USB-only or QR mode this window never receives them.
+            // StartMirror and P2P-conflict messages are subscribed only when the cast connects P2P
+            // itself. With pair type 0 (P2P) or QR this window never receives them.
             if (ConstDefine.OAFPairType != OAFPairType.UsbOnly && !ConstDefine.ConnectByQR)
             {
                 Messenger.Default.Register<StartMirrorMessage>(this, new Action<StartMirrorMessage>(this.ReceivedStartMirrorMessage));
