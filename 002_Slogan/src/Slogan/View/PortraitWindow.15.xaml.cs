@@ -50,7 +50,8 @@ namespace Slogan.View
             Messenger.Default.Register<BeginDoubleAnimMessage>(this, new Action<BeginDoubleAnimMessage>(this.BeginDoubleAnimMessageAct));
             Messenger.Default.Register<GetRotationMessage>(this, new Action<GetRotationMessage>(this.ShowGetRotationMessage));
             Messenger.Default.Register<VirtualNavigationMessage>(this, new Action<VirtualNavigationMessage>(this.ShowVirtualNavigationMessageThread));
-            Messenger.Default.Register<FilePreviewMessage>(this, "DragPhone", new Action<FilePreviewMessage>(this.FilePreviewDialog));
+            // Sent on the native library's thread; the window is read on its own, as in SubPortraitWindow.
+            Messenger.Default.Register<FilePreviewMessage>(this, "DragPhone", new Action<FilePreviewMessage>(m => this.Dispatcher.BeginInvoke(new Action(() => this.FilePreviewDialog(m)))));
             Messenger.Default.Register<ShowErrorInfoMessage4Cast>(this, new Action<ShowErrorInfoMessage4Cast>(this.ShowErrorInfoMsg));
             Messenger.Default.Register<DoubleAnimMessage>(this, new Action<DoubleAnimMessage>(this.DoubleAnimMessageAct));
             Messenger.Default.Register<AllDropStateMessage>(this, new Action<AllDropStateMessage>(this.ChangeDropState));
