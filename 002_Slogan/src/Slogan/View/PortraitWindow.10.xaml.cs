@@ -10,7 +10,6 @@ using Slogan.Entity;
 using Slogan.Entity.FileTranMessages;
 using Slogan.Entity.Message;
 using Slogan.Entity.newUIMessage;
-using Slogan.Entity.Context;
 using Slogan.Model;
 using Slogan.Model.FileTranInfo;
 using Slogan.View;
@@ -321,44 +320,17 @@ namespace Slogan.View {
 					// the local path list at index 1; any other shape throws here.
 					List<FilesContentFormPhone> FS = (((sender as ListView).Tag as object[])[0] as List<Slogan.Model.FileTranInfo.FilesContentFormPhone>);
 					List<string> paths = (((sender as ListView).Tag as object[])[1] as List<string>);
-					// i is never changed, so the DFM send starts from 0 and a user cancel deletes
-					// only paths[0].
+					// i is never changed, so the read starts from 0 and a user cancel deletes only
+					// paths[0].
 					int i = 0;
-					if (!ConstDefine.IsSupportDFM)
-					{//WIN7 非升级模式下采用旧的DFM文件传输方式
-						// OLE drag and drop can only start on an STA thread, hence the dedicated
-						// thread with its apartment set before Start.
-						Thread dragthread = new Thread(() =>
-						{
-							List<string> allFileNames = new List<string>();
-							allFileNames.AddRange(paths);
-							TempFileDataLanbetecObject virtualFileDataObject = VirtualFileDataObject.CreateFileDataObject(
-								allFileNames.ToArray());
-							virtualFileDataObject.SetData(DataFormats.FileDrop, true, paths.ToArray());
-							try
-							{
-								DoDragDropOrClipboardSetDataObject(
-									this,
-									virtualFileDataObject,
-									DragDropEffects.Copy);
-							}
-							finally
-							{
-							}
-						});
-						dragthread.SetApartmentState(ApartmentState.STA);
-						dragthread.Start();
-					}
-					else
-					{//使用DFM模式發送文件到外部程序
-						Task task = Task.Run(() =>
-						{
-							SendFileToLanbeTecApp(FS, i);
-						});
-					}
-				
-					// Polls on the UI thread every 50 ms until ConstDefine.IsDrog is cleared
-					// elsewhere. This handler and the window's input stay blocked until then, and
+					Task task = Task.Run(() =>
+					{
+						SendFileToLanbeTecApp(FS, i);
+					});
+
+					// Polls on the UI thread every 50 ms until ConstDefine.IsDrog is cleared, when
+					// the read ends or is cancelled. The drop, which copies the placeholders, waits
+					// for it; this handler and the window's input stay blocked until then, and
 					// UpdateLayout forces layout passes meanwhile.
 					while (ConstDefine.IsDrog)
 					{ 
@@ -392,41 +364,37 @@ namespace Slogan.View {
 			}
 		}
 		/// <summary>
-		/// DFM mode: hands the phone's files to the drag mask one at a time, from index i on. Each
-		/// is posted under MaskToken with its CheckboxStates entry set, and the next one follows
-		/// once the entry is cleared (the file is written) or the file fails; a user cancel or the
-		/// end of the drag stops the loop.
+		/// The drag out of the window (newDrag not 2): while Lv_QueryContinueDrag holds the drop,
+		/// reads the phone's files, from index i on, with ReadFileV3Info into their placeholders in
+		/// the temp folder (one that already holds the whole file is kept), each shown on the drag
+		/// mask. The drop then copies them whole to where the user let go. A cancel stops the reading;
+		/// the drag ends (IsDrog false) when it returns.
 		/// </summary>
 		private void SendFileToLanbeTecApp(List<FilesContentFormPhone> FS, int i)
 		{
-			while (ConstDefine.IsDrog && i < FS.Count)
+			string outFileTag = Path.Combine(Path.GetTempPath(), "TempDirectory");
+			for (; i < FS.Count && !ConstDefine.DragCancelByUser; i++)
 			{
-				if (ConstDefine.DragCancelByUser)
+				string path = ResolveTempFilePath(outFileTag, FS[i].fileName);
+				if (path == null || FS[i].fileSize <= 0 || (File.Exists(path) && new System.IO.FileInfo(path).Length == FS[i].fileSize))
 				{
-					break;
+					continue;
 				}
-				ConstDefine.CurrentFile.CheckboxStates[i] = true;
-				Messenger.Default.Send(FS[i], MaskToken);
-				while (ConstDefine.CurrentFile.CheckboxStates[i])
+				Slogan.CommManager.PosMessageArgs posinfo = new Slogan.CommManager.PosMessageArgs() { arg1 = "F003", arg2 = Convert.ToBase64String(Encoding.UTF8.GetBytes(path)), arg3 = FS[i].fileSize.ToString() };
+				Messenger.Default.Send(new DragMaskMessage() { UpdateMessageInfo = posinfo }, this.MaskToken);
+				LoadDll.GetInstance().SendStartDragFile();
+				using (FileStream stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read | FileShare.Write | FileShare.Delete))
 				{
-					if (ConstDefine.DragCancelByUser || ConstDefine.CurrentFile.IsError)
-					{
-						try
-						{
-							ConstDefine.CurrentFile.TargetStream.Close();
-							ConstDefine.CurrentFile.TargetStream.Dispose();
-							ConstDefine.CurrentFile.TargetStream = null;
-						}
-						catch
-						{
-						}
-						ConstDefine.CurrentFile.CheckboxStates[i] = false;
-						break;
-					}
-					Thread.Sleep(50);
+					stream.SetLength(0);
+					ConstDefine.CurrentFile = new DragFileInfo() { fileSize = FS[i].fileSize, fileName = FS[i].fileName, TargetStream = stream, CurrentActionReulst = new ActionResult() };
+					Slogan.CommManager.MessageIntefaces.FileInfo fileInfo = new Slogan.CommManager.MessageIntefaces.FileInfo() { Length = FS[i].fileSize, Uri = FS[i].fileUri };
+					ConstDefine.IsDrogTransfing = true;
+					LoadDll.GetInstance().ReadFileV3Info(fileInfo.ToByteArray(), fileInfo.Length);
+					ConstDefine.IsDrogTransfing = false;
+					ConstDefine.CurrentFile = null;
 				}
-				i++;
 			}
+			ConstDefine.IsDrog = false;
 		}
 
 		/// <summary>
