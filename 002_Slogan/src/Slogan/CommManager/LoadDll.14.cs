@@ -453,6 +453,53 @@ namespace Slogan.CommManager
         }
 
         /// <summary>
+        /// Hands the library the callback through which it reports the files the phone writes to
+        /// this PC; the delegate is kept for the session like the other transfer callbacks.
+        /// </summary>
+        public bool GetPhoneWriteFile2PC()
+        {
+            try
+            {
+                if (GetPhoneWriteFile2PCcb == null)
+                {
+                    GetPhoneWriteFile2PCcb = CS_API_GetPhoneWriteFile2PCMethond;
+                }
+                int ret = CS_API_GetPhoneWriteFile2PC(GetPhoneWriteFile2PCcb);
+                log.Debug("CS_API_GetPhoneWriteFile2PC return->" + ret);
+                return ret == 0;
+            }
+            catch (Exception ex)
+            {
+                log.Error("GetPhoneWriteFile2PC error:" + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// A report of a file the phone writes to this PC: info describes the file (its FileData:
+        /// name, size, phone Uri, flag) and length is the number of its bytes in this report,
+        /// counted in the receive state until the phone transfer window, at the end of the file,
+        /// starts it again (ResetReceiveLength). The report goes to that window.
+        /// </summary>
+        private void CS_API_GetPhoneWriteFile2PCMethond(FileTran.FileDataRedef data)
+        {
+            try
+            {
+                BufferLength += data.length;
+                Messenger.Default.Send(new GetPhoneWriteFileMessage()
+                {
+                    FileData = JsonHelper.DeserializeJsonToObject<FileData>(data.info),
+                    ReceiveLen = BufferLength,
+                    IsPhonetoPC = true
+                }, FiletransPhoneWindow.PhoneToekn);
+            }
+            catch (Exception ex)
+            {
+                log.Error("CS_API_GetPhoneWriteFile2PCMethond error:" + ex.Message);
+            }
+        }
+
+        /// <summary>
         /// Prepares the receiving of the file the phone asked the PC to open: the receive state
         /// starts again.
         /// </summary>

@@ -258,6 +258,9 @@ namespace Slogan.CommManager
         [DllImport("HeySynergyFun.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int CS_API_ICDF_File_DisConnect();
 
+        [DllImport("HeySynergyFun.dll", CallingConvention = CallingConvention.Cdecl)]
+        private static extern int CS_API_GetPhoneWriteFile2PC(CS_API_GetPhoneWriteFile2PCCallBack callback);
+
         #endregion  会议文件互传服务回调
 
         public bool InitAccountInfo()
