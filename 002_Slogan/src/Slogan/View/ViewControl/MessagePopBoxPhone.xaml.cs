@@ -431,7 +431,6 @@ namespace Slogan.View.ViewControl
             if (!IsDownKey(sender))
                 return;
             Messenger.Default.Send<CastMessages>(new CastMessages());
-            Messenger.Default.Send<ShowNewUIMessage>(new ShowNewUIMessage());
             Messenger.Default.Send<object>(new object(), "SetForegroundWindow");
         }
 
@@ -449,7 +448,6 @@ namespace Slogan.View.ViewControl
             if (ConfigDataInfoHelper.IsPhoneCallPrivacyAskAgain())
             {
                 Messenger.Default.Send<CastMessages>(new CastMessages());
-                Messenger.Default.Send<ShowNewUIMessage>(new ShowNewUIMessage());
                 Messenger.Default.Send<object>(new object(), "SetForegroundWindow");
                 if (SupportMicAndPlayer)
                 {

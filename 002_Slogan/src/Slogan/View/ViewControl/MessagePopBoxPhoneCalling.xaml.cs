@@ -944,7 +944,6 @@ namespace Slogan.View.ViewControl
             try
             {
                 Messenger.Default.Send<CastMessages>(new CastMessages());
-                Messenger.Default.Send<ShowNewUIMessage>(new ShowNewUIMessage());
                 Messenger.Default.Send<object>(new object(), "SetForegroundWindow");
             }
             catch { }
