@@ -50,7 +50,8 @@ namespace Slogan.View
             Messenger.Default.Register<BeginDoubleAnimMessage>(this, new Action<BeginDoubleAnimMessage>(this.BeginDoubleAnimMessageAct));
             Messenger.Default.Register<GetRotationMessage>(this, new Action<GetRotationMessage>(this.ShowGetRotationMessage));
             Messenger.Default.Register<VirtualNavigationMessage>(this, new Action<VirtualNavigationMessage>(this.ShowVirtualNavigationMessageThread));
-            Messenger.Default.Register<FilePreviewMessage>(this, "DragPhone", new Action<FilePreviewMessage>(this.FilePreviewDialog));
+            // Sent on the native library's thread; the window is read on its own, as in SubPortraitWindow.
+            Messenger.Default.Register<FilePreviewMessage>(this, "DragPhone", new Action<FilePreviewMessage>(m => this.Dispatcher.BeginInvoke(new Action(() => this.FilePreviewDialog(m)))));
             Messenger.Default.Register<ShowErrorInfoMessage4Cast>(this, new Action<ShowErrorInfoMessage4Cast>(this.ShowErrorInfoMsg));
             Messenger.Default.Register<DoubleAnimMessage>(this, new Action<DoubleAnimMessage>(this.DoubleAnimMessageAct));
             Messenger.Default.Register<AllDropStateMessage>(this, new Action<AllDropStateMessage>(this.ChangeDropState));
@@ -68,8 +69,8 @@ namespace Slogan.View
             Messenger.Default.Register<TipShowSrcIconMessage>(this, new Action<TipShowSrcIconMessage>(this.ShowLauncherTip));
             Messenger.Default.Register<CommonNoParamMessage>(this, CommonMVVMToken.InitDFM, new Action<CommonNoParamMessage>(this.ReStartInitDfm));
             Messenger.Default.Register<SubWindowClosedMsg>(this, new Action<SubWindowClosedMsg>(this.OnSubPortraitWindowClosed));
-            // StartMirror and P2P-conflict messages are subscribed only for wireless pairing not
-            // set up by QR. In USB-only or QR mode this window never receives them.
+            // StartMirror and P2P-conflict messages are subscribed only when the cast connects P2P
+            // itself. With pair type 0 (P2P) or QR this window never receives them.
             if (ConstDefine.OAFPairType != OAFPairType.UsbOnly && !ConstDefine.ConnectByQR)
             {
                 Messenger.Default.Register<StartMirrorMessage>(this, new Action<StartMirrorMessage>(this.ReceivedStartMirrorMessage));
