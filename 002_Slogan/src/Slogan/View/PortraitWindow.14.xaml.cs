@@ -177,6 +177,8 @@ namespace Slogan.View
 			TopGrid.Children.Add(LeftTip);
 
 			ImMin = new Image();
+			// The title-bar images start as their mouse-leave handlers set them, so that they have a size and take the mouse.
+			ImMin.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + AppConfigDefined.ThemeName + "images/CastMin.png"));
 			MinWin = new Grid();
 			MinWin.Children.Add(ImMin);
 			MinWin.MouseLeftButtonDown += ImMin_MouseLeftButtonDown;
@@ -187,6 +189,7 @@ namespace Slogan.View
 			TopGrid.Children.Add(MinWin);
 
 			Immax = new Image();
+			Immax.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + AppConfigDefined.ThemeName + "images/CastMax.png"));
 			MaxWin = new Grid();
 			MaxWin.Children.Add(Immax);
 			MaxWin.MouseLeftButtonDown += Immax_MouseLeftButtonDown;
@@ -197,6 +200,7 @@ namespace Slogan.View
 			TopGrid.Children.Add(MaxWin);
 
 			ImColse = new Image();
+			ImColse.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + AppConfigDefined.ThemeName + "images/CastColse.png"));
 			GrColse = new Grid();
 			GrColse.Children.Add(ImColse);
 			GrColse.MouseLeftButtonDown += ImColse_MouseLeftButtonDown;
@@ -249,7 +253,8 @@ namespace Slogan.View
 		/// </summary>
 		private static Grid CreateNavButton(Image image, MouseButtonEventHandler down, MouseButtonEventHandler up, MouseEventHandler enter, MouseEventHandler leave)
 		{
-			Grid grid = new Grid();
+			// Transparent, as the mouse-leave handler sets it, so that the cell takes the mouse from the start.
+			Grid grid = new Grid() { Background = System.Windows.Media.Brushes.Transparent };
 			grid.Children.Add(image);
 			grid.MouseLeftButtonDown += down;
 			grid.MouseLeftButtonUp += up;

@@ -653,16 +653,20 @@ namespace Slogan.View
             AddColumn(TopMenuInTopGrid, TopMenuInTxtAppName, new GridLength(1, GridUnitType.Star));
             TopMenuInMinWin = new Grid();
             TopMenuInImMin = new System.Windows.Controls.Image();
+            // The title-bar images start as their mouse-leave handlers set them, so that they have a size and take the mouse.
+            TopMenuInImMin.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + Commonlib.AppConfigDefined.ThemeName + "images/CastMin.png"));
             TopMenuInMinWin.Children.Add(TopMenuInImMin);
             HookMinWin(TopMenuInMinWin);
             AddColumn(TopMenuInTopGrid, TopMenuInMinWin, GridLength.Auto);
             TopMenuInMaxWin = new Grid();
             TopMenuInImmax = new System.Windows.Controls.Image();
+            TopMenuInImmax.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + Commonlib.AppConfigDefined.ThemeName + "images/CastMax.png"));
             TopMenuInMaxWin.Children.Add(TopMenuInImmax);
             HookMaxWin(TopMenuInMaxWin);
             AddColumn(TopMenuInTopGrid, TopMenuInMaxWin, GridLength.Auto);
             TopMenuInGrColse = new Grid();
             TopMenuInImColse = new System.Windows.Controls.Image();
+            TopMenuInImColse.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + Commonlib.AppConfigDefined.ThemeName + "images/CastColse.png"));
             TopMenuInGrColse.Children.Add(TopMenuInImColse);
             HookCloseWin(TopMenuInGrColse);
             AddColumn(TopMenuInTopGrid, TopMenuInGrColse, GridLength.Auto);
@@ -688,16 +692,19 @@ namespace Slogan.View
             AddColumn(TopGrid, TxtAppName, new GridLength(1, GridUnitType.Star));
             MinWin = new Grid();
             ImMin = new System.Windows.Controls.Image();
+            ImMin.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + Commonlib.AppConfigDefined.ThemeName + "images/CastMin.png"));
             MinWin.Children.Add(ImMin);
             HookMinWin(MinWin);
             AddColumn(TopGrid, MinWin, GridLength.Auto);
             MaxWin = new Grid();
             Immax = new System.Windows.Controls.Image();
+            Immax.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + Commonlib.AppConfigDefined.ThemeName + "images/CastMax.png"));
             MaxWin.Children.Add(Immax);
             HookMaxWin(MaxWin);
             AddColumn(TopGrid, MaxWin, GridLength.Auto);
             GrColse = new Grid();
             ImColse = new System.Windows.Controls.Image();
+            ImColse.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Static/res/" + Commonlib.AppConfigDefined.ThemeName + "images/CastColse.png"));
             GrColse.Children.Add(ImColse);
             HookCloseWin(GrColse);
             AddColumn(TopGrid, GrColse, GridLength.Auto);
@@ -750,7 +757,8 @@ namespace Slogan.View
         /// </summary>
         private Grid CreateNaviGrid(System.Windows.Controls.Image icon, System.Windows.Input.MouseButtonEventHandler down, System.Windows.Input.MouseButtonEventHandler up, System.Windows.Input.MouseEventHandler enter, System.Windows.Input.MouseEventHandler leave)
         {
-            Grid grid = new Grid();
+            // Transparent, as the mouse-leave handler sets it, so that the cell takes the mouse from the start.
+            Grid grid = new Grid() { Background = System.Windows.Media.Brushes.Transparent };
             grid.Children.Add(icon);
             grid.MouseLeftButtonDown += down;
             grid.MouseLeftButtonUp += up;
