@@ -365,36 +365,51 @@ namespace Slogan.View {
 		}
 		/// <summary>
 		/// The drag out of the window (newDrag not 2): while Lv_QueryContinueDrag holds the drop,
-		/// reads the phone's files, from index i on, with ReadFileV3Info into their placeholders in
-		/// the temp folder (one that already holds the whole file is kept), each shown on the drag
-		/// mask. The drop then copies them whole to where the user let go. A cancel stops the reading;
-		/// the drag ends (IsDrog false) when it returns.
+		/// reads the phone's files, from index i on, each with ReadDragFile. The drop then copies them
+		/// whole to where the user let go. A cancel stops the reading; the drag ends (IsDrog false)
+		/// when it returns.
 		/// </summary>
 		private void SendFileToLanbeTecApp(List<FilesContentFormPhone> FS, int i)
 		{
 			string outFileTag = Path.Combine(Path.GetTempPath(), "TempDirectory");
 			for (; i < FS.Count && !ConstDefine.DragCancelByUser; i++)
 			{
-				string path = ResolveTempFilePath(outFileTag, FS[i].fileName);
-				if (path == null || FS[i].fileSize <= 0 || (File.Exists(path) && new System.IO.FileInfo(path).Length == FS[i].fileSize))
-				{
-					continue;
-				}
-				Slogan.CommManager.PosMessageArgs posinfo = new Slogan.CommManager.PosMessageArgs() { arg1 = "F003", arg2 = Convert.ToBase64String(Encoding.UTF8.GetBytes(path)), arg3 = FS[i].fileSize.ToString() };
-				Messenger.Default.Send(new DragMaskMessage() { UpdateMessageInfo = posinfo }, this.MaskToken);
-				LoadDll.GetInstance().SendStartDragFile();
-				using (FileStream stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read | FileShare.Write | FileShare.Delete))
-				{
-					stream.SetLength(0);
-					ConstDefine.CurrentFile = new DragFileInfo() { fileSize = FS[i].fileSize, fileName = FS[i].fileName, TargetStream = stream, CurrentActionReulst = new ActionResult() };
-					Slogan.CommManager.MessageIntefaces.FileInfo fileInfo = new Slogan.CommManager.MessageIntefaces.FileInfo() { Length = FS[i].fileSize, Uri = FS[i].fileUri };
-					ConstDefine.IsDrogTransfing = true;
-					LoadDll.GetInstance().ReadFileV3Info(fileInfo.ToByteArray(), fileInfo.Length);
-					ConstDefine.IsDrogTransfing = false;
-					ConstDefine.CurrentFile = null;
-				}
+				ReadDragFile(FS[i], ResolveTempFilePath(outFileTag, FS[i].fileName), this.MaskToken, new DragFileInfo());
+				ConstDefine.CurrentFile = null;
 			}
 			ConstDefine.IsDrog = false;
+		}
+
+		/// <summary>
+		/// Reads one phone file of a drag out with ReadFileV3Info into its placeholder at path, through
+		/// target as ConstDefine.CurrentFile, and shows it on the drag mask of maskToken. A placeholder
+		/// that already holds the whole file is kept. Returns whether the whole file is there.
+		/// </summary>
+		internal static bool ReadDragFile(FilesContentFormPhone file, string path, string maskToken, DragFileInfo target)
+		{
+			if (path == null || file.fileSize <= 0 || (File.Exists(path) && new System.IO.FileInfo(path).Length == file.fileSize))
+			{
+				return true;
+			}
+			Slogan.CommManager.PosMessageArgs posinfo = new Slogan.CommManager.PosMessageArgs() { arg1 = "F003", arg2 = Convert.ToBase64String(Encoding.UTF8.GetBytes(path)), arg3 = file.fileSize.ToString() };
+			Messenger.Default.Send(new DragMaskMessage() { UpdateMessageInfo = posinfo }, maskToken);
+			LoadDll.GetInstance().SendStartDragFile();
+			using (FileStream stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read | FileShare.Write | FileShare.Delete))
+			{
+				stream.SetLength(0);
+				target.fileSize = file.fileSize;
+				target.fileName = file.fileName;
+				target.currentSize = 0;
+				target.TargetStream = stream;
+				target.CurrentActionReulst = new ActionResult();
+				ConstDefine.CurrentFile = target;
+				Slogan.CommManager.MessageIntefaces.FileInfo fileInfo = new Slogan.CommManager.MessageIntefaces.FileInfo() { Length = file.fileSize, Uri = file.fileUri };
+				ConstDefine.IsDrogTransfing = true;
+				LoadDll.GetInstance().ReadFileV3Info(fileInfo.ToByteArray(), fileInfo.Length);
+				ConstDefine.IsDrogTransfing = false;
+				target.TargetStream = null;
+			}
+			return target.currentSize >= target.fileSize;
 		}
 
 		/// <summary>

@@ -278,12 +278,14 @@ namespace Slogan.View
             List<FilesContentFormPhone> FS = (((object[])((ListView)sender).Tag)[0] as List<FilesContentFormPhone>);
             List<string> paths = ((object[])((ListView)sender).Tag)[1] as List<string>;
             int i = 0;
+            // One entry per phone file, set while ReadDragFileAct reads that file.
+            CurrentFile = new DragFileInfo() { CheckboxStates = new bool[FS.Count], PaNum = FS.Count };
             // This worker sends one file at a time. It marks CheckboxStates[i] true, posts FS[i]
             // under MaskToken, then polls every 50 ms until the entry goes false, an error is
             // flagged or the user cancels.
             Thread thread = new Thread(() =>
             {
-                while (IsDrog)
+                while (IsDrog && i < CurrentFile.PaNum)
                 {
                     if (DragCancelByUser)
                     {
@@ -304,7 +306,7 @@ namespace Slogan.View
                     }
                     CurrentFile.CheckboxStates[i] = true;
                     Messenger.Default.Send(FS[i], MaskToken);
-                    while (CurrentFile.CheckboxStates[i])
+                    while (true)
                     {
                         if (DragCancelByUser)
                         {
@@ -342,7 +344,6 @@ namespace Slogan.View
                             i++;
                             break;
                         }
-                        this.UpdateLayout();
                         Thread.Sleep(50);
                     }
 
@@ -374,6 +375,36 @@ namespace Slogan.View
                 this.Topmost = isTopMost;
                 SetAutoHide();
             }
+        }
+
+        /// <summary>
+        /// Receives the phone file that the drag-out worker in Lv_QueryContinueDrag posts under
+        /// MaskToken and reads it into its placeholder on its own thread, as the cast window does
+        /// (PortraitWindow.ReadDragFile). Its CheckboxStates entry is cleared when the whole file is
+        /// there, else IsError is set; after the last file or a cancel the drop is let go (IsDrog
+        /// false).
+        /// </summary>
+        private void ReadDragFileAct(FilesContentFormPhone file)
+        {
+            DragFileInfo state = CurrentFile;
+            int index = Array.IndexOf(state.CheckboxStates, true);
+            state.IsError = false;
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                bool whole = PortraitWindow.ReadDragFile(file, ResolveTempFilePath(Path.Combine(Path.GetTempPath(), "TempDirectory"), file.fileName), MaskToken, state);
+                if (DragCancelByUser || index == state.PaNum - 1)
+                {
+                    IsDrog = false;
+                }
+                if (whole)
+                {
+                    state.CheckboxStates[index] = false;
+                }
+                else
+                {
+                    state.IsError = true;
+                }
+            });
         }
 
         /// <summary>

@@ -210,6 +210,7 @@ namespace Slogan.View
             IntView();
             Messenger.Default.Register<UpdateSettingMessage>(this, UpdateSettingAct);
             Messenger.Default.Register<View.DragMask.ShowOtherMaskMessage>(this, ShowDragMaskOtherAct);
+            Messenger.Default.Register<FilesContentFormPhone>(this, MaskToken, ReadDragFileAct);
 
             if (Owner != null)
             {
