@@ -78,18 +78,20 @@ namespace App.Pipe
                     pipe.Dispose();
                     return;
                 }
+                // The next instance is made before the connected one can be closed: on Unix the
+                // listening socket closes with the last instance, and with it the clients waiting in it.
+                var client = pipe;
+                pipe = CreateInstance();
                 // On Windows only Authenticode-signed clients are served.
-                if (OperatingSystem.IsWindows() && !TrustUtil.VerifyPipeClient(pipe, (HashSet<string>)null))
+                if (OperatingSystem.IsWindows() && !TrustUtil.VerifyPipeClient(client, (HashSet<string>)null))
                 {
                     Logger<PipeServer>.E("Pipe client refused: not signed");
-                    pipe.Dispose();
+                    client.Dispose();
                 }
                 else
                 {
-                    var client = pipe;
                     _ = Task.Run(() => Serve(client));
                 }
-                pipe = CreateInstance();
             }
         }
 
