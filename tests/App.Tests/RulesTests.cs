@@ -69,6 +69,41 @@ namespace App.Tests
         }
 
         [Fact]
+        public void AnExpiredCertificateUnderThePinnedRootIsNotStored()
+        {
+            string folder = Path.Combine(AppContext.BaseDirectory, "ca");
+            using var caCert = X509CertificateLoader.LoadCertificateFromFile(Path.Combine(folder, "service-ca.cer"));
+            using var caKey = ECDsa.Create();
+            caKey.ImportFromPem(File.ReadAllText(Path.Combine(folder, "service-ca.key")));
+            using var issuer = caCert.CopyWithPrivateKey(caKey);
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var expired = new CertificateRequest("CN=expired", key, HashAlgorithmName.SHA256)
+                .Create(issuer, issuer.NotBefore, issuer.NotBefore.AddMinutes(1), RandomNumberGenerator.GetBytes(8));
+            string pem = System.Text.Json.JsonSerializer.Serialize(expired.ExportCertificatePem());
+
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                byte[] body = Encoding.UTF8.GetBytes($"{{\"success\":true,\"code\":200,\"data\":{{\"version\":7,\"cert4Sign\":{pem},\"cert4Encrypt\":{pem}}}}}");
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(body);
+                context.Response.Close();
+            });
+            string region = "EX";
+            IGlobalUrlDao.GetProvider().Add(new GlobalUrlInfo { RegionCode = region, Url = $"http://127.0.0.1:{port}", Version = 1 });
+
+            Assert.False(ICertController.GetProvider().UpgradeCertificateAsync(region).Result);
+            Assert.Null(ICertDao.GetProvider().Get(region));
+        }
+
+        [Fact]
         public void ConfigMessagesMatchTheProtobufWireFormat()
         {
             var request = new CheckUpdateConfigRequest

@@ -52,6 +52,10 @@ namespace App.Cloud.Cert
                 {
                     return false;
                 }
+                if (chain.ChainElements.Cast<X509ChainElement>().Take(chain.ChainElements.Count - 1).Any(p => p.ChainElementStatus.Any(s => s.Status != X509ChainStatusFlags.NoError)))
+                {
+                    return false;
+                }
                 if (rootElement.ChainElementStatus.Length == 1 && rootElement.ChainElementStatus[0].Status == X509ChainStatusFlags.UntrustedRoot)
                 {
                     return true;
