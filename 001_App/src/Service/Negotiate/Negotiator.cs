@@ -127,9 +127,9 @@ namespace App.Service.Negotiate {
                     }
                     else
                     {
-                        if (!s_cacheSession.TryAdd(pair.Key, pair.Value))
+                        if (!s_cacheSession.TryAdd(pair.Key, removed))
                         {
-                            pair.Value.Dispose();
+                            removed.Dispose();
                         }
                     }
                 }
