@@ -169,7 +169,9 @@ namespace App.Service.Negotiate.V0200
                     // A failed timestamp check drops the cached key before a full exchange, so the
                     // next handshake doesn't retry it.
                     ISessionCacheDao.GetProvider().DelKey(sessionKeyInfo);
-                    return Tuple.Create(Status.Continuing, BuildClientKeyExchange());
+                    if (BuildClientKeyExchange().Take(out Byte[] keyExchange) == null)
+                        return BuildFailure(null);
+                    return Tuple.Create(Status.Continuing, keyExchange);
                 }
 
                 return BuildFailure($"-> ClientAlert: {ErrorCode.AccountNotLoggedIn}", BuildClientAlert(ErrorCode.AccountNotLoggedIn));
