@@ -138,7 +138,7 @@ namespace App.Storage {
             }
 
             CustomPropertyTypeMap customPropertyTypeMap = new CustomPropertyTypeMap(type, 
-                (t, c) => s_property.Where(p => p.Col.Name.Equals(c)).Select(p => p.Own).FirstOrDefault());
+                (t, c) => s_property.Where(p => (p.Col.Name ?? p.Own.Name).Equals(c)).Select(p => p.Own).FirstOrDefault());
             SqlMapper.SetTypeMap(type, customPropertyTypeMap);
         }
 
