@@ -75,12 +75,6 @@ namespace App
             ITimestampController.SetProvider(new Cloud.Timestamp.Controller());
             ITrustRingController.SetProvider(new Cloud.TrustRing.Controller());
 
-            // Which trust-ring key is this device's lives only in memory; the account cache names it.
-            if (IAccountCacheDao.GetProvider()!.Load() is AccountCache cache
-                && ITrustRingKeyInfoDao.GetProvider()!.Get(cache.KeyId) is TrustRingKeyInfo myKeyInfo)
-            {
-                ITrustRingKeyInfoDao.GetProvider()!.SetMyKeyInfo(myKeyInfo);
-            }
             Task.Run(CalibrateTime);
 
             s_pipeServer = new PipeServer(Settings.Current.PipeName);

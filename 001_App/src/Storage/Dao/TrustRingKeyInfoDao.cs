@@ -25,6 +25,13 @@ namespace App.Storage.Dao {
             ), new { KeyId = keyId }) > 0;
         }
 
+        private static string? MyKeyId() {
+            return s_myKeyId ??= s_connection.QueryFirstOrDefault<string>(SqlHelper<TrustRingKeyInfo>.Select(
+                colume: "KeyId",
+                condition: "PublicKeySignature!=''"
+            ));
+        }
+
         internal override long GetLatestPkVersion() {
             var self = GetMyKeyInfo();
             var max = Math.Max(
@@ -46,7 +53,7 @@ namespace App.Storage.Dao {
         }
 
         internal override void Del(bool includeMyKey) {
-            if (!includeMyKey && s_myKeyId != null) {
+            if (!includeMyKey && MyKeyId() != null) {
                 s_connection.Execute(SqlHelper<TrustRingKeyInfo>.Delete(
                     condition: "KeyId!=@KeyId"
                 ), new { KeyId = s_myKeyId });
@@ -57,7 +64,7 @@ namespace App.Storage.Dao {
 
         internal override bool SetMyKeyInfo(TrustRingKeyInfo? info) {
             if (info == null) {
-                if (Del(s_myKeyId)) {
+                if (Del(MyKeyId())) {
                     s_myKeyId = null;
                     return true;
                 }
@@ -71,7 +78,7 @@ namespace App.Storage.Dao {
         }
 
         internal override TrustRingKeyInfo? GetMyKeyInfo() {
-            return Get(s_myKeyId);
+            return Get(MyKeyId());
         }
     }
 }
