@@ -264,6 +264,7 @@ namespace App.Utils
                         signatureSettings.dwFlags = WSS_VERIFY_SPECIFIC;
                         Marshal.StructureToPtr(signatureSettings, data.pSignatureSettings, true);
 
+                        CloseState(pGUIDAction, pWinTrustData);
                         data.dwStateAction = WTD_STATEACTION_VERIFY;
                         data.hWVTStateData = IntPtr.Zero;
                         Marshal.StructureToPtr(data, pWinTrustData, true);
@@ -306,6 +307,7 @@ namespace App.Utils
                         }
                         Logger<TrustUtil>.I($"PE verification result={ret}");
                     }
+                    CloseState(pGUIDAction, pWinTrustData);
                 }
                 else
                 {
@@ -321,6 +323,20 @@ namespace App.Utils
                 Marshal.FreeHGlobal(pGUIDAction);
             }
             return ret;
+        }
+
+        private static void CloseState(IntPtr pGUIDAction, IntPtr pWinTrustData)
+        {
+            WINTRUST_DATA data = Marshal.PtrToStructure<WINTRUST_DATA>(pWinTrustData);
+            if (data.hWVTStateData == IntPtr.Zero)
+            {
+                return;
+            }
+            data.dwStateAction = WTD_STATEACTION_CLOSE;
+            Marshal.StructureToPtr(data, pWinTrustData, true);
+            WinVerifyTrust(IntPtr.Zero, pGUIDAction, pWinTrustData);
+            data.hWVTStateData = IntPtr.Zero;
+            Marshal.StructureToPtr(data, pWinTrustData, true);
         }
 
         public static bool Verify(string path, string name)
