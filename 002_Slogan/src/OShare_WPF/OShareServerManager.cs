@@ -285,9 +285,11 @@ namespace OShare_WPF
                 {
                     string ipaddress = sp[1];
                     int port = int.Parse(sp[2]);
-                    // Received files are saved to this fixed directory, which is created on first
-                    // use.
+                    // Received files are saved to this directory, or to a receiver folder in the
+                    // user profile when its drive is missing; the folder is created on first use.
                     string DestinationDir = "D:\\receiver"; //覆盖保存到路径
+                    if (!Directory.Exists(Path.GetPathRoot(DestinationDir)))
+                        DestinationDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "receiver");
                     if (!Directory.Exists(DestinationDir))
                     {
                         Directory.CreateDirectory(DestinationDir); //新建文件目录
@@ -372,6 +374,8 @@ namespace OShare_WPF
                     string ipaddress = sp[1];
                     int port = int.Parse(sp[2]);
                     string DestinationDir = "D:\\receiver"; //覆盖保存到路径
+                    if (!Directory.Exists(Path.GetPathRoot(DestinationDir)))
+                        DestinationDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "receiver");
                     if (!Directory.Exists(DestinationDir))
                     {
                         Directory.CreateDirectory(DestinationDir); //新建文件目录
