@@ -178,7 +178,8 @@ namespace Slogan
             else
             {
                 TransformGroup transformGroup = element.RenderTransform as TransformGroup;
-                transformGroup?.Children.Insert(0, scaleTransform);
+                if (!(transformGroup.Children.Count > 0 && transformGroup.Children[0] is ScaleTransform))
+                    transformGroup.Children.Insert(0, scaleTransform);
             }
 
             Storyboard stb = new Storyboard();
@@ -291,7 +292,8 @@ namespace Slogan
             else
             {
                 TransformGroup transformGroup = element.RenderTransform as TransformGroup;
-                transformGroup?.Children.Insert(0, scaleTransform);
+                if (!(transformGroup.Children.Count > 0 && transformGroup.Children[0] is ScaleTransform))
+                    transformGroup.Children.Insert(0, scaleTransform);
             }
 
             Storyboard stb = new Storyboard();
