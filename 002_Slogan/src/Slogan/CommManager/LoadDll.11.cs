@@ -244,6 +244,7 @@ namespace Slogan.CommManager
                                             // Sleeping there would freeze the UI and also the
                                             // caller blocked on Invoke. The later state changes
                                             // are marshalled back to the UI thread below.
+                                            bool isMainPopVisible = View.ViewControl.MessagePopBoxPhone.self != null && View.ViewControl.MessagePopBoxPhone.self.Visibility == System.Windows.Visibility.Visible;
                                             System.Threading.Tasks.Task.Run(() =>
                                             {
                                                 // Waits out whatever remains of 3000 ms since
@@ -252,7 +253,7 @@ namespace Slogan.CommManager
                                                 // gives zero or less and no sleep. The sleep happens
                                                 // only while the main call popup is visible.
                                                 int currentDelayTime = 3000 - (int)(DateTime.Now - ConstDefine.Last_Interrupt_Time).TotalMilliseconds;
-                                                if (currentDelayTime > 0 && View.ViewControl.MessagePopBoxPhone.self.Visibility == System.Windows.Visibility.Visible)
+                                                if (currentDelayTime > 0 && isMainPopVisible)
                                                 {
                                                     System.Threading.Thread.Sleep(currentDelayTime);
                                                 }
