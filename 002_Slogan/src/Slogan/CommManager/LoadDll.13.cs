@@ -477,6 +477,7 @@ namespace Slogan.CommManager
                 // values from the new phone instead of reusing this session's values.
                 ConstDefine.PhoneScreen = 0;
                 ConstDefine.ApiLevel = 0;
+                var stateBeforeAlert = ConstDefine.ConningState;
                 ConstDefine.ConningState = ConnState.ALERT;
                 ConstDefine.RemoteOnetVersion = 0;
                 try
@@ -502,12 +503,12 @@ namespace Slogan.CommManager
                 else if (ConstDefine.disconnect)
                 {
 
-                    if ((ConstDefine.ConningState == ConnState.WIFI_P2P
-                        || ConstDefine.ConningState == ConnState.WIFI_AP || ConstDefine.ConningState == ConnState.WIFI_PC_HAS_PHONE)
-                         || ConstDefine.ConningState == ConnState.BT_HID)
+                    if ((stateBeforeAlert == ConnState.WIFI_P2P
+                        || stateBeforeAlert == ConnState.WIFI_AP || stateBeforeAlert == ConnState.WIFI_PC_HAS_PHONE)
+                         || stateBeforeAlert == ConnState.BT_HID)
                     {
                         Messenger.Default.Send<QcodeConnectionMessage>(new QcodeConnectionMessage());
-                        log.Debug(ConstDefine.ConningState.ToString() + " Messenger.Default.Send<QcodeConnectionMessage>(new QcodeConnectionMessage());");
+                        log.Debug(stateBeforeAlert.ToString() + " Messenger.Default.Send<QcodeConnectionMessage>(new QcodeConnectionMessage());");
                     }
                     if (Global.ConnedState == ConnState.wifi)
                     {
