@@ -827,7 +827,7 @@ namespace Slogan.CommManager
                 byte[] byte22 = new byte[size];
                 Marshal.Copy(pdata, byte22, 0, size);
                 string oldstrbit = Encoding.UTF8.GetString(byte22);
-                log.Info($"收到剪切板内容 size=>{size}  content=>{oldstrbit}");
+                log.Info($"收到剪切板内容 size=>{size}");
 
                 DataReportHelper.ReportL002();
 
@@ -1073,7 +1073,6 @@ namespace Slogan.CommManager
             byte[] byte22 = new byte[size];
             Marshal.Copy(pdata, byte22, 0, size);
             string oldstrbit = Encoding.UTF8.GetString(byte22);
-            log.Debug("读取成功手机剪切板 byte22：" + oldstrbit);
             try
             {
                 Thread thread = new Thread(() =>
