@@ -117,7 +117,7 @@ namespace Slogan.CommManager
         /// </summary>
         public static byte[] image2Bytes(string path)
         {
-            FileStream fileStream = new FileStream(path, FileMode.Open);
+            FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             long fileLength = fileStream.Length;
             byte[] buffer = new byte[fileLength];
             fileStream.Read(buffer, 0, buffer.Length);
@@ -513,7 +513,8 @@ namespace Slogan.CommManager
                             {
                             }
 
-                            Global.Localip = Marshal.PtrToStringAnsi(info.localIp);
+                            localIp = Marshal.PtrToStringAnsi(info.localIp);
+                            Global.Localip = localIp;
 
                             ConstDefine.CurrentDeviceInfo = dev_info;
                             Global.Strpeerip = dev_info.Wifiip;
