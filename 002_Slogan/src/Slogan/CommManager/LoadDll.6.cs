@@ -811,7 +811,7 @@ namespace Slogan.CommManager
                 OnONetNotifyRemoteAccountStatus_Handle = new OnONetNotifyRemoteAccountStatus_Del(OnONetNotifyRemoteAccountStatus);
             }
             //显示信息到屏幕
-            Messenger.Default.Send(string.Format($"CS_API_ONet_setONetAccountToken:[sessionId -> {accountToken}]"), ConstDefine.ShowONetMsg);
+            Messenger.Default.Send(string.Format($"CS_API_ONet_setONetAccountToken:[sessionId -> {(string.IsNullOrEmpty(accountToken) ? string.Empty : "***")}]"), ConstDefine.ShowONetMsg);
             // The log shows only whether a token was given, never its value.
             log.Info(string.Format($"CS_API_ONet_setONetAccountToken:[sessionId -> {(string.IsNullOrEmpty(accountToken) ? string.Empty : "***")}]"));
             // Waits up to 10 s for native init and then calls anyway; the result of Wait is not
