@@ -40,6 +40,7 @@ namespace Slogan.CommManager
             }
         }
         private CallbackType_SaveLog logCallBack = null;
+        private SetPCConnStateCallBack pcConnStateCallBack = null;
 
         private Dictionary<long, IAudioPlayer> PlayList = null;
         private int receiveIndex = 0;
@@ -449,8 +450,8 @@ namespace Slogan.CommManager
 
         public void ExePCConnState(ConnState CS)
         {
-            SetPCConnStateCallBack callBack = new SetPCConnStateCallBack(CreatePCConnStateCallback);
-            SetPCConnState(CS, callBack);
+            pcConnStateCallBack = new SetPCConnStateCallBack(CreatePCConnStateCallback);
+            SetPCConnState(CS, pcConnStateCallBack);
         }
 
         [HandleProcessCorruptedStateExceptions]
