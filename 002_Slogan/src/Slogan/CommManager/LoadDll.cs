@@ -516,8 +516,12 @@ namespace Slogan.CommManager
                             currentRealWrite = Math.Min(ConstDefine.CurrentFile.fileSize - ConstDefine.CurrentFile.currentSize, srcBytes.Length);
                             ConstDefine.CurrentFile.TargetStream.Write(srcBytes, 0, Convert.ToInt32(currentRealWrite));
                         }
-                        catch
+                        catch (Exception writeEx)
                         {
+                            log.Error("CS_API_ReadFileV3Methond write error:" + writeEx.ToString());
+                            ConstDefine.DragFailed = true;
+                            Messenger.Default.Send(new FileFailMessage(), "DragPhone");
+                            return -1;
                         }
                         ConstDefine.CurrentFile.currentSize = ConstDefine.CurrentFile.currentSize + currentRealWrite;
                         GetPhoneWriteFileMessage getPhoneWriteFileMessage = new GetPhoneWriteFileMessage();
@@ -558,7 +562,7 @@ namespace Slogan.CommManager
                                     if (ConstDefine.DragDoneNum+ConstDefine.DragZeroNum == ConstDefine.DragTotalNum)
                                     {
                                         log.Info("Done,close with event delay!");
-                                        Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+                                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                         {
                                             FiletransDragPhoneWindow.Instance.ClearDtata();
                                         }));
@@ -587,7 +591,7 @@ namespace Slogan.CommManager
                                     if (ConstDefine.DragDoneNum + ConstDefine.DragZeroNum == ConstDefine.DragTotalNum)
                                     {
                                         log.Info("Done,close with event!");
-                                        Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+                                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                         {
                                             FiletransDragPhoneWindow.Instance.ClearDtata();
                                         }));
