@@ -739,10 +739,10 @@ namespace Slogan.CommManager
                 data.Pinned,
                 data.IsCustomContent,
                 data.IsVerification,
-                data.HeaderView.ShowWhen,
-                data.HeaderView.When,
-                data.ContractedChild.ContractedContent,
-                SmallIconLen = data.HeaderView.SmallIcon == null ? 0 : data.HeaderView.SmallIcon.Length
+                ShowWhen = data.HeaderView?.ShowWhen,
+                When = data.HeaderView?.When,
+                ContractedContent = data.ContractedChild?.ContractedContent,
+                SmallIconLen = data.HeaderView?.SmallIcon == null ? 0 : data.HeaderView.SmallIcon.Length
             });
         }
         #endregion
@@ -1103,14 +1103,17 @@ namespace Slogan.CommManager
         {
             try
             {
-                // The delegate field is replaced on each call and keeps only the latest callback
-                // referenced.
-                ActionClickcb = new ActionClickedCallBack(ActionClickcbback);
+                // The delegate is created once and kept in a field for as long as native code may
+                // call it.
+                if (ActionClickcb == null)
+                {
+                    ActionClickcb = new ActionClickedCallBack(ActionClickcbback);
+                }
                 string str = Commonlib.JsonHelper.SerializeObject(action);
 
                 // The action is sent as JSON text. The length passed is the encoded byte count,
                 // not the string length.
-                byte[] bt = System.Text.Encoding.ASCII.GetBytes(str);
+                byte[] bt = System.Text.Encoding.UTF8.GetBytes(str);
                 
                 int i = bt.Length;
                 CS_API_icdfActionClicked_V2(bt, i, PriorityChannel,ActionClickcb);
