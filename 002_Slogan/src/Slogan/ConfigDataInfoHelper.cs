@@ -78,7 +78,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -106,7 +106,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -134,7 +134,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -169,7 +169,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -194,7 +194,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -222,7 +222,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -250,7 +250,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -285,7 +285,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -310,7 +310,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -338,7 +338,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -365,7 +365,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -391,7 +391,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -415,7 +415,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -441,7 +441,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -470,7 +470,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -506,7 +506,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -531,7 +531,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -567,7 +567,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -595,7 +595,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -622,7 +622,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -651,7 +651,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -678,7 +678,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -703,7 +703,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
@@ -730,7 +730,7 @@ namespace Slogan
             {
                 try
                 {
-                    File.Create(UserDataPath() + "\\" + userdata);
+                    File.Create(UserDataPath() + "\\" + userdata).Dispose();
                 }
                 catch
                 {
