@@ -718,7 +718,7 @@ namespace Slogan
                 {
                     // The avatar is downloaded only when it is non-empty and either differs from
                     // the current one or the local copy is missing.
-                    if (!string.IsNullOrEmpty(userInfo.Avatar) && ((CurrentUser == null || !CurrentUser.Avatar.Equals(userInfo.Avatar)) || !File.Exists(CurrentUser.HeadLocalPath)))
+                    if (!string.IsNullOrEmpty(userInfo.Avatar) && ((CurrentUser == null || !userInfo.Avatar.Equals(CurrentUser.Avatar)) || !File.Exists(CurrentUser.HeadLocalPath)))
                     {
                         // The query string is dropped, so the file name comes from the URL path
                         // alone. For example, "a/b/head.jpg?x=1" becomes "head.jpg".
@@ -753,7 +753,7 @@ namespace Slogan
                     // A different user name counts as an account switch. It suppresses the reload
                     // message for type != 1 only when the account is valid, and saves the new info
                     // to disk unless the file is held open.
-                    if (CurrentUser != null && !userInfo.UserName.Equals(CurrentUser.UserName))
+                    if (CurrentUser != null && userInfo.UserName != null && !userInfo.UserName.Equals(CurrentUser.UserName))
                     {
                         isReload = false;
                         //将账号信息存到本地
