@@ -109,7 +109,7 @@ namespace Slogan
 
             // Unmanaged buffer for the UTF-16 result. It is freed in the finally block on every
             // path.
-            IntPtr ptr = Marshal.AllocHGlobal(256);
+            IntPtr ptr = Marshal.AllocHGlobal(256 * sizeof(char));
             if (ptr != IntPtr.Zero)
             {
                 try
