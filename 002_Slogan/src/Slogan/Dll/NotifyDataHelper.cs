@@ -227,9 +227,14 @@ namespace Slogan.Dll
                     // still reached after a bad item.
                     while (i < List2Action.Count)
                     {
+                        IcdfNotification item;
+                        lock (DataListLock)
+                        {
+                            item = List2Action[0];
+                            List2Action.RemoveAt(0);
+                        }
                         //动作处理
-                        ActionNotify(List2Action[0]);
-                        List2Action.RemoveAt(0);
+                        ActionNotify(item);
                     }
                 }
                 if (RankingByte != null)
@@ -413,7 +418,7 @@ namespace Slogan.Dll
                         // The numeric cast relies on NotificationStyleCRedef using the same values
                         // as the protobuf NotificationStyle.
                         expandedChild.notificationStyle = (NotificationStyleCRedef)data.ExpandedChild.NotificationStyle;
-                        log.Debug("tl通知样式类型：" + data.HeaderView.Label + data.ExpandedChild.NotificationStyle.ToString());
+                        log.Debug("tl通知样式类型：" + (data.HeaderView == null ? null : data.HeaderView.Label) + data.ExpandedChild.NotificationStyle.ToString());
                         BigPictureStyleStateCRedef bigPictureStyleState = new BigPictureStyleStateCRedef();
                         if (data.ExpandedChild.BigPictureStyleState != null)
                         {
@@ -647,14 +652,14 @@ namespace Slogan.Dll
                     icdfNotification.isCustomContent = data.IsCustomContent == null ? false : (bool)data.IsCustomContent;
                     if (icdfNotification.isCustomContent)
                     {
-                        log.Info("ActionNotify:自定义布局不显示：" + icdfNotification.headerView.label);
+                        log.Info("ActionNotify:自定义布局不显示：" + icdfNotification.headerView?.label);
                         return;
                     }
                     // Banners are only for pinned notifications, and only while neither
                     // non-disturb nor reply-field focus is set.
                     if (icdfNotification.pinned && icdfNotification.Order >= 0)
                     {
-                        log.Debug("横幅通知：" + icdfNotification.headerView.label);
+                        log.Debug("横幅通知：" + icdfNotification.headerView?.label);
                         if (!DataContainer.IsNonDisturb && !DataContainer.IsGetReplyFocused)
                         {
                             // The banner is created on the UI thread at Background priority. It is
@@ -687,7 +692,7 @@ namespace Slogan.Dll
                             thread.Start();
                         }
                     }
-                    log.Info("ActionNotify:横幅是否通知：" + icdfNotification.headerView.label + icdfNotification.pinned.ToString());
+                    log.Info("ActionNotify:横幅是否通知：" + icdfNotification.headerView?.label + icdfNotification.pinned.ToString());
                     // Installs the dispatcher context on this worker thread so the Post below runs
                     // on the UI thread. The bound ObservableCollection must only change there, and
                     // Application.Current must exist.
