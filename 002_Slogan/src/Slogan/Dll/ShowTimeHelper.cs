@@ -10,10 +10,10 @@ namespace Slogan.Dll
         /// </summary>
         public static long ConvertDateTimeToLong(DateTime dt)
         {
-            // Midnight UTC of 1970-01-01 expressed in local time, so a local dt yields
+            // Midnight UTC of 1970-01-01; a local dt is converted to UTC first, so it yields
             // milliseconds since the Unix epoch.
-            DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            TimeSpan toNow = dt.Subtract(dtStart);
+            DateTime dtStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            TimeSpan toNow = dt.ToUniversalTime().Subtract(dtStart);
             long timeStamp = toNow.Ticks;
             // A tick is 100 ns, so dropping four digits truncates to milliseconds: 15,000,000
             // ticks (1.5 s) become 1500.
@@ -84,12 +84,12 @@ namespace Slogan.Dll
         /// </summary>
         public static DateTime ConvertLongToDateTime(long d)
         {
-            DateTime dateTimeStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            DateTime dateTimeStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // Appending "0000" multiplies by 10,000, turning milliseconds into ticks: 1500 becomes
             // 15,000,000 ticks (1.5 s).
             long lTime = long.Parse(d + "0000");
             TimeSpan toNow = new TimeSpan(lTime);
-            DateTime targetDt = dateTimeStart.Add(toNow);
+            DateTime targetDt = dateTimeStart.Add(toNow).ToLocalTime();
             return targetDt;
         }
 
