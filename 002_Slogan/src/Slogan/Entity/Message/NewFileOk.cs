@@ -469,7 +469,7 @@ namespace Slogan.Entity.Message
             set
             {
                 _photoImage = value;
-                NotifyPropertyChanged("photo");
+                NotifyPropertyChanged("photoImage");
             }
         }
     }
@@ -814,7 +814,7 @@ namespace Slogan.Entity.Message
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return id == null ? 0 : id.GetHashCode();
         }
     }
     /// <summary>
