@@ -495,8 +495,11 @@ namespace Slogan
         /// 网卡型号
         /// SoundCardInfoUtils
         /// </summary>
-        [DataMember(IsRequired = false)]
-        public string NetworkCardType { get; set; }
+        public new string NetworkCardType
+        {
+            get { return base.NetworkCardType; }
+            set { base.NetworkCardType = value; }
+        }
 
         /// <summary>
         /// 声卡驱动日期
@@ -630,7 +633,7 @@ namespace Slogan
         /// </summary>
         public void StartWatcher()
         {
-            System.Threading.Tasks.Task.Run(() =>
+            var watcherTask = System.Threading.Tasks.Task.Run(() =>
             {
                 // FilePath is joined without a separator, so it must already end with one.
                 fullPath = FilePath + FileName;
@@ -681,16 +684,17 @@ namespace Slogan
                     {
                         log.Debug("TargetProcess not null");
                         // The name is read before waiting because it cannot be read once the
-                        // process has exited. If the process is already gone, this throws and the
-                        // cleanup is skipped.
-                        string pName = TargetProcess.ProcessName;
+                        // process has exited. If the process is already gone, no name is read and
+                        // polling is skipped.
+                        string pName = null;
+                        try { pName = TargetProcess.ProcessName; } catch { }
                         TargetProcess.WaitForExit();
                         log.Debug("TargetProcess.WaitForExit");
                         try
                         {
                             // Polls every 2 s until no process with that name is left, so another
                             // instance of the same editor still counts as using the file.
-                            while (true)
+                            while (pName != null)
                             {
                                 Process[] processes = Process.GetProcessesByName(pName);
                                 if ( processes.Length == 0)
@@ -702,7 +706,7 @@ namespace Slogan
                                 System.Threading.Thread.Sleep(2000);
                             }
 
-
+                            try { watcherTask.Wait(); } catch { }
                             ProcessEnd();
                         }
                         catch { }
