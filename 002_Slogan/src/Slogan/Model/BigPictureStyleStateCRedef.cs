@@ -67,7 +67,7 @@ namespace Slogan.Model
             set 
             {
                 _bigPictureImage = value;
-                NotifyPropertyChanged("bigPicture");
+                NotifyPropertyChanged("bigPictureImage");
             }
         }
     }
