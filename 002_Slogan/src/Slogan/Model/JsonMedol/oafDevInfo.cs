@@ -173,7 +173,7 @@ namespace Slogan.Model.JsonMedol
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return port.GetHashCode();
         }
     }
 
