@@ -24,9 +24,8 @@ namespace Slogan.Model
 
         /// <summary>
         /// Turns BleMac, held as a decimal string, into colon-separated upper-case hex. For
-        /// example, a value whose hex form is 112233445566 gives "11:22:33:44:55:66". "X" does not
-        /// pad, so with fewer than 10 hex digits an Insert throws; that exception is swallowed and
-        /// the result is null. A null or non-numeric BleMac also gives null.
+        /// example, a value whose hex form is 112233445566 gives "11:22:33:44:55:66". "X12" pads
+        /// to 12 digits, so a leading zero byte is kept. A null or non-numeric BleMac gives null.
         /// </summary>
         public string FormatedBleMac
         {
@@ -38,7 +37,7 @@ namespace Slogan.Model
                     {
                         try
                         {
-                            string str = v.ToString("X");
+                            string str = v.ToString("X12");
                             string s = str.Insert(2, ":").Insert(5, ":").Insert(8, ":").Insert(11, ":").Insert(14, ":");
                             return s;
                         }
