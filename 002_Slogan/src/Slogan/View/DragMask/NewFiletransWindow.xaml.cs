@@ -43,6 +43,8 @@ public partial class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChang
 
 	private bool IsFailed = false;
 
+	private bool IsAutoClosing = false;
+
 	[DllImport("Kernel32.dll", EntryPoint = "MoveFileEx")]
 	public static extern int MoveFileEx(string sorceFile, string targetFile, uint dwFlags);
 
@@ -225,7 +227,7 @@ public partial class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChang
 
 	private void NewFiletransWindow_Closing(object sender, CancelEventArgs e)
 	{
-		if (CurrentSize < TotalSize)
+		if (CurrentSize < TotalSize && !IsAutoClosing)
 		{
 			SetCancel();
 		}
@@ -282,6 +284,7 @@ public partial class NewFiletransWindow : GlobalBaseWindow, INotifyPropertyChang
 					base.Owner.LocationChanged -= Owner_LocationChanged;
 					_placementTarget.SizeChanged -= Owner_LocationChanged;
 					base.Owner = null;
+					IsAutoClosing = true;
 					StopTimer();
 					try
 					{
