@@ -130,6 +130,9 @@ namespace Slogan.View
             SetWindowLong(thePtr, -20, 0x00000020 | 0x00080000);
 
             _timer = new System.Windows.Threading.DispatcherTimer();
+            _timer.Interval = TimeSpan.FromMilliseconds(10);
+            _timer.Tick += _timer_Tick;
+            _timer.Start();
         }
         #endregion
         #region   计时器周期性处理;
