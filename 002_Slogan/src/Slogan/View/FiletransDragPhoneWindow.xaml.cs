@@ -950,13 +950,20 @@ namespace Slogan.View
                     {
                         fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
                         FilePathData = obj.FileDatar.info;
-                        FilePathDataLength = 0;
+                        fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
+                        FilePathDataLength = obj.FileDatar.buffer.Length;
                     }
                 }
                 else
                 {
                     fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
                     FilePathData = obj.FileDatar.info;
+                    FilePathDataLength = 0;
+                    if (obj.FileDatar.length != 0)
+                    {
+                        fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
+                        FilePathDataLength = obj.FileDatar.buffer.Length;
+                    }
                 }
                 if (obj.FileDatar.length == FilePathDataLength)
                 {
@@ -1467,7 +1474,7 @@ namespace Slogan.View
                             fCon.WriteTo(output);
                         }
                         Slogan.CommManager.LoadDll.GetInstance().CreateFileInfo(data, data.Length);
-                        Messenger.Default.Send(new FileDoneMessage());
+                        Messenger.Default.Send(new FileDoneMessage(), PhoneToekn);
                     }
                 }
                 catch (Exception ex)
