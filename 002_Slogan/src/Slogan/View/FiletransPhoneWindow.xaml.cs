@@ -786,7 +786,7 @@ namespace Slogan.View
 
                         if (obj.FileDatar.length != 0)
                         {
-                            FilestransInfo = FilePathDataLength / obj.FileDatar.length;
+                            FilestransInfo = ((double)FilePathDataLength / obj.FileDatar.length) * 100;
                             TopConInfo = FilestransInfo.ToString("00");
                             FilesInfo = GetText(FilePathDataLength);
                             FilesSpeed = GetText(obj.FileDatar.buffer.Length) + " /S";
@@ -798,6 +798,8 @@ namespace Slogan.View
                         fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
                         FilePathData = obj.FileDatar.info;
                         FilePathDataLength = 0;
+                        fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
+                        FilePathDataLength += obj.FileDatar.buffer.Length;
                     }
 
                 }
@@ -805,6 +807,12 @@ namespace Slogan.View
                 {
                     fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
                     FilePathData = obj.FileDatar.info;
+                    FilePathDataLength = 0;
+                    if (obj.FileDatar.length != 0)
+                    {
+                        fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
+                        FilePathDataLength += obj.FileDatar.buffer.Length;
+                    }
 
                 }
                 if (obj.FileDatar.length == FilePathDataLength)
@@ -1434,7 +1442,7 @@ namespace Slogan.View
                         }
                         LoadDll.GetInstance().CreateFileInfo(msg, msg.Length);
                         //発送完成消息
-                        Messenger.Default.Send<FileDoneMessage>(new FileDoneMessage());
+                        Messenger.Default.Send<FileDoneMessage>(new FileDoneMessage(), PhoneToekn);
                     }
                 }
                 catch (Exception ex)
