@@ -1036,7 +1036,7 @@ namespace Slogan.View
                         FilePathDataLength += obj.FileDatar.buffer.Length;
                         if (obj.FileDatar.length != 0)
                         {
-                            FilestransInfo = FilePathDataLength / obj.FileDatar.length;
+                            FilestransInfo = ((double)FilePathDataLength / obj.FileDatar.length) * 100;
                             TopConInfo = FilestransInfo.ToString("00");
                             FilesInfo = GetText(FilePathDataLength);
                             FilesSpeed = GetText(obj.FileDatar.buffer.Length) + " /S";
@@ -1049,13 +1049,20 @@ namespace Slogan.View
                     {
                         fs = new System.IO.FileStream(obj.FileDatar.info, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                         FilePathData = obj.FileDatar.info;
-                        FilePathDataLength = 0;
+                        fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
+                        FilePathDataLength = obj.FileDatar.buffer.Length;
                     }
                 }
                 else
                 {
                     fs = new System.IO.FileStream(obj.FileDatar.info, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                     FilePathData = obj.FileDatar.info;
+                    FilePathDataLength = 0;
+                    if (obj.FileDatar.length != 0)
+                    {
+                        fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
+                        FilePathDataLength = obj.FileDatar.buffer.Length;
+                    }
                 }
                 if (obj.FileDatar.length == FilePathDataLength)
                 {
