@@ -95,6 +95,8 @@ namespace Slogan.View
             LoadQas();
             SortQas();
             FilterQas();
+            // Items were just added, so force a layout pass to generate their containers.
+            icQas.UpdateLayout();
             FormatAnswerText();
             log.Debug($"{nameof(HelpAndFeedbackWindow)} loaded, {nameof(LocationType)} = [{LocationType}], {nameof(_isEU)} = [{_isEU}]");
         }
