@@ -177,6 +177,7 @@ namespace Slogan.View.NewViewControl
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             bool? result = true;
+            StopCalcDown();
             // The user is only asked when a transfer is sending or receiving. The result starts as
             // true, so with no transfer the request is accepted directly. Only an explicit false
             // declines.
@@ -197,6 +198,10 @@ namespace Slogan.View.NewViewControl
                 }
                 ));
                 connectOldThread.Start();
+            }
+            else
+            {
+                StartCallDown();
             }
         }
 
