@@ -88,6 +88,7 @@ namespace Slogan.View.NewViewControl
             Messenger.Default.Unregister(this);
             StopCalcDown();
             StopDeleteKSC();
+            this.Stop();
         }
 
         private void StopDeleteKSC()
