@@ -315,6 +315,7 @@ namespace Slogan.View.NewViewControl
 		{
 			// This stays true only when none of the three bits is set.
 			bool flag = true;
+			this.SumQuestion = 0;
 			if ((this.ErrorInfo & 1) != 1)
 			{
 				this.Check1Hidden = Visibility.Collapsed;
