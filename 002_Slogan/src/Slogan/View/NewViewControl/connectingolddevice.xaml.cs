@@ -63,6 +63,7 @@ namespace Slogan.View.NewViewControl
         private void WelcomeUC_Unloaded(object sender, RoutedEventArgs e)
         {
             Messenger.Default.Unregister(this);
+            lock (closeLock) { isClosed = true; }
             StopCalcDown();
             StopStoryBoard();
             this.Loaded -= new RoutedEventHandler(WelcomeUC_Loaded);
@@ -77,6 +78,8 @@ namespace Slogan.View.NewViewControl
         }
 
         Thread calcDownThread;
+        private readonly object closeLock = new object();
+        private volatile bool isClosed = false;
         /// <summary>
         /// Countdown in seconds. StartCallDown resets it to 40 on every start.
         /// </summary>
@@ -139,7 +142,13 @@ namespace Slogan.View.NewViewControl
                 // The flag is set and the countdown starts only after StartOAFAdvertise returns. A
                 // slow start therefore delays the 40 seconds.
                 ConstDefine.IsOafCon = true;
-                StartCallDown();
+                lock (closeLock)
+                {
+                    if (!isClosed)
+                    {
+                        StartCallDown();
+                    }
+                }
             }));
             calcThread.IsBackground = true;
             calcThread.Start();
@@ -153,7 +162,13 @@ namespace Slogan.View.NewViewControl
             {
                 LoadDll.GetInstance().StartOAFAdvertise(Type, -1, Commonlib.SystemInfoes.GetHostName(), Commonlib.SystemInfoes.GetHostName().Length);
                 ConstDefine.IsOafCon = true;
-                StartCallDown();
+                lock (closeLock)
+                {
+                    if (!isClosed)
+                    {
+                        StartCallDown();
+                    }
+                }
             }));
             calcThread.IsBackground = true;
             calcThread.Start();
@@ -193,6 +208,8 @@ namespace Slogan.View.NewViewControl
         /// </summary>
         private void CancelAction()
         {
+            lock (closeLock) { isClosed = true; }
+            StopCalcDown();
             Thread calcThread = new Thread(new ThreadStart(() =>
             {
                 LoadDll.GetInstance().CS_API_CancelBleConn();
