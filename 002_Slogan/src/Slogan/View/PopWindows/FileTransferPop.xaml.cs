@@ -52,6 +52,7 @@ namespace Slogan.View.PopWindows
         ILog log = LogManager.GetLogger(typeof(FileTransferPop));
         int i = 0;
         public bool isFouse = false;
+        volatile bool isClosed = false;
         FileTransferPop self;
         /// <summary>
         /// Shows the outcome of a file transfer. InitVew registers for the shared close message.
@@ -66,6 +67,7 @@ namespace Slogan.View.PopWindows
                 InitVew(ft);
                 Loaded += NotificationWindow_Loaded;
                 Closed += NotifyWindow_Closed;
+                Closed += (s, e) => { isClosed = true; };
             }
             catch (Exception ex)
             {
@@ -198,10 +200,10 @@ namespace Slogan.View.PopWindows
                         // closes at 10 s. A notice never lasts less than 5 s.
                         Task.Run(() =>
                         {
-                            while (showPop)
+                            while (showPop && !isClosed)
                             {
                                 System.Threading.Thread.Sleep(5000);
-                                if (!isFouse)
+                                if (!isFouse && !isClosed)
                                 {
                                     NoticeManager.Instance.DirectCloseNotice(this, () => { self.Close(); });
                                     showPop = false;
