@@ -253,7 +253,7 @@ namespace Slogan.View.PopWindows
                 try
                 {
                     BitmapImage myBitmapImage1 = new BitmapImage();
-                    using (FileStream fs = new FileStream(this.ImFilePath, System.IO.FileMode.Open))
+                    using (FileStream fs = new FileStream(this.ImFilePath, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         myBitmapImage1.BeginInit();
                         myBitmapImage1.CacheOption = BitmapCacheOption.OnLoad;
@@ -288,6 +288,7 @@ namespace Slogan.View.PopWindows
                 defaultbottom = System.Windows.SystemParameters.PrimaryScreenHeight;
                 NoticeManager.Instance.DirectShowNotice(this, null);
                 bool showPop = true;
+                this.Closed += (s, args) => showPop = false;
                 Task.Run(() =>
                 {
                     while (showPop)
@@ -540,7 +541,7 @@ namespace Slogan.View.PopWindows
                     log.Info("DoSaveDFMAct path :" + path);
                     int packageSize = 409600;
                     byte[] buffer = new byte[packageSize];
-                    int currentSize = 0;
+                    long currentSize = 0;
                     int currentPackageSize = 0;
 
                     var X = System.Reflection.Assembly.GetExecutingAssembly();
