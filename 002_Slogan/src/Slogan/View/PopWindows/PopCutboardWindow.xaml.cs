@@ -171,6 +171,7 @@ namespace Slogan.View.PopWindows
                     {
                         NoticeManager.Instance.DirectShowNotice(this, null);
                         bool showPop = true;
+                        this.Closed += (s, args) => showPop = false;
                         // The loop checks every 5 seconds and closes the banner at the first check
                         // where the pointer is not over it. The banner therefore stays 5, 10, 15
                         // seconds and so on: leaving at 7 s closes it at 10 s.
