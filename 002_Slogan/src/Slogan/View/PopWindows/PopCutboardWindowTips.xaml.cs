@@ -192,6 +192,7 @@ namespace Slogan.View.PopWindows
                     {
                         NoticeManager.Instance.DirectShowNotice(this, null);
                         bool showPop = true;
+                        this.Closed += (closedSender, closedArgs) => showPop = false;
                         // The loop checks every 5 seconds, so hovering extends the tip in whole
                         // 5-second steps. Leaving at 12 s closes it at 15 s.
                         Task.Run(() =>
