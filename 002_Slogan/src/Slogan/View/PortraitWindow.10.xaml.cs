@@ -221,9 +221,9 @@ namespace Slogan.View {
 			}));
 			t.SetApartmentState(ApartmentState.STA);
 			// Argument order is top, left, width, height, header height, footer height, and the
-			// footer is 0 when BottomGrid is hidden. DragOldTop and DragOldLeft are only refreshed
-			// when the display differs, so otherwise values from an earlier call are sent.
-			t.Start(new object[] { DragOldTop, DragOldLeft, this.ActualWidth, this.ActualHeight, TopGrid.ActualHeight, BottomGrid.IsVisible ? BottomGrid.ActualHeight : 0 });
+			// footer is 0 when BottomGrid is hidden. DragOldTop and DragOldLeft are used when the
+			// display differs; otherwise the window's current Top and Left are sent.
+			t.Start(new object[] { curDisplayID != this.CurrentDisplayId ? DragOldTop : this.Top, curDisplayID != this.CurrentDisplayId ? DragOldLeft : this.Left, this.ActualWidth, this.ActualHeight, TopGrid.ActualHeight, BottomGrid.IsVisible ? BottomGrid.ActualHeight : 0 });
 		}
 
 		protected override void HideDragMask(bool needSetMastFr, int curDisplayID, string tag) {
