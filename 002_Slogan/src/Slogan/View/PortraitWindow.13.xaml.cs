@@ -566,11 +566,14 @@ namespace Slogan.View
             }
             finally
             {
-               DeleteDC(hscrdc);//删除用过的对象
+               ReleaseWindowDC(hWnd, hscrdc);//删除用过的对象
                DeleteDC(hmemdc);//删除用过的对象
                DeleteObject(hbitmap);
             }
          }
+
+         [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
+         private static extern int ReleaseWindowDC(IntPtr hWnd, IntPtr hDC);
 
          /// <summary>
          /// GetHbitmap returns a new GDI handle that the caller owns. The BitmapSource holds its
