@@ -288,6 +288,8 @@ namespace Slogan.View
 			// This port must match the one passed to Notify_HeySynergy_Start_Mirror in
 			// AutoReconnOKAct.
 			ushort pPort = 7236;
+			try
+			{
 			// Each callback is created once and kept in a field, so every reconnect hands the same
 			// delegate instances to MulitHeyCast_Mulit_Init.
 			if (mulitSizeCB == null)
@@ -322,7 +324,11 @@ namespace Slogan.View
 			{
 				log.Debug("IP is null");
 			}
-			lockReInist = false;
+			}
+			finally
+			{
+				lockReInist = false;
+			}
 			try
 			{
 				// No socket is set up unless a handle was returned and a peer IP is set.
