@@ -341,6 +341,7 @@ namespace Slogan.View
                                         {
 
                                             ConstDefine.DragCancelByUser = false;
+                                            i++;
                                             continue;
                                         }
                                         else
@@ -396,8 +397,8 @@ namespace Slogan.View
                 }
                 catch (Exception exx)
                 {
-                    // On any exception the pending list is cleared. IsDrog is not reset on this
-                    // path.
+                    // On any exception the pending list is cleared and IsDrog is reset.
+                    ConstDefine.IsDrog = false;
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
                         FiletransDragPhoneWindow.Instance.LfileInfos.Clear();
@@ -455,9 +456,8 @@ namespace Slogan.View
                         // length is recorded as its expected size.
                         if (!string.IsNullOrEmpty(item) && File.Exists(item))
                         {
-                            // The file is opened ReadWrite only to read its length, so a file that
-                            // is locked or read-only throws here and ends the batch in the catch.
-                            using (FileStream fs = new FileStream(item, FileMode.Open, FileAccess.ReadWrite))
+                            // The file is opened for reading only, to read its length.
+                            using (FileStream fs = new FileStream(item, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
                                 FilesContentFormPhone ff = new FilesContentFormPhone(item, fs.Length);
                                 files.Add(ff);
@@ -581,6 +581,7 @@ namespace Slogan.View
 
                                             log.Debug("执行拖放操作,最终文件已存在,无需再拷贝:" + paths[i]);
                                             ConstDefine.DragCancelByUser = false;
+                                            i++;
                                             continue;
                                         }
                                         else
@@ -628,6 +629,7 @@ namespace Slogan.View
             catch (Exception exx)
             {
                 log.Warn("files_string" + exx.Message);
+                ConstDefine.IsDrog = false;
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     FiletransDragPhoneWindow.Instance.LfileInfos.Clear();
@@ -643,7 +645,7 @@ namespace Slogan.View
         {
             int i = 0;
             {
-                LastFileString = e.Data.GetData("ImageX").ToString();
+                LastFileString = Convert.ToString(e.Data.GetData("ImageX"));
                 log.Debug("files_string get file pathList===========" + LastFileString);
                 List<FilesContentFormPhone> files;
                 try
@@ -831,6 +833,7 @@ namespace Slogan.View
                 catch (Exception exx)
                 {
                     log.Warn("image_string:" + exx.Message);
+                    ConstDefine.IsDrog = false;
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
                         FiletransDragPhoneWindow.Instance.LfileInfos.Clear();
@@ -884,7 +887,7 @@ namespace Slogan.View
                         {
                             log.Debug("It is IMAGE of Fileinfo type!");
 
-                            BitmapSource image = (BitmapSource)dataObject.GetData("Image");
+                            BitmapSource image = dataObject.GetData("Image") as BitmapSource;
                             log.Debug("It is IMAGE of Drag Enter Event");
                         }
                         else
