@@ -1069,6 +1069,7 @@ namespace Slogan.View
                     if (s > defaultS)
                     {
                         newHeight = H * defaultS;
+                        s = defaultS;
                     }
                     screenVedioHeight = H * s;
                     screenVedioWidth = screenVedioHeight * widthWin / heightWin;
