@@ -361,7 +361,9 @@ namespace Slogan.View
                         {
                             try
                             {
-                                lock (ffplayLocker)
+                                bool lockTaken = false;
+                                Monitor.TryEnter(ffplayLocker, 0, ref lockTaken);
+                                try
                                 {
                                     if (ConstDefine.subPortraitWindowslist.Count == 0)
                                     {
@@ -371,6 +373,13 @@ namespace Slogan.View
                                     else
                                     {
                                         CurrentObj.MulitHeyCast_Mulit_FFPlay_Quit(0);
+                                    }
+                                }
+                                finally
+                                {
+                                    if (lockTaken)
+                                    {
+                                        Monitor.Exit(ffplayLocker);
                                     }
                                 }
                                 CurrentHandler = IntPtr.Zero;
@@ -689,7 +698,7 @@ namespace Slogan.View
                         ConstDefine.IsHighOpen = false;
                         VideoRotation = 1;
                         screenVedioWidth = W * h;
-                        screenVedioHeight = screenVedioWidth * widthWin / heightWin;
+                        screenVedioHeight = screenVedioWidth * nHeight / nWidth;
                         int t = VideoWidth;
                         VideoWidth = VideoHeight;
                         VideoHeight = t;
