@@ -34,7 +34,15 @@ namespace Slogan.View
 		{
 			// The thread only queues the work on the window's dispatcher, so all mapping and
 			// sending below runs on the UI thread, after the handler that called this method has
-			// already returned.
+			// already returned. Modifier and key-down state are captured here, at the time of the
+			// press.
+			ModifierKeys modifiers = e.KeyboardDevice.Modifiers;
+			bool leftShiftDown = Keyboard.IsKeyDown(Key.LeftShift);
+			bool rightShiftDown = Keyboard.IsKeyDown(Key.RightShift);
+			bool leftCtrlDown = Keyboard.IsKeyDown(Key.LeftCtrl);
+			bool rightCtrlDown = Keyboard.IsKeyDown(Key.RightCtrl);
+			bool leftAltDown = Keyboard.IsKeyDown(Key.LeftAlt);
+			bool rightAltDown = Keyboard.IsKeyDown(Key.RightAlt);
 			Thread thread = new Thread(delegate ()
 			{
 				base.Dispatcher.BeginInvoke(new Action(delegate
@@ -79,6 +87,10 @@ namespace Slogan.View
 								// 小数键
 								num = keyshuzi(Convert.ToInt32(e.Key));
 							}
+							if (e.Key == Key.Decimal)
+							{
+								num = Convert.ToInt32(android_keycode.AKEYCODE_PERIOD);
+							}
 						}
 						else
 						{
@@ -122,9 +134,8 @@ namespace Slogan.View
 							{
 								num = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_UP);
 							}
-							// With Num Lock off this sets FORWARD_DEL, but the OemPeriod check
-							// further down assigns num again.
-							if (e.Key == Key.OemPeriod)
+							// With Num Lock off the num-pad decimal key sets FORWARD_DEL.
+							if (e.Key == Key.Decimal)
 							{
 								num = Convert.ToInt32(android_keycode.AKEYCODE_FORWARD_DEL);
 							}
@@ -148,7 +159,7 @@ namespace Slogan.View
 							num = Convert.ToInt32(android_keycode.AKEYCODE_NUMPAD_ENTER);
 							// The equality test means any held modifier, Shift included, skips the
 							// text-input command and falls through to the raw key code.
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -187,7 +198,7 @@ namespace Slogan.View
 							num = Convert.ToInt32(android_keycode.AKEYCODE_MOVE_HOME);
 							// Ctrl+Home does not match here, because Modifiers is not None. It is
 							// picked up as "movehome" in the Control block below.
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -199,7 +210,7 @@ namespace Slogan.View
 						if (e.Key == Key.End)
 						{
 							num = Convert.ToInt32(android_keycode.AKEYCODE_MOVE_END);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -211,7 +222,7 @@ namespace Slogan.View
 						if (e.Key == Key.Prior)
 						{
 							num = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_UP);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -223,7 +234,7 @@ namespace Slogan.View
 						if (e.Key == Key.Next)
 						{
 							num = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_DOWN);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -235,7 +246,7 @@ namespace Slogan.View
 						if (e.Key == Key.Up)
 						{
 							num = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_UP);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -247,7 +258,7 @@ namespace Slogan.View
 						if (e.Key == Key.Down)
 						{
 							num = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_DOWN);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -262,7 +273,7 @@ namespace Slogan.View
 							// metastate is still AMETA_NONE at this point. Lock and modifier flags
 							// are OR-ed in further down for every key.
 							control_msg.inject_Keycode.metastate = android_metastate.AMETA_NONE;
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -274,7 +285,7 @@ namespace Slogan.View
 						if (e.Key == Key.Right)
 						{
 							num = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_RIGHT);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput && ShowInputLb)
 								{
@@ -342,7 +353,7 @@ namespace Slogan.View
 						if (e.Key == Key.Space)
 						{
 							num = Convert.ToInt32(android_keycode.AKEYCODE_SPACE);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -388,16 +399,16 @@ namespace Slogan.View
 						{
 							control_msg.inject_Keycode.metastate |= android_metastate.AMETA_CAPS_LOCK_ON;
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
+						if ((modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
 						{
 							control_msg.inject_Keycode.metastate |= android_metastate.AMETA_SHIFT_ON;
 							// Only one side flag is set. When both Shift keys are held, left wins.
 							// The same applies to Ctrl and Alt below.
-							if (Keyboard.IsKeyDown(Key.LeftShift))
+							if (leftShiftDown)
 							{
 								control_msg.inject_Keycode.metastate |= android_metastate.AMETA_SHIFT_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightShift))
+							else if (rightShiftDown)
 							{
 								control_msg.inject_Keycode.metastate |= android_metastate.AMETA_SHIFT_RIGHT_ON;
 							}
@@ -406,26 +417,26 @@ namespace Slogan.View
 								// A bare Shift press becomes a side-specific command in the new
 								// input mode. A Shift with another key continues and is dropped at
 								// the return below, unless it is Back or Delete.
-								if (Keyboard.IsKeyDown(Key.LeftShift) && e.Key == Key.LeftShift)
+								if (leftShiftDown && e.Key == Key.LeftShift)
 								{
 									SendKeyDataCMDICDF(0, "shiftleft", timetick);
 									return;
 								}
-								if (Keyboard.IsKeyDown(Key.RightShift) && e.Key == Key.RightShift)
+								if (rightShiftDown && e.Key == Key.RightShift)
 								{
 									SendKeyDataCMDICDF(0, "shiftright", timetick);
 									return;
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
+						if ((modifiers & ModifierKeys.Control) == ModifierKeys.Control)
 						{
 							control_msg.inject_Keycode.metastate |= android_metastate.AMETA_CTRL_ON;
-							if (Keyboard.IsKeyDown(Key.LeftCtrl))
+							if (leftCtrlDown)
 							{
 								control_msg.inject_Keycode.metastate |= android_metastate.AMETA_CTRL_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightCtrl))
+							else if (rightCtrlDown)
 							{
 								control_msg.inject_Keycode.metastate |= android_metastate.AMETA_CTRL_RIGHT_ON;
 							}
@@ -479,14 +490,14 @@ namespace Slogan.View
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+						if ((modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
 						{
 							control_msg.inject_Keycode.metastate |= android_metastate.AMETA_ALT_ON;
-							if (Keyboard.IsKeyDown(Key.LeftAlt))
+							if (leftAltDown)
 							{
 								control_msg.inject_Keycode.metastate |= android_metastate.AMETA_ALT_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightAlt))
+							else if (rightAltDown)
 							{
 								control_msg.inject_Keycode.metastate |= android_metastate.AMETA_ALT_RIGHT_ON;
 							}
@@ -499,7 +510,7 @@ namespace Slogan.View
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
+						if ((modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
 						{
 							// The Windows key is reported as the SYM meta state. No key code is
 							// assigned for it.
