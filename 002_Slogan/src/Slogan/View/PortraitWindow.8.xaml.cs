@@ -31,8 +31,16 @@ namespace Slogan.View
 			int timetick = Environment.TickCount;
 			e.Handled = true;
 			// The handler marks the event handled at once and queues the mapping. The worker
-			// thread only posts straight back to the dispatcher, so the mapping and the
-			// keyboard-state reads below still run on the UI thread, after the event has returned.
+			// thread only posts straight back to the dispatcher, so the mapping below still runs
+			// on the UI thread, after the event has returned. Modifier and key-down state are
+			// captured here, at the time of the release.
+			ModifierKeys modifiers = e.KeyboardDevice.Modifiers;
+			bool leftShiftDown = Keyboard.IsKeyDown(Key.LeftShift);
+			bool rightShiftDown = Keyboard.IsKeyDown(Key.RightShift);
+			bool leftCtrlDown = Keyboard.IsKeyDown(Key.LeftCtrl);
+			bool rightCtrlDown = Keyboard.IsKeyDown(Key.RightCtrl);
+			bool leftAltDown = Keyboard.IsKeyDown(Key.LeftAlt);
+			bool rightAltDown = Keyboard.IsKeyDown(Key.RightAlt);
 			Thread thd2 = new Thread(
 				() =>
 				{
@@ -77,6 +85,10 @@ namespace Slogan.View
 								{
 									keycode = keyshuzi(Convert.ToInt32(e.Key));
 								}
+								if (e.Key == Key.Decimal)
+								{
+									keycode = Convert.ToInt32(android_keycode.AKEYCODE_PERIOD);
+								}
 							}
 							else
 							{
@@ -120,9 +132,8 @@ namespace Slogan.View
 								{
 									keycode = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_UP);
 								}
-								// Later assignments overwrite earlier ones. The OemPeriod check
-								// further down always runs, so this value never reaches the phone.
-								if (e.Key == Key.OemPeriod)
+								// With Num Lock off the num-pad decimal key sets FORWARD_DEL.
+								if (e.Key == Key.Decimal)
 								{
 									keycode = Convert.ToInt32(android_keycode.AKEYCODE_FORWARD_DEL);
 								}
@@ -155,13 +166,13 @@ namespace Slogan.View
 							{
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_NUMPAD_ENTER);
 							}
-							// IsKeyToggled reflects the key's toggle state, not whether it is
-							// held. Each such block sends a named edit command only when no
-							// modifier is held, the new input path is on, and the input label is
-							// shown. When it sends one, it returns before any keycode goes out.
-							if (Keyboard.IsKeyToggled(Key.Return))
+							// Each such block tests the released key. It sends a named edit command
+							// only when no modifier was held at the release, the new input path is
+							// on, and the input label is shown. When it sends one, it returns before
+							// any keycode goes out.
+							if (e.Key == Key.Return)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -195,9 +206,9 @@ namespace Slogan.View
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_MOVE_HOME);
 
 							}
-							if (Keyboard.IsKeyToggled(Key.Home))
+							if (e.Key == Key.Home)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -211,9 +222,9 @@ namespace Slogan.View
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_MOVE_END);
 
 							}
-							if (Keyboard.IsKeyToggled(Key.End))
+							if (e.Key == Key.End)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -227,9 +238,9 @@ namespace Slogan.View
 							{
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_UP);
 							}
-							if (Keyboard.IsKeyToggled(Key.Prior))
+							if (e.Key == Key.Prior)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -242,9 +253,9 @@ namespace Slogan.View
 							{
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_DOWN);
 							}
-							if (Keyboard.IsKeyToggled(Key.Next))
+							if (e.Key == Key.Next)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -257,9 +268,9 @@ namespace Slogan.View
 							{
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_UP);
 							}
-							if (Keyboard.IsKeyToggled(Key.Up))
+							if (e.Key == Key.Up)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -272,9 +283,9 @@ namespace Slogan.View
 							{
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_DOWN);
 							}
-							if (Keyboard.IsKeyToggled(Key.Down))
+							if (e.Key == Key.Down)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -288,9 +299,9 @@ namespace Slogan.View
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_LEFT);
 								objirj_kc.metastate = android_metastate.AMETA_NONE;
 							}
-							if (Keyboard.IsKeyToggled(Key.Left))
+							if (e.Key == Key.Left)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -303,9 +314,9 @@ namespace Slogan.View
 							{
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_RIGHT);
 							}
-							if (Keyboard.IsKeyToggled(Key.Right))
+							if (e.Key == Key.Right)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -385,9 +396,9 @@ namespace Slogan.View
 							{
 								keycode = Convert.ToInt32(android_keycode.AKEYCODE_SPACE);
 							}
-							if (Keyboard.IsKeyToggled(Key.Space))
+							if (e.Key == Key.Space)
 							{
-								if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+								if (modifiers == ModifierKeys.None)
 								{
 									if (ConstDefine.UseNewInput && this.ShowInputLb)
 									{
@@ -444,14 +455,14 @@ namespace Slogan.View
 							{
 								objirj_kc.metastate |= android_metastate.AMETA_CAPS_LOCK_ON;
 							}
-							if ((e.KeyboardDevice.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
+							if ((modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
 							{
 								objirj_kc.metastate |= android_metastate.AMETA_SHIFT_ON;
-								if (Keyboard.IsKeyDown(Key.LeftShift))
+								if (leftShiftDown)
 								{
 									objirj_kc.metastate |= android_metastate.AMETA_SHIFT_LEFT_ON;
 								}
-								else if (Keyboard.IsKeyDown(Key.RightShift))
+								else if (rightShiftDown)
 								{
 									objirj_kc.metastate |= android_metastate.AMETA_SHIFT_RIGHT_ON;
 								}
@@ -460,7 +471,7 @@ namespace Slogan.View
 							// anything is sent, so the metastate is unused on this path.
 							if (ConstDefine.UseNewInput && this.ShowInputLb)
 							{
-								if (Keyboard.IsKeyToggled(Key.LeftShift))
+								if (e.Key == Key.LeftShift)
 								{
 									this.SendKeyDataCMDICDF(1, "shiftleft", timetick);
 									return;
@@ -468,7 +479,7 @@ namespace Slogan.View
 							}
 							if (ConstDefine.UseNewInput && this.ShowInputLb)
 							{
-								if (Keyboard.IsKeyToggled(Key.RightShift))
+								if (e.Key == Key.RightShift)
 								{
 									this.SendKeyDataCMDICDF(1, "shiftright", timetick);
 									return;
@@ -476,16 +487,16 @@ namespace Slogan.View
 							}
 
 
-							if ((e.KeyboardDevice.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
+							if ((modifiers & ModifierKeys.Control) == ModifierKeys.Control)
 							{
 								objirj_kc.metastate |= android_metastate.AMETA_CTRL_ON;
 
-								if (Keyboard.IsKeyDown(Key.LeftCtrl))
+								if (leftCtrlDown)
 								{
 									objirj_kc.metastate |= android_metastate.AMETA_CTRL_LEFT_ON;
 
 								}
-								else if (Keyboard.IsKeyDown(Key.RightCtrl))
+								else if (rightCtrlDown)
 								{
 									objirj_kc.metastate |= android_metastate.AMETA_CTRL_RIGHT_ON;
 
@@ -532,22 +543,22 @@ namespace Slogan.View
 									}
 								}
 							}
-							if ((e.KeyboardDevice.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+							if ((modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
 							{
 								objirj_kc.metastate |= android_metastate.AMETA_ALT_ON;
 
-								if (Keyboard.IsKeyDown(Key.LeftAlt))
+								if (leftAltDown)
 								{
 									objirj_kc.metastate |= android_metastate.AMETA_ALT_LEFT_ON;
 
 								}
-								else if (Keyboard.IsKeyDown(Key.RightAlt))
+								else if (rightAltDown)
 								{
 									objirj_kc.metastate |= android_metastate.AMETA_ALT_RIGHT_ON;
 
 								}
 							}
-							if ((e.KeyboardDevice.Modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
+							if ((modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
 							{
 								objirj_kc.metastate |= android_metastate.AMETA_SYM_ON;
 							}
