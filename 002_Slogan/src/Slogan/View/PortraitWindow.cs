@@ -977,7 +977,7 @@ namespace Slogan.View
                         {
                             endLeft = VL_Width;
                         }
-                        else if (Left <= VL - Width + 3)
+                        else if (leftmostX <= VL - Width + 3)
                         {
                             endLeft = VL;
                         }
