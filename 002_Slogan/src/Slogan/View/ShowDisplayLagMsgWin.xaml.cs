@@ -14,6 +14,7 @@ namespace Slogan.View
         private FrameworkElement _placementTarget;
         private bool isClosed = false;
         private readonly object closeLocker = new object();
+        private bool _autoClose = true;
 
         public ShowDisplayLagMsgWin()
         {
@@ -56,6 +57,7 @@ namespace Slogan.View
             }
             else
             {
+                _autoClose = autoClose;
                 owner.IsVisibleChanged += Owner_IsVisibleChanged;
             }
         }
@@ -91,11 +93,13 @@ namespace Slogan.View
                 Window _Owner = sender as Window;
                 if (_Owner.IsVisible)
                 {
+                    _Owner.IsVisibleChanged -= Owner_IsVisibleChanged;
                     this.Owner = _Owner;
                     OnSizeLocationChanged();
                     this.Show();
 
-                    AutoCloseStart();
+                    if (_autoClose)
+                        AutoCloseStart();
                 }
             }
             catch
@@ -118,7 +122,7 @@ namespace Slogan.View
                 System.Threading.Thread.Sleep(5000);
                 while (!isClosed)
                 {
-                    if (this.IsMouseOver)
+                    if (this.Dispatcher.Invoke(() => this.IsMouseOver))
                     {
                         System.Threading.Thread.Sleep(1000);
                     }
