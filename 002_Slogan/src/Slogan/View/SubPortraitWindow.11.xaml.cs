@@ -728,23 +728,32 @@ namespace Slogan.View
 
         private static string ResolveTempFilePath(string dirPath, string fileName)
         {
-            // The base is normalised to end in one separator, so a sibling folder whose name
-            // starts the same way does not match.
-            string baseDir = Path.GetFullPath(dirPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string full = Path.GetFullPath(Path.Combine(dirPath, fileName ?? ""));
-            // A name that escapes the folder falls back to its last part. For example, "..\x.txt"
-            // becomes "x.txt" inside the folder.
-            if (!full.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+            try
             {
-                full = Path.GetFullPath(Path.Combine(dirPath, Path.GetFileName(fileName ?? "")));
+                // The base is normalised to end in one separator, so a sibling folder whose name
+                // starts the same way does not match.
+                string baseDir = Path.GetFullPath(dirPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                string full = Path.GetFullPath(Path.Combine(dirPath, fileName ?? ""));
+                // A name that escapes the folder falls back to its last part. For example, "..\x.txt"
+                // becomes "x.txt" inside the folder.
+                if (!full.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                {
+                    full = Path.GetFullPath(Path.Combine(dirPath, Path.GetFileName(fileName ?? "")));
+                }
+                // The result is null when the path is still outside the folder or is the folder
+                // itself. An empty name gives null.
+                if (!full.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase) || full.Length == baseDir.Length)
+                {
+                    return null;
+                }
+                return full;
             }
-            // The result is null when the path is still outside the folder or is the folder
-            // itself. An empty name gives null.
-            if (!full.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase) || full.Length == baseDir.Length)
+            catch (Exception)
             {
+                // A name that a Windows path cannot hold, such as "a:b.txt", is skipped like one
+                // outside the folder.
                 return null;
             }
-            return full;
         }
 
         #endregion 拖拽内容出来
