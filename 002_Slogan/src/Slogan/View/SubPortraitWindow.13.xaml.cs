@@ -893,13 +893,16 @@ namespace Slogan.View
             }
             finally
             {
-                SubPortraitWindow.DeleteDC(intPtr);
+                SubPortraitWindow.ReleaseWindowDC(hWnd, intPtr);
                 SubPortraitWindow.DeleteDC(intPtr2);
                 SubPortraitWindow.DeleteObject(intPtr3);
             }
             return result;
         }
 
+
+        [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
+        private static extern int ReleaseWindowDC(IntPtr hWnd, IntPtr hDC);
 
         public BitmapSource GetMapSource(Bitmap pic)
         {
