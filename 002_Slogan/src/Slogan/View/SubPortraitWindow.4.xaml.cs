@@ -687,7 +687,9 @@ namespace Slogan.View
                         {
                             try
                             {
-                                lock (ffplayLocker)
+                                bool lockTaken = false;
+                                Monitor.TryEnter(ffplayLocker, 0, ref lockTaken);
+                                try
                                 {
                                     // The UIBC channel is closed with Quit(1) only for a relay
                                     // when this is the only sub window and there is no case
@@ -700,6 +702,13 @@ namespace Slogan.View
                                     else
                                     {
                                         CurrentObj.MulitHeyCast_Mulit_FFPlay_Quit(0);
+                                    }
+                                }
+                                finally
+                                {
+                                    if (lockTaken)
+                                    {
+                                        Monitor.Exit(ffplayLocker);
                                     }
                                 }
                                 //因为此时没有回收句柄，这个步骤主要是为了启动重连机制，然后避免回调函数的重入，将该句柄设置为空
@@ -876,10 +885,10 @@ namespace Slogan.View
                     {
                         VideoRotation = 1;
 
-                        // widthWin and heightWin are not updated in this branch, so the previous
-                        // values are used.
+                        // widthWin and heightWin are not updated in this branch, so the height
+                        // follows the frame's own ratio.
                         ScreenVedioWidth = W * h;
-                        screenVedioHeight = ScreenVedioWidth * widthWin / heightWin;
+                        screenVedioHeight = ScreenVedioWidth * nHeight / nWidth;
 
                         //这里的宽高互换是为了让视频流对应的宽高和设备客户端提供的宽高一致。
                         int tempWidth = VideoWidth;
