@@ -155,9 +155,13 @@ namespace Slogan.View
                         IsWaitStartMirror = true;
                         log.Debug("first relaywindow wait startmirror start!");
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        log.Error("relay subwindow start failed: " + ex);
+                        if (!isclose)
+                        {
+                            this.Dispatcher.Invoke(new Action(() => this.Close()));
+                        }
                     }
                  });
             }
