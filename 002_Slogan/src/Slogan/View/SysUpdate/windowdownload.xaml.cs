@@ -196,7 +196,10 @@ namespace Slogan.View.SysUpdate
                 }
                 catch (Exception e)
                 {
-                    Environment.Exit(0);
+                    if (updatetype == "3")
+                    {
+                        Environment.Exit(0);
+                    }
                 }
             }
         }
