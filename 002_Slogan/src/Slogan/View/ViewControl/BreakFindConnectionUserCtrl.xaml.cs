@@ -164,8 +164,12 @@ namespace Slogan.View.ViewControl
             TipConInfo = Commonlib.LANBETECMethod.GetLanguageText("BREAK_FIND_CON_TIP");
             Qcodetxt = Commonlib.LANBETECMethod.GetLanguageText("QCODE_CON_TEXT");
             OperaConInfo = Commonlib.LANBETECMethod.GetLanguageText("AUTO_RE_CONED_UC_OPERA");
-            // Call InitView only once per load. Each call starts a new 1-second timer, and
-            // Unloaded stops only the one held in aTimer.
+            // Each call stops the 1-second timer held in aTimer, if any, and starts a new one,
+            // which Unloaded stops.
+            if (aTimer != null)
+            {
+                aTimer.Stop();
+            }
             aTimer = new DispatcherTimer();
             aTimer.Interval = new TimeSpan(0, 0, 1);
             aTimer.Tick += ATimer_Tick;
@@ -175,11 +179,11 @@ namespace Slogan.View.ViewControl
         int sec = 59;
         private void ATimer_Tick(object sender, EventArgs e)
         {
-            aTimer.Stop();
             // At 0:00 the tick waits 500 ms on a background thread, then stops advertising on the
             // dispatcher.
             if (min == 0 && sec == 0)
             {
+                aTimer.Stop();
                 Thread thread = new Thread(() =>
                 {
                     System.Threading.Thread.Sleep(500);
