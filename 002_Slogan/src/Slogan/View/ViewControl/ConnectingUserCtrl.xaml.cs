@@ -84,7 +84,7 @@ namespace Slogan.View.ViewControl
         {
             if (sb == null)
             {
-                sb = StoryBoardHelper.CreateStoryboard(51, "images/Story/PC互联-连接-03-连接中04/PC互联-连接-03-连接中04_", 30, StoryTarget, true, 145);
+                sb = StoryBoardHelper.CreateStoryboard(51, "images/Story/PC互联-连接-03-连接中04/PC互联-连接-03-连接中04_", 30, StoryTarget, false, 145);
             }
             if (sb2 == null)
             {
