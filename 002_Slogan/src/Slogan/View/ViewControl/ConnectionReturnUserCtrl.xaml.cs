@@ -131,7 +131,13 @@ namespace Slogan.View.ViewControl
                     LoadDll.GetInstance().CS_API_ONet_StartAdvertise(0, 3, SystemInfoes.GetHostName(), ConstDefine.domain, "", -1, true, LoadDll.OnetSenselessSwitch.ON);
                     ConstDefine.IsOafCon = true;
 
-                    StartCallDown();
+                    this.Dispatcher.Invoke(() =>
+                    {
+                        if (this.IsLoaded)
+                        {
+                            StartCallDown();
+                        }
+                    });
                 });
                 thr.IsBackground = true;
                 thr.Start();
