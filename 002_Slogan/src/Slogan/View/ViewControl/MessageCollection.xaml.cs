@@ -100,9 +100,8 @@ namespace Slogan.View.ViewControl
 
         private void MessageCollection_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Removes every messenger registration for this instance. Registrations are made only
-            // in the constructor, so after this the control no longer receives list or expand
-            // messages.
+            // Removes every messenger registration for this instance. Loaded registers again, so
+            // the control receives list and expand messages only while it is loaded.
             Messenger.Default.Unregister(this);
         }
 
@@ -440,6 +439,12 @@ namespace Slogan.View.ViewControl
         }
         private void MessageCollection_Loaded(object sender, RoutedEventArgs e)
         {
+            // Restores the registrations removed at Unloaded. Each type is removed first so a
+            // handler is never registered twice.
+            Messenger.Default.Unregister<NotifiListSend>(this);
+            Messenger.Default.Unregister<ClickPopMessage>(this);
+            Messenger.Default.Register<NotifiListSend>(this, getList);
+            Messenger.Default.Register<ClickPopMessage>(this, ClickPopNotiftExtend);
             // Data may arrive before the control is loaded. Re-sending NotifiListSend here makes
             // getList build the list once the view exists.
             if (Commonlib.Global.MessageCountTrue)
