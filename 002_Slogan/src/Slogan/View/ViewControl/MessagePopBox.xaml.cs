@@ -59,7 +59,11 @@ namespace Slogan.View.ViewControl
 
         private void MessagePopBox_Closed(object sender, EventArgs e)
         {
-            // Always clears self, whichever pop-up it holds.
+            // Clears the global state unless another pop-up is the one held in self.
+            if (self != null && self != this)
+            {
+                return;
+            }
             self = null;
             ConstDefine.NotifyFocused = false;
             ConstDefine.CurrentLevel = NotifyLevel.NONE;
@@ -102,8 +106,8 @@ namespace Slogan.View.ViewControl
                 {
                     NoticeManager.Instance.DirectCloseNotice(this, () =>
                     {
-                        // The callback closes the window held in self.
-                        self.Close();
+                        // The callback closes this window.
+                        this.Close();
                     });
                     PhoneInfoMessages.phoneCall = null;
                 });
