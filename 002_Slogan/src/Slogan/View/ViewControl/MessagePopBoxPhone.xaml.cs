@@ -454,7 +454,7 @@ namespace Slogan.View.ViewControl
                     Messenger.Default.Send<ShowPrivacyWinMsg>(new ShowPrivacyWinMsg(MaskType.PhoneCallPrivacy, 0, 1), "ShowPhoneCallPrivacy");
                 }
             }
-            else
+            else if (SupportMicAndPlayer)
             {
                 ConstDefine.PhoneCallHelper.AnswerPhone(new AnswerPhoneMsg(0, 0, 1));
             }
