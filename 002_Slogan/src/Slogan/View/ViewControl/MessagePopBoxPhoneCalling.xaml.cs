@@ -366,7 +366,7 @@ namespace Slogan.View.ViewControl
                 {
                     isInterrupt = false;
                     ThisLevel = NotifyLevel.PHONECALL;
-                    Btn_End.IsEnabled = true;
+                    Btn_End.IsEnabled = PCCall.IsEnabled = PhoneCall.IsEnabled = Iknow.IsEnabled = true;
                     PCCall.Opacity = PhoneCall.Opacity = tb_time.Opacity = Btn_End.Opacity = 1;
 
                     PhoneCallMessageV2 phoneInfo = ConstDefine.GetCurrentCall();
