@@ -29,6 +29,7 @@ namespace Slogan.View.ViewControl
         private Visibility _visibilityDefaultRepl;
         private Visibility _visibilityTextRepl;
         private bool _replExtend;
+        private volatile bool isClosed;
         /// <summary>
         /// Set while the pointer moves over the card and cleared on mouse leave. While it is set,
         /// the 5 s auto-hide leaves the popup open.
@@ -129,6 +130,7 @@ namespace Slogan.View.ViewControl
             // Positioning waits for Loaded because ActualWidth and ActualHeight are zero before
             // the first layout.
             this.Loaded += NotificationWindow_Loaded;
+            this.Closed += (s, a) => isClosed = true;
         }
 
         private void InitView()
@@ -223,7 +225,7 @@ namespace Slogan.View.ViewControl
                     Thread firstThread = new Thread(() =>
                      {
                          bool isFirstPop = false;
-                         while (!isFirstPop && !DataContainer.IsGetReplyFocused)
+                         while (!isFirstPop && !DataContainer.IsGetReplyFocused && !isClosed)
                          {
                              System.Threading.Thread.Sleep(50);
                              if (Entity.Message.PhoneInfoMessages.phoneCall != null && !isFirstPop)
@@ -247,7 +249,7 @@ namespace Slogan.View.ViewControl
                     // closes. Otherwise it checks again 5 s later.
                     Thread threadSec = new Thread(() =>
                    {
-                       while (showPop)
+                       while (showPop && !isClosed)
                        {
                            System.Threading.Thread.Sleep(5000);
                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Send,
@@ -307,7 +309,7 @@ namespace Slogan.View.ViewControl
                     this.Height = 97 + item.expandedChild.messagingStyleState.message.Count * 59;
                     // Recomputed from TopForm so the bottom edge stays anchored while the height
                     // changes.
-                    Top = self.TopForm - self.ActualHeight;   //向上移动
+                    Top = self.TopForm - this.Height;   //向上移动
                 }
                 else
                 {
@@ -317,7 +319,7 @@ namespace Slogan.View.ViewControl
                     replExtend = false;
                     // 146 is the collapsed height declared in the XAML.
                     this.Height = 146;
-                    Top = (self.TopForm - self.ActualHeight);
+                    Top = (self.TopForm - this.Height);
                 }
             }
             catch (Exception) { }
