@@ -56,6 +56,7 @@ namespace Slogan.View.ViewControl
 
         static ILog log = LogManager.GetLogger(typeof(ShowPhoneInfoUserCtrl));
         DispatcherTimer aTimer;
+        bool messagesRegistered = false;
         /// <summary>
         /// Child panels are created lazily by whichever handler runs first and then shared, so
         /// handlers null-check them before use.
@@ -98,11 +99,19 @@ namespace Slogan.View.ViewControl
         }
 
         /// <summary>
-        /// Registrations are made once here; Unloaded drops all of them at once.
+        /// Registrations are made here and again on each reload; Unloaded drops all of them at once.
         /// </summary>
         public ShowPhoneInfoUserCtrl()
         {
             InitializeComponent();
+            RegisterMessages();
+            this.Loaded += ShowPhoneInfoUserCtrl_Loaded;
+            this.Unloaded += ShowPhoneInfoUserCtrl_Unloaded;
+        }
+
+        private void RegisterMessages()
+        {
+            messagesRegistered = true;
             Messenger.Default.Register<CloseCastDisMessages>(this, CloseCastDisalog);
             Messenger.Default.Register<PowerinfoMessages>(this, PowerinfoDisalog);
             Messenger.Default.Register<DeviceNameMessage>(this, DeviceNameDisalog);
@@ -115,8 +124,6 @@ namespace Slogan.View.ViewControl
             Messenger.Default.Register<ShowImCastMessage>(this, ShowImCastDialogs);
             //更换手机型号图标
             Messenger.Default.Register<PhoneModelMessage>(this, PhoneModelDisalog);
-            this.Loaded += ShowPhoneInfoUserCtrl_Loaded;
-            this.Unloaded += ShowPhoneInfoUserCtrl_Unloaded;
         }
 
         //修改无任何消息的显示
@@ -188,12 +195,15 @@ namespace Slogan.View.ViewControl
             // Removes every Messenger registration of this control, including those made in the
             // constructor.
             Messenger.Default.Unregister(this);
+            messagesRegistered = false;
 
             //矩阵不显示
             NewHomeWindow.Instance.ImMenu.Visibility = System.Windows.Visibility.Hidden;
         }
         private void ShowPhoneInfoUserCtrl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (!messagesRegistered)
+                RegisterMessages();
             //清除消息集合
             NoticeMessage.Children.Clear();
             // What the phone reported before the card was loaded (LoadDll keeps it in Global).
@@ -274,9 +284,11 @@ namespace Slogan.View.ViewControl
             try
             {
                 if (null == noNotify)
+                {
                     noNotify = new NoNotifyMessage();
+                    noNotify.Visibility = Visibility.Visible;
+                }
                 noNotify.VerticalAlignment = VerticalAlignment.Bottom;
-                noNotify.Visibility = Visibility.Visible;
                 // Added after pm01 and LMX, so it draws over them in the same cell.
                 NoticeMessage.Children.Add(noNotify);
             }
@@ -288,11 +300,13 @@ namespace Slogan.View.ViewControl
             try
             {
                 if (null == MC)
+                {
                     MC = new MessageCollection();
+                    // Created hidden; ShowNotifyMessageFun makes it visible when notifications arrive.
+                    MC.Visibility = Visibility.Hidden;
+                }
                 log.Info("load MessageCollection.xaml");
                 MC.VerticalAlignment = VerticalAlignment.Bottom;
-                // Added hidden; ShowNotifyMessageFun makes it visible when notifications arrive.
-                MC.Visibility = Visibility.Hidden;
                 NoticeMessage.Children.Add(MC);
 
 
@@ -316,12 +330,16 @@ namespace Slogan.View.ViewControl
         }
 
         /// <summary>
-        /// Expects noNotify and pm01 to have been created by an earlier handler.
+        /// Creates noNotify and pm01 if no earlier handler has.
         /// </summary>
         private void showClearButton(ShowClearButton obj)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (null == noNotify)
+                    noNotify = new NoNotifyMessage();
+                if (null == pm01)
+                    pm01 = new PhoneMessage01();
                 noNotify.Visibility = Visibility.Hidden;
                 pm01.Visibility = Visibility.Visible;
             }), null);
@@ -350,6 +368,8 @@ namespace Slogan.View.ViewControl
                     // A missing list counts as empty, so the empty notice is shown.
                     if (null == MC)
                         MC = new MessageCollection();
+                    if (null == noNotify)
+                        noNotify = new NoNotifyMessage();
                     noNotify.Visibility = Visibility.Visible ;
                     MC.Visibility = Visibility.Hidden;
                 }
