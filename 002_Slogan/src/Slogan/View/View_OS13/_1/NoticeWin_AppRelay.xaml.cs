@@ -113,7 +113,7 @@ namespace Slogan.View.View_OS13._1
             Task.Run(() =>
             {
                 System.Threading.Thread.Sleep(60000);
-                while (IsMouseOver) {
+                while (this.Dispatcher.Invoke(() => IsMouseOver)) {
                     System.Threading.Thread.Sleep(1000);
                 }
                 // Passes this window's own key so the key filter in CloseWindow lets the close
