@@ -202,7 +202,7 @@ namespace Slogan.View.View_OS13._1
                     // over the window. Only a notice with no action taken closes itself. For
                     // example, hovering until about 8 s closes it at about 8 to 9 s.
                     System.Threading.Thread.Sleep(5000);
-                    while (this.IsMouseOver)
+                    while (this.Dispatcher.Invoke(() => this.IsMouseOver))
                     {
                         Thread.Sleep(1000);
                     }
@@ -720,6 +720,8 @@ namespace Slogan.View.View_OS13._1
                 return;
             }
 
+            try
+            {
             ConstDefine.IsDrog = true;
             ConstDefine.IsDrogFromNewFile = true;
             ConstDefine.DragCancelByUser = false;
@@ -824,12 +826,16 @@ namespace Slogan.View.View_OS13._1
                     }
                 }
             }
-            ConstDefine.IsDrog = false;
-            DownloadingData = false;
+            }
+            finally
+            {
+                ConstDefine.IsDrog = false;
+                DownloadingData = false;
 
-            // The completion action runs on its own task, so releasing the link does not hold up
-            // the caller.
-            Task.Run(() => { completedAct?.Invoke(); });
+                // The completion action runs on its own task, so releasing the link does not hold up
+                // the caller.
+                Task.Run(() => { completedAct?.Invoke(); });
+            }
         }
         private static string GetNewFilePath(string dir, string filename)
         {
