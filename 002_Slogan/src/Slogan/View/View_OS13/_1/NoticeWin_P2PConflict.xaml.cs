@@ -112,7 +112,10 @@ namespace Slogan.View.View_OS13._1
                 {
                     // The waiter is keyed by NoticeParam's string form; ?. yields a null key when
                     // NoticeParam is null.
-                    WaitManager.Instance.SetSignal(noticeParam.NoticeParam?.ToString(), true, 0);
+                    if (noticeParam != null)
+                    {
+                        WaitManager.Instance.SetSignal(noticeParam.NoticeParam?.ToString(), true, 0);
+                    }
                     // Close runs as the callback of DirectCloseNotice, so the window stays open
                     // until the manager has finished with it.
                     NoticeManager.Instance.DirectCloseNotice(this,new Action(()=> {
