@@ -279,7 +279,10 @@ namespace Slogan.View.View_OS13._1
                     CancelRecv();
                 }
             }));
-            // The folder is created up front so that OpenDirectory always has a folder to open.
+            // The folder is created up front so that OpenDirectory always has a folder to open. It
+            // moves to a receiver folder in the user profile when its drive is missing.
+            if (!Directory.Exists(Path.GetPathRoot(receiveFilePath)))
+                receiveFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "receiver");
             if (!Directory.Exists(receiveFilePath))
             {
                 Directory.CreateDirectory(receiveFilePath);
@@ -785,13 +788,18 @@ namespace Slogan.View.View_OS13._1
         }
 
         /// <summary>
-        /// Clears only the flags. The progress bar and text stay as ConfirmCancel left them until
-        /// the next layout change.
+        /// Clears the flags and restores the receiving layout that ConfirmCancel replaced.
         /// </summary>
         private void ContinueRecv()
         {
             waitConfirmContinueOrCancelRecv = false;
             isCanceled = false;
+            TipContent = LANBETECMethod.GetLanguageText("OS130OSHARESTRING_0057");
+            TxtBtnLeft = null;
+            TxtBtnRight = LANBETECMethod.GetLanguageText("OS130OSHARESTRING_0064");
+            RightBtnCommand = new RelayCommand(ConfirmCancel);
+            ProgressBarVisibility = Visibility.Visible;
+            TxtProgress = GetSizeText(receivedSize) + " / " + GetSizeText(totalSize);
         }
 
         public void BeginCloseAnimation()
