@@ -56,7 +56,7 @@ namespace Slogan.View
                 // address with a query or fragment. Exceptions are discarded.
                 if (e.Url.Contains("https://id.lanbetec.com/index.html"))
                 {//登出成功，关闭webview
-                    Close();
+                    Dispatcher.BeginInvoke(new Action(() => Close()));
                 }
             }
             catch (Exception ex)
