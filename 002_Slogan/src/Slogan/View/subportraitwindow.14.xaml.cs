@@ -192,6 +192,8 @@ namespace Slogan.View
             if (!lockReInist)
             {
                 lockReInist = true;
+                try
+                {
                 // The callbacks are created once and reused across reconnects.
                 if (mulitSizeCB == null)
                 {
@@ -227,7 +229,11 @@ namespace Slogan.View
                 {
                     log.Debug("IP is null");
                 }
-                lockReInist = false;
+                }
+                finally
+                {
+                    lockReInist = false;
+                }
                 try
                 {
                     // The socket is opened only when a handle exists and the peer IP is still set.
