@@ -44,7 +44,7 @@ namespace SetUp.Models
 
         static WifiDriverHelper()
         {
-            DefaultMinDate = DateTime.ParseExact("20181001", "yyyyMMdd", CultureInfo.CurrentCulture);
+            DefaultMinDate = DateTime.ParseExact("20181001", "yyyyMMdd", CultureInfo.InvariantCulture);
 
             // Null means not yet queried. A failed query leaves it null, so the next call queries
             // again.
