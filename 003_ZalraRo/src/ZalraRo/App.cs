@@ -67,7 +67,7 @@ namespace ZalraRo
 			}
 			catch (Exception exception)
 			{
-				System.Environment.Exit(0);
+				System.Environment.Exit(1);
 			}
 		}
 
@@ -503,7 +503,7 @@ namespace ZalraRo
 			}
 			catch (Exception exception)
 			{
-				System.Environment.Exit(0);
+				System.Environment.Exit(1);
 			}
 		}
 
