@@ -1,6 +1,8 @@
 using SetUp;
 using System;
 using System.Reflection;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace ZalraRo.Models
 {
@@ -9,6 +11,8 @@ namespace ZalraRo.Models
     /// </summary>
     public static class EventTools
     {
+        private static readonly ConditionalWeakTable<object, Dictionary<FieldInfo, object>> savedEvents = new ConditionalWeakTable<object, Dictionary<FieldInfo, object>>();
+
         /// <summary>
         /// 清除绑定事件
         /// </summary>
@@ -34,6 +38,8 @@ namespace ZalraRo.Models
 
                     if (fieldInfo != null)
                     {
+                        object handlers = fieldInfo.GetValue(ctrl);
+                        if (handlers != null) savedEvents.GetOrCreateValue(ctrl)[fieldInfo] = handlers;
                         fieldInfo.SetValue(ctrl, null);
                     }
                 }
@@ -65,9 +71,11 @@ namespace ZalraRo.Models
 
                     FieldInfo fieldInfo = eitem.DeclaringType.GetField("Event_" + eitem.Name, flag);
 
-                    if (fieldInfo != null)
+                    Dictionary<FieldInfo, object> saved;
+                    object handlers;
+                    if (fieldInfo != null && savedEvents.TryGetValue(ctrl, out saved) && saved.TryGetValue(fieldInfo, out handlers))
                     {
-                        fieldInfo.SetValue(ctrl, eventName);
+                        fieldInfo.SetValue(ctrl, handlers);
                     }
                 }
                 catch { }
