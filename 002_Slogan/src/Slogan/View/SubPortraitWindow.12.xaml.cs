@@ -172,8 +172,9 @@ namespace Slogan.View
             th.SetApartmentState(ApartmentState.STA);
             // The order must match the indexes read in the lambda: top, left, width, height,
             // header height, footer height. The footer height is 0 when BottomGrid is not visible.
-            // Top and left come from the saved drag position, not the current one.
-            th.Start(new object[] { DragOldTop, DragOldLeft, this.ActualWidth, this.ActualHeight,TopGrid.ActualHeight,(BottomGrid.IsVisible ? BottomGrid.ActualHeight : 0) });
+            // Top and left come from the saved drag position when the display differs, otherwise
+            // from the current one.
+            th.Start(new object[] { curDisplayID != CurrentDisplayId ? DragOldTop : this.Top, curDisplayID != CurrentDisplayId ? DragOldLeft : this.Left, this.ActualWidth, this.ActualHeight,TopGrid.ActualHeight,(BottomGrid.IsVisible ? BottomGrid.ActualHeight : 0) });
         }
 
         private void UpdateOldDragDropLocation(double left, double top)
