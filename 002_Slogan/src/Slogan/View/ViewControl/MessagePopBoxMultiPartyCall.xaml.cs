@@ -246,7 +246,7 @@ namespace Slogan.View.ViewControl
                 {
                     try
                     {
-                        NoticeManager.Instance.DirectCloseNotice(this, () => { self.Close(); });
+                        NoticeManager.Instance.DirectCloseNotice(this, () => { this.Close(); });
                         PhoneInfoMessages.phoneCallErrMsg = null;
                     }
                     catch
@@ -376,9 +376,9 @@ namespace Slogan.View.ViewControl
             {
                 this.Dispatcher.Invoke(() =>
                 {
-                    // The callback closes the instance held in the static self. phoneCallErrMsg is
+                    // The callback closes this window. phoneCallErrMsg is
                     // cleared here as well as in Closed.
-                    NoticeManager.Instance.DirectCloseNotice(this, () => { self.Close(); });
+                    NoticeManager.Instance.DirectCloseNotice(this, () => { this.Close(); });
                     PhoneInfoMessages.phoneCallErrMsg = null;
                 });
             }
