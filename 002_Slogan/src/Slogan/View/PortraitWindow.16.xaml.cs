@@ -732,27 +732,36 @@ namespace Slogan.View
         /// </summary>
         private static string ResolveTempFilePath(string baseDir, string fileName)
         {
-            // The base path always ends in exactly one separator, so the prefix test cannot match
-            // a sibling folder. For example, "C:\Tmp\TempDirectoryX\a" does not start with
-            // "C:\Tmp\TempDirectory\".
-            string basePath = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string fullPath = Path.GetFullPath(Path.Combine(basePath, fileName ?? string.Empty));
-            // The result is accepted only if it lies strictly inside the base folder. A null or
-            // empty name resolves to the folder itself, and the length test rejects that.
-            if (fullPath.Length > basePath.Length && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+            try
             {
-                return fullPath;
+                // The base path always ends in exactly one separator, so the prefix test cannot match
+                // a sibling folder. For example, "C:\Tmp\TempDirectoryX\a" does not start with
+                // "C:\Tmp\TempDirectory\".
+                string basePath = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                string fullPath = Path.GetFullPath(Path.Combine(basePath, fileName ?? string.Empty));
+                // The result is accepted only if it lies strictly inside the base folder. A null or
+                // empty name resolves to the folder itself, and the length test rejects that.
+                if (fullPath.Length > basePath.Length && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+                {
+                    return fullPath;
+                }
+                // Second try keeps only the last name segment. With a base of "C:\Tmp\TempDirectory\",
+                // the name "..\x.txt" first resolves to "C:\Tmp\x.txt" and is rejected, then becomes
+                // "C:\Tmp\TempDirectory\x.txt". If this also falls outside, the method returns null
+                // and the caller skips that file.
+                fullPath = Path.GetFullPath(Path.Combine(basePath, Path.GetFileName(fileName ?? string.Empty)));
+                if (fullPath.Length > basePath.Length && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+                {
+                    return fullPath;
+                }
+                return null;
             }
-            // Second try keeps only the last name segment. With a base of "C:\Tmp\TempDirectory\",
-            // the name "..\x.txt" first resolves to "C:\Tmp\x.txt" and is rejected, then becomes
-            // "C:\Tmp\TempDirectory\x.txt". If this also falls outside, the method returns null
-            // and the caller skips that file.
-            fullPath = Path.GetFullPath(Path.Combine(basePath, Path.GetFileName(fileName ?? string.Empty)));
-            if (fullPath.Length > basePath.Length && fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+            catch (Exception)
             {
-                return fullPath;
+                // A name that a Windows path cannot hold, such as "a:b.txt", is skipped like one
+                // outside the folder.
+                return null;
             }
-            return null;
         }
 
         #endregion
