@@ -97,7 +97,10 @@ namespace Slogan.View.SysUpdate
                 }
                 catch (Exception ex)
                 {
-                    Environment.Exit(0);
+                    if (updateType == "3")
+                    {
+                        Environment.Exit(0);
+                    }
                 }
             }
         }
