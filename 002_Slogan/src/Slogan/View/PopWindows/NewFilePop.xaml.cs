@@ -170,6 +170,7 @@ namespace Slogan.View.PopWindows
                     {
                         NoticeManager.Instance.DirectShowNotice(this);
                         bool showPop = true;
+                        this.Closed += (s, args) => showPop = false;
                         // Checks every 5 s and closes on the first check where the pointer is not
                         // over the grid. Example: pointer over it at 5 s and gone at 7 s, so it
                         // closes at 10 s. A notice never lasts less than 5 s.
