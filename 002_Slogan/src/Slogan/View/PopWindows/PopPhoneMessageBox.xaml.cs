@@ -117,6 +117,7 @@ namespace Slogan.View.PopWindows
                 {
                     NoticeManager.Instance.DirectShowNotice(this);
                     bool showPop = true;
+                    this.Closed += (s, args) => showPop = false;
                     // Polls every 5 s and closes at the first check where the pointer is not over
                     // the banner, so a banner stays at least 5 s. showPop ends the loop after one
                     // close request.
