@@ -50,8 +50,7 @@ namespace Slogan.View
 		/// <summary>
 		/// Turns a key release into one Android key-up packet, or into a named input command in the
 		/// new input mode. The work runs on the dispatcher, so the worker thread only queues it
-		/// there. The Key and modifier state are read when the queued action runs, not at release
-		/// time.
+		/// there. Modifier and key-down state are captured in the handler, at release time.
 		/// </summary>
 		private void WinScreen_KeyUp(object sender, KeyEventArgs e)
 		{
@@ -61,6 +60,13 @@ namespace Slogan.View
 			var timeTick = Environment.TickCount;
 
 			e.Handled = true;
+			var modifiers = e.KeyboardDevice.Modifiers;
+			var leftShiftDown = Keyboard.IsKeyDown(Key.LeftShift);
+			var rightShiftDown = Keyboard.IsKeyDown(Key.RightShift);
+			var leftCtrlDown = Keyboard.IsKeyDown(Key.LeftCtrl);
+			var rightCtrlDown = Keyboard.IsKeyDown(Key.RightCtrl);
+			var leftAltDown = Keyboard.IsKeyDown(Key.LeftAlt);
+			var rightAltDown = Keyboard.IsKeyDown(Key.RightAlt);
 			Thread thThread = new Thread(new ThreadStart(() =>
 			{
 				this.Dispatcher.BeginInvoke(new Action(() =>
@@ -99,6 +105,10 @@ namespace Slogan.View
 							if (73 < Convert.ToInt32(e.Key) && Convert.ToInt32(e.Key) < 84)
 							{
 								key = keyshuzi(Convert.ToInt32(e.Key));
+							}
+							if (e.Key == Key.Decimal)
+							{
+								key = Convert.ToInt32(android_keycode.AKEYCODE_PERIOD);
 							}
 						}
 						else
@@ -143,7 +153,8 @@ namespace Slogan.View
 							{
 								key = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_UP);
 							}
-							if (e.Key == Key.OemPeriod)
+							// With NumLock off the num-pad decimal key sets FORWARD_DEL.
+							if (e.Key == Key.Decimal)
 							{
 								key = Convert.ToInt32(android_keycode.AKEYCODE_FORWARD_DEL);
 							}
@@ -171,12 +182,12 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_NUMPAD_ENTER);
 						}
-						// In the new input mode with the input label shown, a toggled navigation
+						// In the new input mode with the input label shown, a released navigation
 						// or editing key with no modifier is sent as a named command through
 						// SendKeyDataCMDICDF, and no keycode packet is sent.
-						if (Keyboard.IsKeyToggled(Key.Return))
+						if (e.Key == Key.Return)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -206,9 +217,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_MOVE_HOME);
 						}
-						if (Keyboard.IsKeyToggled(Key.Home))
+						if (e.Key == Key.Home)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -224,9 +235,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_MOVE_END);
 						}
-						if (Keyboard.IsKeyToggled(Key.End))
+						if (e.Key == Key.End)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -242,9 +253,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_UP);
 						}
-						if (Keyboard.IsKeyToggled(Key.Prior))
+						if (e.Key == Key.Prior)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -260,9 +271,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_PAGE_DOWN);
 						}
-						if (Keyboard.IsKeyToggled(Key.Next))
+						if (e.Key == Key.Next)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -278,9 +289,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_UP);
 						}
-						if (Keyboard.IsKeyToggled(Key.Up))
+						if (e.Key == Key.Up)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -296,9 +307,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_DOWN);
 						}
-						if (Keyboard.IsKeyToggled(Key.Down))
+						if (e.Key == Key.Down)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -315,9 +326,9 @@ namespace Slogan.View
 							key = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_LEFT);
 							ike.metastate = android_metastate.AMETA_NONE;
 						}
-						if (Keyboard.IsKeyToggled(Key.Left))
+						if (e.Key == Key.Left)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -333,9 +344,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_DPAD_RIGHT);
 						}
-						if (Keyboard.IsKeyToggled(Key.Right))
+						if (e.Key == Key.Right)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -402,8 +413,7 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_GRAVE);
 						}
-						// This runs after the NumLock branch, so OemPeriod always ends as PERIOD,
-						// even when NumLock is off.
+						// The main-row period key is sent as PERIOD whatever the NumLock state.
 						if (e.Key == Key.OemPeriod)
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_PERIOD);
@@ -412,9 +422,9 @@ namespace Slogan.View
 						{
 							key = Convert.ToInt32(android_keycode.AKEYCODE_SPACE);
 						}
-						if (Keyboard.IsKeyToggled(Key.Space))
+						if (e.Key == Key.Space)
 						{
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None)
+							if (modifiers == ModifierKeys.None)
 							{
 								if (ConstDefine.UseNewInput)
 								{
@@ -461,46 +471,46 @@ namespace Slogan.View
 						{
 							ike.metastate |= android_metastate.AMETA_CAPS_LOCK_ON;
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
+						if ((modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
 						{
 							ike.metastate |= android_metastate.AMETA_SHIFT_ON;
 							// Only one side flag is added. When both Shift keys are down, the left
 							// one wins. Ctrl and Alt below follow the same rule.
-							if (Keyboard.IsKeyDown(Key.LeftShift))
+							if (leftShiftDown)
 							{
 								ike.metastate |= android_metastate.AMETA_SHIFT_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightShift))
+							else if (rightShiftDown)
 							{
 								ike.metastate |= android_metastate.AMETA_SHIFT_RIGHT_ON;
 							}
 						}
-						// With the input label shown, a toggled Shift is sent as a named command
+						// With the input label shown, a released Shift is sent as a named command
 						// and nothing more is sent for this key.
 						if (ConstDefine.UseNewInput)
 						{
 							if (ShowInputLb)
 							{
-								if (Keyboard.IsKeyToggled(Key.LeftShift))
+								if (e.Key == Key.LeftShift)
 								{
 									SendKeyDataCMDICDF(1, "shiftleft", timeTick);
 									return;
 								}
-								if (Keyboard.IsKeyToggled(Key.RightShift))
+								if (e.Key == Key.RightShift)
 								{
 									SendKeyDataCMDICDF(1, "shiftright", timeTick);
 									return;
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
+						if ((modifiers & ModifierKeys.Control) == ModifierKeys.Control)
 						{
 							ike.metastate |= android_metastate.AMETA_CTRL_ON;
-							if (Keyboard.IsKeyDown(Key.LeftCtrl))
+							if (leftCtrlDown)
 							{
 								ike.metastate |= android_metastate.AMETA_CTRL_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightCtrl))
+							else if (rightCtrlDown)
 							{
 								ike.metastate |= android_metastate.AMETA_CTRL_RIGHT_ON;
 							}
@@ -550,19 +560,19 @@ namespace Slogan.View
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+						if ((modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
 						{
 							ike.metastate |= android_metastate.AMETA_ALT_ON;
-							if (Keyboard.IsKeyDown(Key.LeftAlt))
+							if (leftAltDown)
 							{
 								ike.metastate |= android_metastate.AMETA_ALT_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightAlt))
+							else if (rightAltDown)
 							{
 								ike.metastate |= android_metastate.AMETA_ALT_RIGHT_ON;
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
+						if ((modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
 						{
 							ike.metastate |= android_metastate.AMETA_SYM_ON;
 						}
