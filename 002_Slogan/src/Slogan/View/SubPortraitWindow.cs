@@ -22,8 +22,15 @@ namespace Slogan.View
 		private void UibcKeyDown(KeyEventArgs e, int timetick)
 		{
 			// The worker thread only queues the work. The body runs on the window's dispatcher,
-			// where Keyboard.IsKeyDown and KeyboardDevice can be read, so key presses are handled
-			// in the order they were queued.
+			// so key presses are handled in the order they were queued. Modifier and key-down
+			// state are captured here, at the time of the press.
+			ModifierKeys modifiers = e.KeyboardDevice.Modifiers;
+			bool leftShiftDown = Keyboard.IsKeyDown(Key.LeftShift);
+			bool rightShiftDown = Keyboard.IsKeyDown(Key.RightShift);
+			bool leftCtrlDown = Keyboard.IsKeyDown(Key.LeftCtrl);
+			bool rightCtrlDown = Keyboard.IsKeyDown(Key.RightCtrl);
+			bool leftAltDown = Keyboard.IsKeyDown(Key.LeftAlt);
+			bool rightAltDown = Keyboard.IsKeyDown(Key.RightAlt);
 			Thread thread = new Thread((ThreadStart)delegate
 			{
 				base.Dispatcher.BeginInvoke((Delegate)(Action)delegate
@@ -61,6 +68,10 @@ namespace Slogan.View
 							if (73 < Convert.ToInt32((object)e.Key) && Convert.ToInt32((object)e.Key) < 84)
 							{
 								keyCode = keyshuzi(Convert.ToInt32((object)e.Key));
+							}
+							if (e.Key == Key.Decimal)
+							{
+								keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_PERIOD);
 							}
 						}
 						else
@@ -105,7 +116,8 @@ namespace Slogan.View
 							{
 								keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_PAGE_UP);
 							}
-							if (e.Key == Key.OemPeriod)
+							// With Num Lock off the num-pad decimal key sets FORWARD_DEL.
+							if (e.Key == Key.Decimal)
 							{
 								keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_FORWARD_DEL);
 							}
@@ -125,7 +137,7 @@ namespace Slogan.View
 							// shown, navigation and editing keys are sent as named input commands
 							// instead of key events. The same check follows for Home, End, PageUp,
 							// PageDown, the arrows and Space.
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "enter", timetick);
 								return;
@@ -155,7 +167,7 @@ namespace Slogan.View
 						if (e.Key == Key.Home)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_MOVE_HOME);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "home", timetick);
 								return;
@@ -164,7 +176,7 @@ namespace Slogan.View
 						if (e.Key == Key.End)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_MOVE_END);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "end", timetick);
 								return;
@@ -173,7 +185,7 @@ namespace Slogan.View
 						if (e.Key == Key.Prior)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_PAGE_UP);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "pageup", timetick);
 								return;
@@ -182,7 +194,7 @@ namespace Slogan.View
 						if (e.Key == Key.Next)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_PAGE_DOWN);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "pagedown", timetick);
 								return;
@@ -191,7 +203,7 @@ namespace Slogan.View
 						if (e.Key == Key.Up)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_DPAD_UP);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "up", timetick);
 								return;
@@ -200,7 +212,7 @@ namespace Slogan.View
 						if (e.Key == Key.Down)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_DPAD_DOWN);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "down", timetick);
 								return;
@@ -210,7 +222,7 @@ namespace Slogan.View
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_DPAD_LEFT);
 							inject_Keycode.metastate = android_metastate.AMETA_NONE;
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "left", timetick);
 								return;
@@ -219,7 +231,7 @@ namespace Slogan.View
 						if (e.Key == Key.Right)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_DPAD_RIGHT);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "right", timetick);
 								return;
@@ -284,7 +296,7 @@ namespace Slogan.View
 						if (e.Key == Key.Space)
 						{
 							keyCode = Convert.ToInt32((object)android_keycode.AKEYCODE_SPACE);
-							if (e.KeyboardDevice.Modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
+							if (modifiers == ModifierKeys.None && ConstDefine.UseNewInput && ShowInputLb)
 							{
 								SendKeyDataCMDICDF(0, "space", timetick);
 								return;
@@ -327,14 +339,14 @@ namespace Slogan.View
 						// The generic Shift flag is set together with a side flag. If both Shift
 						// keys are held, only the left side is reported. Ctrl and Alt follow the
 						// same rule.
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
+						if ((modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
 						{
 							inject_Keycode.metastate |= android_metastate.AMETA_SHIFT_ON;
-							if (Keyboard.IsKeyDown(Key.LeftShift))
+							if (leftShiftDown)
 							{
 								inject_Keycode.metastate |= android_metastate.AMETA_SHIFT_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightShift))
+							else if (rightShiftDown)
 							{
 								inject_Keycode.metastate |= android_metastate.AMETA_SHIFT_RIGHT_ON;
 							}
@@ -342,26 +354,26 @@ namespace Slogan.View
 							// command for the side that was pressed.
 							if (ConstDefine.UseNewInput && ShowInputLb)
 							{
-								if (Keyboard.IsKeyDown(Key.LeftShift) && e.Key == Key.LeftShift)
+								if (leftShiftDown && e.Key == Key.LeftShift)
 								{
 									SendKeyDataCMDICDF(0, "shiftleft", timetick);
 									return;
 								}
-								if (Keyboard.IsKeyDown(Key.RightShift) && e.Key == Key.RightShift)
+								if (rightShiftDown && e.Key == Key.RightShift)
 								{
 									SendKeyDataCMDICDF(0, "shiftright", timetick);
 									return;
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
+						if ((modifiers & ModifierKeys.Control) == ModifierKeys.Control)
 						{
 							inject_Keycode.metastate |= android_metastate.AMETA_CTRL_ON;
-							if (Keyboard.IsKeyDown(Key.LeftCtrl))
+							if (leftCtrlDown)
 							{
 								inject_Keycode.metastate |= android_metastate.AMETA_CTRL_LEFT_ON;
 							}
-							else if (Keyboard.IsKeyDown(Key.RightCtrl))
+							else if (rightCtrlDown)
 							{
 								inject_Keycode.metastate |= android_metastate.AMETA_CTRL_RIGHT_ON;
 							}
@@ -413,16 +425,16 @@ namespace Slogan.View
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+						if ((modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
 						{
 							inject_Keycode.metastate |= android_metastate.AMETA_ALT_ON;
-							if (Keyboard.IsKeyDown(Key.LeftAlt))
+							if (leftAltDown)
 							{
 								inject_Keycode.metastate |= android_metastate.AMETA_ALT_LEFT_ON;
 							}
 							else
 							{
-								if (Keyboard.IsKeyDown(Key.RightAlt))
+								if (rightAltDown)
 								{
 									inject_Keycode.metastate |= android_metastate.AMETA_ALT_RIGHT_ON;
 								}
@@ -437,7 +449,7 @@ namespace Slogan.View
 								}
 							}
 						}
-						if ((e.KeyboardDevice.Modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
+						if ((modifiers & ModifierKeys.Windows) == ModifierKeys.Windows)
 						{
 							// The Windows key is reported to Android as the SYM meta flag.
 							inject_Keycode.metastate |= android_metastate.AMETA_SYM_ON;
