@@ -264,7 +264,7 @@ namespace Slogan.View
             if (e.KeyStates != DragDropKeyStates.None)
                 return;
 
-            Thread loadPicThread = new Thread(new ThreadStart(guandd));
+            Thread loadPicThread = new Thread(new ThreadStart(CheckWinDraging));
             loadPicThread.IsBackground = true;
             loadPicThread.Start();
             SetformDragMask();
@@ -413,7 +413,7 @@ namespace Slogan.View
         /// cancle.tag in the temp folder, written by the drag mask, or a failed drag) stops the native
         /// read, clears the drag state and puts the window back where the drag started.
         /// </summary>
-        private void guandd()
+        private void CheckWinDraging()
         {
             string tmpFlag = executeFlag;
             string cancleFileName = Path.Combine(Path.GetTempPath(), "TempDirectory") + "\\cancle.tag";
