@@ -76,7 +76,7 @@ namespace Slogan.View
         private List<System.IO.FileInfo> LfInfo;
         //文件写类
         private System.IO.FileStream fs;
-        private string dd = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");
+        private string topInfoFormat = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");
         //文件传输速度
         private long LFilesSpeed = 0;
         private long beforeFilesSpeed = 0;
@@ -87,8 +87,8 @@ namespace Slogan.View
         private long BufferLength = 0;
         private int actionType = 0;
         public bool IsShow = false;
-        private string dddtt = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_AND_FILES");
-        private string ddt = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_MID");
+        private string filesInfoFormat = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_AND_FILES");
+        private string midInfoFormat = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_MID");
         private string _TitleInfo;
         public string TitleInfo
         {
@@ -498,19 +498,19 @@ namespace Slogan.View
             {
                 //发送到PC
                 TopConInfoDesOpen = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_SEND");
-                dd = LANBETECMethod.GetLanguageText("SAVE_FILE_FROM_PHONE_TITILE");
+                topInfoFormat = LANBETECMethod.GetLanguageText("SAVE_FILE_FROM_PHONE_TITILE");
                 TitleInfo = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_SEND");
             }
             else if (ShowType == 0)
             {
                 //发送到手机
-                dd = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");
+                topInfoFormat = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");
                 TitleInfo = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_SEND");
             }
             else if (ShowType == 2)
             {
                 //从手机打开
-                dd = LANBETECMethod.GetLanguageText("SAVE_FILE_FROM_PHONE_TITILE");
+                topInfoFormat = LANBETECMethod.GetLanguageText("SAVE_FILE_FROM_PHONE_TITILE");
                 TopConInfoDesOpen = LANBETECMethod.GetLanguageText("FILE_TRANS_IS_OPEN");
                 TitleInfo = TopConInfoDesOpen;
             }
@@ -555,7 +555,7 @@ namespace Slogan.View
                 if (!this.IsVisible)
                 {
                     TopConInfo = "0";
-                    TopConInfoDes = String.Format(dd, TopConInfo);
+                    TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                     SendFilesInfo = GetText(0);
                     this.Show();
                 }
@@ -711,12 +711,12 @@ namespace Slogan.View
                         }
 
                         this.TopConInfo = ((int)this.FilestransInfo).ToString();
-                        this.TopConInfoDes = String.Format(dd, TopConInfo);
+                        this.TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                         this.SendFilesInfo = GetText(FilePathDataLength);
                         this.LFilesSpeed = FilePathDataLength;
 
                         string list = obj.FileData.Info;
-                        MidConInfoDes = string.Format(ddt, list);
+                        MidConInfoDes = string.Format(midInfoFormat, list);
                         MidConInfo = list;
                         log.Debug(string.Format("GetPhoneWriteFileDialog=>{0} {1} {2} {3} {4}", FilesInfo, TopConInfoDes, SendFilesInfo, LFilesSpeed, MidConInfoDes));
                         if (FilePathDataLength >= obj.FileData.Length)
@@ -833,12 +833,12 @@ namespace Slogan.View
                         paths = null;
 
                         this.TopConInfo = ((int)this.FilestransInfo).ToString();
-                        this.TopConInfoDes = String.Format(dd, TopConInfo);
+                        this.TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                         this.SendFilesInfo = GetText(FilePathDataLength);
                         this.LFilesSpeed = FilePathDataLength;
 
                         string list = obj.FileData.Info;
-                        MidConInfoDes = string.Format(ddt, list);
+                        MidConInfoDes = string.Format(midInfoFormat, list);
                         MidConInfo = list;
 
                         log.Debug(string.Format("GetPhoneWriteFileDialog=>{0} {1} {2} {3} {4}", FilesInfo, TopConInfoDes, SendFilesInfo, LFilesSpeed, MidConInfoDes));
@@ -903,11 +903,11 @@ namespace Slogan.View
                         this.FilestransInfo = (double)this.FilePathDataLength / (double)FileData.Length * 100;
 
                         this.TopConInfo = ((int)this.FilestransInfo).ToString();
-                        this.TopConInfoDes = String.Format(dd, TopConInfo);
+                        this.TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                         this.SendFilesInfo = GetText(FilePathDataLength);
                         this.LFilesSpeed = FilePathDataLength;
 
-                        MidConInfoDes = string.Format(ddt, FileData.Info);
+                        MidConInfoDes = string.Format(midInfoFormat, FileData.Info);
                         MidConInfo = FileData.Info;
                         log.Debug("GetPhoneWriteFileDialog" + FilesInfo + TopConInfo + TopConInfoDes + SendFilesInfo + LFilesSpeed + MidConInfoDes);
                     }
@@ -1101,11 +1101,11 @@ namespace Slogan.View
                         this.FilestransInfo = (double)obj.FileStatus.Length / (double)FInfo.Length * 100;
 
                         this.TopConInfo = ((int)this.FilestransInfo).ToString();
-                        this.TopConInfoDes = String.Format(dd, TopConInfo);
+                        this.TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                         this.SendFilesInfo = GetText(obj.FileStatus.Length);
                         this.LFilesSpeed = obj.FileStatus.Length;
 
-                        MidConInfoDes = string.Format(ddt, FInfo.Name);
+                        MidConInfoDes = string.Format(midInfoFormat, FInfo.Name);
                         MidConInfo = FInfo.Name;
                     }
                     else if (obj.FileStatus.Status == 2)
@@ -1143,11 +1143,11 @@ namespace Slogan.View
                             BufferLength = 0;
                         }
                         this.TopConInfo = ((int)this.FilestransInfo).ToString();
-                        this.TopConInfoDes = String.Format(dd, TopConInfo);
+                        this.TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                         this.SendFilesInfo = GetText(obj.FileData.Length);
                         this.LFilesSpeed = obj.FileData.Length;
 
-                        MidConInfoDes = string.Format(ddt, FC.Uri);
+                        MidConInfoDes = string.Format(midInfoFormat, FC.Uri);
                         MidConInfo = FC.Uri;
                     }
                     else
@@ -1443,11 +1443,11 @@ namespace Slogan.View
                         FilesInfo = GetText(FInfo.Length);
                         FilestransInfo = 0d / FInfo.Length * 100;
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = String.Format(dd, TopConInfo);
+                        TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(0);
                         LFilesSpeed = 0;
                         beforeFilesSpeed = 0;
-                        MidConInfoDes = String.Format(ddt, FInfo.Name);
+                        MidConInfoDes = String.Format(midInfoFormat, FInfo.Name);
                         MidConInfo = FInfo.Name;
                         System.IO.FileInfo fInfos = FInfo;
                         FileInfo fCon = new FileInfo();
@@ -1493,10 +1493,10 @@ namespace Slogan.View
                 FilesInfo = GetText(l);
                 FilestransInfo = 0d / l * 100;
                 TopConInfo = ((int)FilestransInfo).ToString();
-                TopConInfoDes = String.Format(dd, TopConInfo);
+                TopConInfoDes = String.Format(topInfoFormat, TopConInfo);
                 SendFilesInfo = GetText(0);
                 LFilesSpeed = 0;
-                MidConInfoDes = String.Format(ddt, data);
+                MidConInfoDes = String.Format(midInfoFormat, data);
                 MidConInfo = data;
             }));
         }

@@ -73,7 +73,7 @@ namespace Slogan.View
         long _AllFileLength;
         private long FilePathDataLength = 0;
         private long LFilesSpeed = 0;
-        private string dd = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");
+        private string topInfoFormat = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");
         private long beforeFilesSpeed = 0;
         private int totalTime = 1;
         private long oldSpeed = 0;
@@ -81,11 +81,11 @@ namespace Slogan.View
         private long BufferLength = 0;
         public bool IsShow = false;
         public bool IsLoaded = false;
-        string dddtt = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_AND_FILES");
+        string filesInfoFormat = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_AND_FILES");
         List<FilesContent> lLFC;
         private double v = 0;
         private int gridHeight = 30;
-        private string ddt = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_MID");
+        private string midInfoFormat = LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_MID");
         System.Threading.Thread showt;
 
         FileInfo fC;
@@ -242,7 +242,7 @@ namespace Slogan.View
                 if (!IsLoaded)
                 {
                     TopConInfo = "0";
-                    TopConInfoDes = string.Format(dd, TopConInfo);
+                    TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                     SendFilesInfo = GetText(0);
                     try
                     {
@@ -470,7 +470,7 @@ namespace Slogan.View
                             paths = null;
                         }
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(FilePathDataLength);
                         LFilesSpeed = FilePathDataLength;
                         string fileName = obj.FileData.Info;
@@ -483,7 +483,7 @@ namespace Slogan.View
 
                             MidConInfo = fileName;
                         }
-                        MidConInfoDes = string.Format(ddt, fileName);
+                        MidConInfoDes = string.Format(midInfoFormat, fileName);
 
                         log.Debug("GetPhoneWriteFileDialog：length:" + FilesInfo + "TopConInfo：" + TopConInfo + "TopConInfoDes:" + TopConInfoDes + "SendFilesInfo:" + SendFilesInfo + "LFilesSpeed:" + LFilesSpeed.ToString() + "MidConInfoDes:" + MidConInfoDes);
 
@@ -680,11 +680,11 @@ namespace Slogan.View
                         paths = null;
 
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(FilePathDataLength);
                         LFilesSpeed = FilePathDataLength;
                         string fileName = obj.FileData.Info;
-                        MidConInfoDes = string.Format(ddt, fileName);
+                        MidConInfoDes = string.Format(midInfoFormat, fileName);
 
                         log.Debug("GetPhoneWriteFileDialog：length:" + FilesInfo + "TopConInfo：" + TopConInfo + "TopConInfoDes:" + TopConInfoDes + "SendFilesInfo:" + SendFilesInfo + "LFilesSpeed:" + LFilesSpeed.ToString() + "MidConInfoDes:" + MidConInfoDes);
 
@@ -752,10 +752,10 @@ namespace Slogan.View
 
                         }
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(FilePathDataLength);
                         LFilesSpeed = FilePathDataLength;
-                        MidConInfoDes = string.Format(ddt, FileData.Info);
+                        MidConInfoDes = string.Format(midInfoFormat, FileData.Info);
 
                         log.Debug("GetPhoneWriteFileDialog：" + FilesInfo + TopConInfo + TopConInfoDes + SendFilesInfo + LFilesSpeed.ToString() + MidConInfoDes);
                     }
@@ -946,12 +946,12 @@ namespace Slogan.View
 
                         FilestransInfo = ((double)obj.FileStatus.Length / (double)FInfo.Length) * 100;
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(obj.FileStatus.Length);
 
                         LFilesSpeed = obj.FileStatus.Length;
 
-                        MidConInfoDes = string.Format(ddt, FInfo.Name);
+                        MidConInfoDes = string.Format(midInfoFormat, FInfo.Name);
                     }
                     else if (obj.FileStatus.Status == 2)
                     {
@@ -997,12 +997,12 @@ namespace Slogan.View
                         }
 
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(obj.FileData.Length);
 
                         LFilesSpeed = obj.FileData.Length;
 
-                        MidConInfoDes = string.Format(ddt, FC.Uri);
+                        MidConInfoDes = string.Format(midInfoFormat, FC.Uri);
                     }
                     else
                     {
@@ -1295,7 +1295,7 @@ namespace Slogan.View
                     {
                         if (LfileInfos.Count > 1)
                         {
-                            ddt = string.Format(dddtt, "{0}", LfileInfos.Count.ToString());
+                            midInfoFormat = string.Format(filesInfoFormat, "{0}", LfileInfos.Count.ToString());
                         }
                         WebSocketSendMessageSEND_FILE_TO_PHONE(LfileInfos.FirstOrDefault());
                     }
@@ -1406,13 +1406,13 @@ namespace Slogan.View
 
                         TopConInfo = ((int)FilestransInfo).ToString();
                         Console.WriteLine("=========" + FilestransInfo.ToString());
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(0);
 
                         LFilesSpeed = 0;
                         beforeFilesSpeed = 0;
 
-                        MidConInfoDes = string.Format(ddt, FInfo.Name);
+                        MidConInfoDes = string.Format(midInfoFormat, FInfo.Name);
 
                         //发送phone创建文件
                         var tempInfo = FInfo;
@@ -1463,11 +1463,11 @@ namespace Slogan.View
                 FilestransInfo = ((double)0 / length) * 100;
 
                 TopConInfo = ((int)FilestransInfo).ToString();
-                TopConInfoDes = string.Format(dd, TopConInfo);
+                TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                 SendFilesInfo = GetText(0);
 
                 LFilesSpeed = 0;
-                MidConInfoDes = string.Format(ddt, data);
+                MidConInfoDes = string.Format(midInfoFormat, data);
             }));
         }
 

@@ -66,7 +66,7 @@ namespace Slogan.View
         DispatcherTimer aTimer;
         long FilePathDataLength = 0;
         long LFilesSpeed = 0;
-        string dd = Commonlib.LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");//"正在发送中...（剩余{0}分钟）";
+        string topInfoFormat = Commonlib.LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_TOP");//"正在发送中...（剩余{0}分钟）";
         long beforeFilesSpeed = 0;
         long oldSpeed = 0;
         private string _TitleInfo;
@@ -87,8 +87,8 @@ namespace Slogan.View
         private long BufferLength = 0;
         public bool IsShow = false;
         public bool IsPcSend = true;
-        string dddtt = Commonlib.LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_AND_FILES");
-        string ddt = Commonlib.LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_MID");
+        string filesInfoFormat = Commonlib.LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_AND_FILES");
+        string midInfoFormat = Commonlib.LANBETECMethod.GetLanguageText("FILE_TRANS_WIN_MID");
         /// <summary>
         /// 文件列表
         /// </summary>
@@ -306,7 +306,7 @@ namespace Slogan.View
             InitializeComponent();
 
             TopConInfo = "0";
-            TopConInfoDes = string.Format(dd, TopConInfo);
+            TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
             SendFilesInfo = GetText(0);
             //入口处添加下面两行代码  
             ShowInTaskbar = true;
@@ -637,11 +637,11 @@ namespace Slogan.View
                            paths = null;
                        }
                        TopConInfo = ((int)FilestransInfo).ToString();
-                       TopConInfoDes = string.Format(dd, TopConInfo);
+                       TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                        SendFilesInfo = GetText(FilePathDataLength);
                        LFilesSpeed = FilePathDataLength;
                        string name = obj.FileData.Info;
-                       MidConInfoDes = string.Format(ddt, name);
+                       MidConInfoDes = string.Format(midInfoFormat, name);
                        log.Debug("GetPhoneWriteFileDialog" + FilesInfo + TopConInfo + TopConInfoDes + SendFilesInfo + LFilesSpeed + MidConInfoDes);
                    }
                    else
@@ -692,11 +692,11 @@ namespace Slogan.View
                        }
                        FilestransInfo = ((double)FilePathDataLength / FileData.Length) * 100;
                        TopConInfo = ((int)FilestransInfo).ToString();
-                       TopConInfoDes = string.Format(dd, TopConInfo);
+                       TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                        SendFilesInfo = GetText(FilePathDataLength);
                        LFilesSpeed = FilePathDataLength;
                        string name = FileData.Info;
-                       MidConInfoDes = string.Format(ddt, name);
+                       MidConInfoDes = string.Format(midInfoFormat, name);
                        log.Debug("GetPhoneWriteFileDialog" + FilesInfo + TopConInfo + TopConInfoDes + SendFilesInfo + LFilesSpeed + MidConInfoDes);
 
                    }
@@ -879,10 +879,10 @@ namespace Slogan.View
 
                                                     this.FilestransInfo = ((double)offset / this.FInfo.TargetFileInfo.Length) * 100;
                                                     this.TopConInfo = ((int)this.FilestransInfo).ToString();
-                                                    this.TopConInfoDes = string.Format(this.dd, this.TopConInfo);
+                                                    this.TopConInfoDes = string.Format(this.topInfoFormat, this.TopConInfo);
                                                     this.SendFilesInfo = this.GetText(offset);
                                                     this.LFilesSpeed = offset;
-                                                    this.MidConInfoDes = string.Format(this.ddt, this.FInfo.TargetFileInfo.Name);
+                                                    this.MidConInfoDes = string.Format(this.midInfoFormat, this.FInfo.TargetFileInfo.Name);
                                                     Messenger.Default.Send<NewFiletransFileMessage>(new NewFiletransFileMessage
                                                     {
                                                         Filenames = this.FInfo.TargetFileInfo.Name
@@ -986,10 +986,10 @@ namespace Slogan.View
                         FilesInfo = GetText(FInfo.TargetFileInfo.Length);
                         FilestransInfo = ((double)obj.FileStatus.Length / FInfo.TargetFileInfo.Length) * 100;
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(obj.FileStatus.Length);
                         LFilesSpeed = obj.FileStatus.Length;
-                        MidConInfoDes = string.Format(ddt, FInfo.TargetFileInfo.Name);
+                        MidConInfoDes = string.Format(midInfoFormat, FInfo.TargetFileInfo.Name);
                         Messenger.Default.Send<NewFiletransFileMessage>(new NewFiletransFileMessage { Filenames = FInfo.TargetFileInfo.Name }, "PC");
                     }
                     else if (obj.FileStatus.Status == 0 && FInfo.TargetFileInfo != null && FInfo.TargetFileInfo.Length == 0)
@@ -997,10 +997,10 @@ namespace Slogan.View
                         FilesInfo = GetText(FInfo.TargetFileInfo.Length);
                         FilestransInfo = ((double)100);
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(obj.FileStatus.Length);
                         LFilesSpeed = obj.FileStatus.Length;
-                        MidConInfoDes = string.Format(ddt, FInfo.TargetFileInfo.Name);
+                        MidConInfoDes = string.Format(midInfoFormat, FInfo.TargetFileInfo.Name);
                         Messenger.Default.Send<NewFiletransFileMessage>(new NewFiletransFileMessage { Filenames = MidConInfoDes }, "PC");
                     }
                     else if (obj.FileStatus.Status == 2)
@@ -1091,10 +1091,10 @@ namespace Slogan.View
                             BufferLength = 0;
                         }
                         TopConInfo = ((int)FilestransInfo).ToString();
-                        TopConInfoDes = string.Format(dd, TopConInfo);
+                        TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                         SendFilesInfo = GetText(obj.FileData.Length);
                         LFilesSpeed = obj.FileData.Length;
-                        MidConInfoDes = string.Format(ddt, FC.Uri);
+                        MidConInfoDes = string.Format(midInfoFormat, FC.Uri);
 
                     }
                     else
@@ -1381,8 +1381,8 @@ namespace Slogan.View
                     {
                         if (LfileInfos.Count > 1)
                         {
-                            ddt = string.Format(dddtt, "{0}", LfileInfos.Count.ToString());
-                            ConstDefine.filenum = ddt;
+                            midInfoFormat = string.Format(filesInfoFormat, "{0}", LfileInfos.Count.ToString());
+                            ConstDefine.filenum = midInfoFormat;
                             ConstDefine.filenum = string.Format(ConstDefine.filenum, " ");
                         }
                         WebSocketSendMessageSEND_FILE_TO_PHONE(LfileInfos.FirstOrDefault());
@@ -1403,11 +1403,11 @@ namespace Slogan.View
 
                     FilestransInfo = 0;
                     TopConInfo = ((int)FilestransInfo).ToString();
-                    TopConInfoDes = string.Format(dd, TopConInfo);
+                    TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                     SendFilesInfo = GetText(0);
                     LFilesSpeed = 0;
                     beforeFilesSpeed = 0;
-                    MidConInfoDes = (string.Format(ddt, FInfo.TargetFileInfo.Name));
+                    MidConInfoDes = (string.Format(midInfoFormat, FInfo.TargetFileInfo.Name));
 
                     var ff = FInfo.TargetFileInfo;
                     FileInfo fft = new FileInfo();
@@ -1459,10 +1459,10 @@ namespace Slogan.View
                 FilesInfo = GetText(FileLength);
                 FilestransInfo = ((double)0 / FileLength) * 100;
                 TopConInfo = ((int)FilestransInfo).ToString();
-                TopConInfoDes = string.Format(dd, TopConInfo);
+                TopConInfoDes = string.Format(topInfoFormat, TopConInfo);
                 SendFilesInfo = GetText(0);
                 LFilesSpeed = 0;
-                MidConInfoDes = string.Format(ddt, data);
+                MidConInfoDes = string.Format(midInfoFormat, data);
             }));
 
         }
