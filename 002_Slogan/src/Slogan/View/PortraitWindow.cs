@@ -150,17 +150,16 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
 
 
-                                // These keep the size from before SetWidthHeight recomputes it,
-                                // despite the name. They are the start values given to
-                                // ChangeUIWithStoryBoard, and Width and Height read after the
-                                // resize are its end values.
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                // These keep the size from before SetWidthHeight recomputes it.
+                                // They are the start values given to ChangeUIWithStoryBoard, and
+                                // Width and Height read after the resize are its end values.
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 ContentGrid.Width = screenVedioWidth;
                                 ContentGrid.Height = screenVedioHeight;
@@ -246,7 +245,7 @@ namespace Slogan.View
                                     // In the non-animated branch CompAct is called directly, so it
                                     // has to work both right away and after the storyboard.
                                     Visibility = Visibility.Hidden;
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
@@ -272,8 +271,8 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImCastNaBack.Width = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
                                 ImCastNaBack.Height = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
                                 ImCastNaMain.Width = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
@@ -283,8 +282,8 @@ namespace Slogan.View
                                 ContentGrid.Width = screenVedioWidth;
                                 ContentGrid.Height = screenVedioHeight;
 
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 if (ConstDefine.IsHighOpen)
                                 {
@@ -340,7 +339,7 @@ namespace Slogan.View
                                 if (showStory)
                                 {
                                     Visibility = Visibility.Hidden;
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
@@ -389,12 +388,12 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
 
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 VB.Height = (Convert.ToInt32(screenVedioHeight) + tempH);
                                 VB.Width = (Convert.ToInt32(screenVedioHeight * widthWin / heightWin) + tempW);
@@ -441,7 +440,7 @@ namespace Slogan.View
                                 if (showStory)
                                 {
                                     Visibility = Visibility.Hidden;
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
@@ -466,8 +465,8 @@ namespace Slogan.View
                                 BottomGrid.Height = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
                                 WindowUIHelper.SetFormRoundRectRgn(this, radius, Convert.ToInt32(screenVedioWidth / dpixishu) + tempW, Convert.ToInt32((Convert.ToInt32(screenVedioHeight) + TopGrid.Height + BottomGrid.Height) / dpixishu));
 
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 ImKeep.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImMin.Width = Convert.ToInt32(24 * maxHeight / defaultW);
@@ -476,8 +475,8 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImCastNaBack.Width = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
                                 ImCastNaBack.Height = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
                                 ImCastNaMain.Width = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
@@ -526,7 +525,7 @@ namespace Slogan.View
                                 {
                                     Visibility = Visibility.Hidden;
 
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
@@ -587,14 +586,14 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                                 ContentGrid.Width = screenVedioWidth;
                                 ContentGrid.Height = screenVedioHeight;
 
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 if (ConstDefine.IsHighOpen)
                                 {
@@ -649,7 +648,7 @@ namespace Slogan.View
                                 {
                                     Visibility = Visibility.Hidden;
 
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
@@ -687,8 +686,8 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
 
                                 // HpBottmGrid and RightMenu are sized to the bottom bar width and
@@ -710,8 +709,8 @@ namespace Slogan.View
                                 HpImCastNaApp.Height = Convert.ToInt32(48 * maxHeight / defaultW);
                                 ContentGrid.Width = screenVedioWidth;
                                 ContentGrid.Height = screenVedioHeight;
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 if (ConstDefine.IsHighOpen)
                                 {
@@ -765,7 +764,7 @@ namespace Slogan.View
                                 {
                                     Visibility = Visibility.Hidden;
 
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
@@ -826,11 +825,11 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 WinScreen.Width = screenVedioWidth;
                                 WinScreen.Height = maxHeight;
@@ -866,7 +865,7 @@ namespace Slogan.View
                                 {
                                     Visibility = Visibility.Hidden;
 
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
@@ -891,8 +890,8 @@ namespace Slogan.View
 
                                 screenVedioWidth = maxWidth;
                                 screenVedioHeight = Convert.ToInt32(maxWidth * widthWin / heightWin);
-                                double finalWidth = Width;
-                                double finalHeight = Height;
+                                double startWidth = Width;
+                                double startHeight = Height;
 
                                 TopGrid.Height = Convert.ToInt32(TopHight * maxHeight / defaultW);
 
@@ -903,8 +902,8 @@ namespace Slogan.View
                                 Immax.Height = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                                 ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                                Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                                NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                                 // This branch uses the literal 64 where the non-maximised branch
                                 // uses bottomHeight.
@@ -950,7 +949,7 @@ namespace Slogan.View
                                 {
                                     Visibility = Visibility.Hidden;
 
-                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(finalWidth, Width, finalHeight, Height, CompAct);
+                                    (Owner as EffectOwnerWindow).ChangeUIWithStoryBoard(startWidth, Width, startHeight, Height, CompAct);
                                 }
                                 else
                                 {
