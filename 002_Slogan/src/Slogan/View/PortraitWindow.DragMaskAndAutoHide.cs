@@ -680,19 +680,19 @@ namespace Slogan.View {
 					inject_keycode_msg.keycode = android_keycode.AKEYCODE_VOLUME_DOWN;
 					inject_keycode_msg.metastate = android_metastate.AMETA_NONE;
 					msgdown.inject_Keycode = inject_keycode_msg;
-					int pos1 = 0;
-					byte[] test1 = new byte[1024];
-					test1[0] = 0;
-					log.Debug("type:" + test1[0].ToString());
-					pos1 += 1;
+					int keyDownLength = 0;
+					byte[] keyDownPacket = new byte[1024];
+					keyDownPacket[0] = 0;
+					log.Debug("type:" + keyDownPacket[0].ToString());
+					keyDownLength += 1;
 					// Packet layout: byte 0 is message type 0, byte 1 is the action, bytes 2–5 the
-					// keycode and bytes 6–9 the metastate. pos1 is passed as the length to send.
-					pos1 += buffer_writebe(test1, 1, 1, Convert.ToInt64(inject_keycode_msg.action));
-					pos1 += buffer_writebe(test1, 2, 4, Convert.ToInt64(inject_keycode_msg.keycode));
-					pos1 += buffer_writebe(test1, 6, 4, Convert.ToInt64(inject_keycode_msg.metastate));
-					CurrentObj.PhoneControl(test1, pos1);
-					log.Debug(test1);
-					log.Debug("length:" + pos1.ToString());
+					// keycode and bytes 6–9 the metastate. keyDownLength is passed as the length to send.
+					keyDownLength += buffer_writebe(keyDownPacket, 1, 1, Convert.ToInt64(inject_keycode_msg.action));
+					keyDownLength += buffer_writebe(keyDownPacket, 2, 4, Convert.ToInt64(inject_keycode_msg.keycode));
+					keyDownLength += buffer_writebe(keyDownPacket, 6, 4, Convert.ToInt64(inject_keycode_msg.metastate));
+					CurrentObj.PhoneControl(keyDownPacket, keyDownLength);
+					log.Debug(keyDownPacket);
+					log.Debug("length:" + keyDownLength.ToString());
 				}
 				catch (Exception ex)
 				{
@@ -710,18 +710,18 @@ namespace Slogan.View {
 					inject_keycode_msgup.metastate = android_metastate.AMETA_NONE;
 					msgup.inject_Keycode = inject_keycode_msgup;
 
-					int pos2 = 0;
-					byte[] test2 = new byte[1024];
-					test2[0] = 0;
-					log.Debug("type:" + test2[0].ToString());
-					pos2 += 1;
-					pos2 += buffer_writebe(test2, 1, 1, Convert.ToInt64(inject_keycode_msgup.action));
-					pos2 += buffer_writebe(test2, 2, 4, Convert.ToInt64(inject_keycode_msgup.keycode));
-					pos2 += buffer_writebe(test2, 6, 4, Convert.ToInt64(inject_keycode_msgup.metastate));
+					int keyUpLength = 0;
+					byte[] keyUpPacket = new byte[1024];
+					keyUpPacket[0] = 0;
+					log.Debug("type:" + keyUpPacket[0].ToString());
+					keyUpLength += 1;
+					keyUpLength += buffer_writebe(keyUpPacket, 1, 1, Convert.ToInt64(inject_keycode_msgup.action));
+					keyUpLength += buffer_writebe(keyUpPacket, 2, 4, Convert.ToInt64(inject_keycode_msgup.keycode));
+					keyUpLength += buffer_writebe(keyUpPacket, 6, 4, Convert.ToInt64(inject_keycode_msgup.metastate));
 
-					CurrentObj.PhoneControl(test2, pos2);
-					log.Debug(test2);
-					log.Debug("length:" + pos2.ToString());
+					CurrentObj.PhoneControl(keyUpPacket, keyUpLength);
+					log.Debug(keyUpPacket);
+					log.Debug("length:" + keyUpLength.ToString());
 				}
 				catch (Exception ex)
 				{
@@ -743,17 +743,17 @@ namespace Slogan.View {
 					inject_keycode_msg.keycode = android_keycode.AKEYCODE_VOLUME_UP;
 					inject_keycode_msg.metastate = android_metastate.AMETA_NONE;
 					msgdown.inject_Keycode = inject_keycode_msg;
-					int pos1 = 0;
-					byte[] test1 = new byte[1024];
-					test1[0] = 0;
-					log.Debug("type:" + test1[0].ToString());
-					pos1 += 1;
-					pos1 += buffer_writebe(test1, 1, 1, Convert.ToInt64(inject_keycode_msg.action));
-					pos1 += buffer_writebe(test1, 2, 4, Convert.ToInt64(inject_keycode_msg.keycode));
-					pos1 += buffer_writebe(test1, 6, 4, Convert.ToInt64(inject_keycode_msg.metastate));
-					CurrentObj.PhoneControl(test1, pos1);
-					log.Debug(test1);
-					log.Debug("length:" + pos1.ToString());
+					int keyDownLength = 0;
+					byte[] keyDownPacket = new byte[1024];
+					keyDownPacket[0] = 0;
+					log.Debug("type:" + keyDownPacket[0].ToString());
+					keyDownLength += 1;
+					keyDownLength += buffer_writebe(keyDownPacket, 1, 1, Convert.ToInt64(inject_keycode_msg.action));
+					keyDownLength += buffer_writebe(keyDownPacket, 2, 4, Convert.ToInt64(inject_keycode_msg.keycode));
+					keyDownLength += buffer_writebe(keyDownPacket, 6, 4, Convert.ToInt64(inject_keycode_msg.metastate));
+					CurrentObj.PhoneControl(keyDownPacket, keyDownLength);
+					log.Debug(keyDownPacket);
+					log.Debug("length:" + keyDownLength.ToString());
 				}
 				catch (Exception ex)
 				{
@@ -769,18 +769,18 @@ namespace Slogan.View {
 					inject_keycode_msgup.metastate = android_metastate.AMETA_NONE;
 					msgup.inject_Keycode = inject_keycode_msgup;
 
-					int pos2 = 0;
-					byte[] test2 = new byte[1024];
-					test2[0] = 0;
-					log.Debug("type:" + test2[0].ToString());
-					pos2 += 1;
-					pos2 += buffer_writebe(test2, 1, 1, Convert.ToInt64(inject_keycode_msgup.action));
-					pos2 += buffer_writebe(test2, 2, 4, Convert.ToInt64(inject_keycode_msgup.keycode));
-					pos2 += buffer_writebe(test2, 6, 4, Convert.ToInt64(inject_keycode_msgup.metastate));
+					int keyUpLength = 0;
+					byte[] keyUpPacket = new byte[1024];
+					keyUpPacket[0] = 0;
+					log.Debug("type:" + keyUpPacket[0].ToString());
+					keyUpLength += 1;
+					keyUpLength += buffer_writebe(keyUpPacket, 1, 1, Convert.ToInt64(inject_keycode_msgup.action));
+					keyUpLength += buffer_writebe(keyUpPacket, 2, 4, Convert.ToInt64(inject_keycode_msgup.keycode));
+					keyUpLength += buffer_writebe(keyUpPacket, 6, 4, Convert.ToInt64(inject_keycode_msgup.metastate));
 
-					CurrentObj.PhoneControl(test2, pos2);
-					log.Debug(test2);
-					log.Debug("length:" + pos2.ToString());
+					CurrentObj.PhoneControl(keyUpPacket, keyUpLength);
+					log.Debug(keyUpPacket);
+					log.Debug("length:" + keyUpLength.ToString());
 				}
 				catch (Exception ex)
 				{
@@ -804,17 +804,17 @@ namespace Slogan.View {
 					inject_keycode_msg.keycode = android_keycode.AKEYCODE_BACK;
 					inject_keycode_msg.metastate = android_metastate.AMETA_NONE;
 					msgdown.inject_Keycode = inject_keycode_msg;
-					int pos1 = 0;
-					byte[] test1 = new byte[1024];
-					test1[0] = 0;
-					log.Debug("type:" + test1[0].ToString());
-					pos1 += 1;
-					pos1 += buffer_writebe(test1, 1, 1, Convert.ToInt64(inject_keycode_msg.action));
-					pos1 += buffer_writebe(test1, 2, 4, Convert.ToInt64(inject_keycode_msg.keycode));
-					pos1 += buffer_writebe(test1, 6, 4, Convert.ToInt64(inject_keycode_msg.metastate));
-					CurrentObj.PhoneControl(test1, pos1);
-					log.Debug(test1);
-					log.Debug("length:" + pos1.ToString());
+					int keyDownLength = 0;
+					byte[] keyDownPacket = new byte[1024];
+					keyDownPacket[0] = 0;
+					log.Debug("type:" + keyDownPacket[0].ToString());
+					keyDownLength += 1;
+					keyDownLength += buffer_writebe(keyDownPacket, 1, 1, Convert.ToInt64(inject_keycode_msg.action));
+					keyDownLength += buffer_writebe(keyDownPacket, 2, 4, Convert.ToInt64(inject_keycode_msg.keycode));
+					keyDownLength += buffer_writebe(keyDownPacket, 6, 4, Convert.ToInt64(inject_keycode_msg.metastate));
+					CurrentObj.PhoneControl(keyDownPacket, keyDownLength);
+					log.Debug(keyDownPacket);
+					log.Debug("length:" + keyDownLength.ToString());
 				}
 				catch (Exception ex)
 				{
@@ -837,17 +837,17 @@ namespace Slogan.View {
 					inject_keycode_msgup.metastate = android_metastate.AMETA_NONE;
 					msgup.inject_Keycode = inject_keycode_msgup;
 
-					int pos2 = 0;
-					byte[] test2 = new byte[1024];
-					test2[0] = 0;
-					log.Debug("type:" + test2[0].ToString());
-					pos2 += 1;
-					pos2 += buffer_writebe(test2, 1, 1, Convert.ToInt64(inject_keycode_msgup.action));
-					pos2 += buffer_writebe(test2, 2, 4, Convert.ToInt64(inject_keycode_msgup.keycode));
-					pos2 += buffer_writebe(test2, 6, 4, Convert.ToInt64(inject_keycode_msgup.metastate));
-					CurrentObj.PhoneControl(test2, pos2);
-					log.Debug(test2);
-					log.Debug("length:" + pos2.ToString());
+					int keyUpLength = 0;
+					byte[] keyUpPacket = new byte[1024];
+					keyUpPacket[0] = 0;
+					log.Debug("type:" + keyUpPacket[0].ToString());
+					keyUpLength += 1;
+					keyUpLength += buffer_writebe(keyUpPacket, 1, 1, Convert.ToInt64(inject_keycode_msgup.action));
+					keyUpLength += buffer_writebe(keyUpPacket, 2, 4, Convert.ToInt64(inject_keycode_msgup.keycode));
+					keyUpLength += buffer_writebe(keyUpPacket, 6, 4, Convert.ToInt64(inject_keycode_msgup.metastate));
+					CurrentObj.PhoneControl(keyUpPacket, keyUpLength);
+					log.Debug(keyUpPacket);
+					log.Debug("length:" + keyUpLength.ToString());
 				}
 				catch (Exception ex)
 				{
