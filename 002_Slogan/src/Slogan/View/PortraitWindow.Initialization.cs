@@ -292,13 +292,13 @@ namespace Slogan.View
             catch
             {
             }
-            // The Test visibility and the LeftTip enabled state both follow the same multi-window
+            // The NewWinButton visibility and the LeftTip enabled state both follow the same multi-window
             // check.
-            this.Test.Visibility = ConstDefine.CheckIsMultiWindow() ? Visibility.Visible : Visibility.Collapsed;
+            this.NewWinButton.Visibility = ConstDefine.CheckIsMultiWindow() ? Visibility.Visible : Visibility.Collapsed;
             this.LeftTip.IsEnabled = ConstDefine.CheckIsMultiWindow();
             // This is an exact double comparison. It matches only if the opacity was assigned
             // exactly 0.15.
-            if (this.Test.Opacity == 0.15)
+            if (this.NewWinButton.Opacity == 0.15)
             {
                 this.TipPop.Content = LANBETECMethod.GetLanguageText("OS121NEWSTRING_0061");
             }

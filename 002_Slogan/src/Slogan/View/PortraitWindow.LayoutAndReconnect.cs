@@ -45,7 +45,7 @@ namespace Slogan.View
 		internal TextBlock TxtAppName;
 		internal Viewbox ImKeep;
 		internal TextBlock txtLogo;
-		internal Button Test;
+		internal Button NewWinButton;
 		internal Grid MinWin;
 		internal Image ImMin;
 		internal Grid MaxWin;
@@ -171,9 +171,9 @@ namespace Slogan.View
 			ImKeep.Child = txtLogo;
 			wrapPanel1.Children.Add(ImKeep);
 			LeftTip.Children.Add(wrapPanel1);
-			Test = new Button();
-			Test.Click += Button_Click;
-			LeftTip.Children.Add(Test);
+			NewWinButton = new Button();
+			NewWinButton.Click += NewWinButton_Click;
+			LeftTip.Children.Add(NewWinButton);
 			TopGrid.Children.Add(LeftTip);
 
 			ImMin = new Image();
@@ -752,8 +752,8 @@ namespace Slogan.View
 					// set, and the device is not FoldDeviceType 1 in FoldMode 0.
 					if (ImColse.IsEnabled && CanNewWin && (ConstDefine.FoldDeviceType != 1 || ConstDefine.FoldMode != 0))
 					{
-						Test.IsEnabled = true;
-						Test.Opacity = 1.0;
+						NewWinButton.IsEnabled = true;
+						NewWinButton.Opacity = 1.0;
 						TipPop.Content = Commonlib.LANBETECMethod.GetLanguageText("NEWSTRING_0045");
 					}
 					AppName = tmpAppinfo.app_name;
@@ -787,8 +787,8 @@ namespace Slogan.View
 				ImKeep.Visibility = Visibility.Visible;
 				ImKeep1.Visibility = Visibility.Hidden;
 				TxtAppName.Visibility = Visibility.Hidden;
-				Test.IsEnabled = false;
-				Test.Opacity = 0.15;
+				NewWinButton.IsEnabled = false;
+				NewWinButton.Opacity = 0.15;
 				TipPop.Content = Commonlib.LANBETECMethod.GetLanguageText("OS121NEWSTRING_0061");
 			});
 		}

@@ -88,8 +88,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                             // The video box is the video size plus the tempW/tempH margin. When
                             // IsHighOpen is set it gets 1 more in width and 2 more in height, so
@@ -147,8 +147,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                             ImCastNaBack.Width = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
                             ImCastNaBack.Height = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
@@ -219,8 +219,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
 
                             VB.Height = Convert.ToInt32(screenVedioHeight) + tempH;
@@ -276,8 +276,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                             ImCastNaBack.Width = Convert.ToInt32((bottomHeight * maxHeight / defaultW));
                             ImCastNaBack.Height = Convert.ToInt32((bottomHeight * maxHeight / defaultW));
@@ -355,8 +355,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                             ContentGrid.Width = screenVedioWidth;
                             ContentGrid.Height = screenVedioHeight;
@@ -407,8 +407,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                             // HpBottmGrid and RightMenu stay collapsed in this method. Only their
                             // sizes are set here, with heights matching the rotated video height.
@@ -493,8 +493,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                             ContentGrid.Width = screenVedioWidth;
                             ContentGrid.Height = screenVedioHeight;
@@ -532,8 +532,8 @@ namespace Slogan.View
                             ImColse.Width = Convert.ToInt32(24 * maxHeight / defaultW);
                             ImColse.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
-                            Test.Width = Convert.ToInt32(24 * maxHeight / defaultW);
-                            Test.Height = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Width = Convert.ToInt32(24 * maxHeight / defaultW);
+                            NewWinButton.Height = Convert.ToInt32(24 * maxHeight / defaultW);
 
                             // The maximised bars use 64 scaled units, while the normal-size branch
                             // uses bottomHeight.

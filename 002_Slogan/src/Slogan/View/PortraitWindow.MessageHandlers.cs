@@ -214,7 +214,7 @@ namespace Slogan.View
             {
                 Dispatcher.Invoke(() =>
                 {
-                    Test.Visibility = (ConstDefine.CheckIsMultiWindow() ? Visibility.Visible : Visibility.Collapsed);
+                    NewWinButton.Visibility = (ConstDefine.CheckIsMultiWindow() ? Visibility.Visible : Visibility.Collapsed);
 
                     LeftTip.IsEnabled = ConstDefine.CheckIsMultiWindow();
 
@@ -222,20 +222,20 @@ namespace Slogan.View
                     {
 
                         TipPop.Content = LANBETECMethod.GetLanguageText("OS121NEWSTRING_0061");
-                        Test.Opacity = 0.15;
+                        NewWinButton.Opacity = 0.15;
                     }
                     else
                     {
-                        // Only the opacity and tip change here; Test.IsEnabled is left as it is.
+                        // Only the opacity and tip change here; NewWinButton.IsEnabled is left as it is.
                         if (ImColse.IsEnabled && ConstDefine.CurrentAppInfo != null)
                         {
                             TipPop.Content = LANBETECMethod.GetLanguageText("NEWSTRING_0045");
-                            Test.Opacity = 1;
+                            NewWinButton.Opacity = 1;
                         }
                         else
                         {
                             TipPop.Content = LANBETECMethod.GetLanguageText("OS121NEWSTRING_0061");
-                            Test.Opacity = 0.15;
+                            NewWinButton.Opacity = 0.15;
                         }
                     }
                 });
@@ -245,7 +245,7 @@ namespace Slogan.View
         {
             this.Dispatcher.Invoke(() =>
             {
-                Test.Visibility = (ConstDefine.CheckIsMultiWindow() ? Visibility.Visible : Visibility.Collapsed);
+                NewWinButton.Visibility = (ConstDefine.CheckIsMultiWindow() ? Visibility.Visible : Visibility.Collapsed);
 
                 LeftTip.IsEnabled = ConstDefine.CheckIsMultiWindow();
             });
@@ -283,8 +283,8 @@ namespace Slogan.View
                 if (ConstDefine.CurrentAppInfo != null && ConstDefine.CheckIsMultiWindow() &&
                     (ConstDefine.FoldDeviceType != 1 || ConstDefine.FoldMode != 0))
                 {
-                    Test.IsEnabled = true;
-                    Test.Opacity = 1;
+                    NewWinButton.IsEnabled = true;
+                    NewWinButton.Opacity = 1;
                     TipPop.Content = LANBETECMethod.GetLanguageText("NEWSTRING_0045");
                 }
                 // The minimize button is touched only when IsMiniButSet; otherwise it keeps its
@@ -299,12 +299,12 @@ namespace Slogan.View
             {
                 MaxWin.Opacity = 0.15;
                 GrColse.Opacity = 0.15;
-                Test.Opacity = 0.15;
+                NewWinButton.Opacity = 0.15;
                 TipPop.Content = LANBETECMethod.GetLanguageText("OS121NEWSTRING_0061");
                 MaxWin.IsEnabled = false;
                 canBeMax = false;
                 GrColse.IsEnabled = false;
-                Test.IsEnabled = false;
+                NewWinButton.IsEnabled = false;
                 if (obj.IsMiniButSet)
                 {
                     MinWin.Opacity = 0.15;
@@ -322,14 +322,14 @@ namespace Slogan.View
                     // Enabling also needs CanNewWin from the last CanNewWinMessage.
                     if (obj.isEnable && CanNewWin)
                     {
-                        Test.IsEnabled = true;
-                        Test.Opacity = 1;
+                        NewWinButton.IsEnabled = true;
+                        NewWinButton.Opacity = 1;
                         TipPop.Content = LANBETECMethod.GetLanguageText("NEWSTRING_0045");
                     }
                     else
                     {
-                        Test.Opacity = 0.15;
-                        Test.IsEnabled = false;
+                        NewWinButton.Opacity = 0.15;
+                        NewWinButton.IsEnabled = false;
                         TipPop.Content = LANBETECMethod.GetLanguageText("OS121NEWSTRING_0061");
                     }
                 }

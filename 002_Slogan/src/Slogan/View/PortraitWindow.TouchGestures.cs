@@ -749,7 +749,7 @@ namespace Slogan.View
         /// The log text names a mouse-up handler, but this is the button click that opens the sub
         /// view.
         /// </summary>
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void NewWinButton_Click(object sender, RoutedEventArgs e)
         {
             log.Debug("GrNewWin_MouseLeftButtonUp CanNewWin:" + CanNewWin);
             OpenSubView();

@@ -137,8 +137,8 @@ namespace Slogan.View
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
                                     // tempW and tempH are added to the viewbox only. The region
                                     // and VB carry this extra margin, while WinScreen.Width stays
@@ -231,8 +231,8 @@ namespace Slogan.View
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
                                     // The three navigation key images are square, and their side
                                     // equals the scaled bottom-row height.
@@ -336,8 +336,8 @@ namespace Slogan.View
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
                                     ContentGrid.Width = screenVedioWidth;
                                     ContentGrid.Height = screenVedioHeight;
@@ -408,8 +408,8 @@ namespace Slogan.View
                                     Immax.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
                                     //竖屏右侧按键
                                     HpBottmGrid.Width = Convert.ToInt32(64.0 * maxHeight / defaultW);
@@ -510,8 +510,8 @@ namespace Slogan.View
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ContentGrid.Width = screenVedioWidth;
                                     ContentGrid.Height = screenVedioHeight;
 
@@ -583,8 +583,8 @@ namespace Slogan.View
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
                                     ImCastNaBack.Width = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
                                     ImCastNaBack.Height = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
@@ -657,8 +657,8 @@ namespace Slogan.View
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
                                     ContentGrid.Width = screenVedioWidth;
                                     ContentGrid.Height = screenVedioHeight;
@@ -725,8 +725,8 @@ namespace Slogan.View
                                     ImColse.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
                                     ImColse.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
-                                    Test.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
-                                    Test.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Width = Convert.ToInt32(24.0 * maxHeight / defaultW);
+                                    NewWinButton.Height = Convert.ToInt32(24.0 * maxHeight / defaultW);
 
                                     //竖屏右侧按键
                                     HpBottmGrid.Width = Convert.ToInt32(bottomHeight * maxHeight / defaultW);
