@@ -90,19 +90,19 @@ namespace Slogan.CommManager
                     try
                     {
                         log.Info("createCS_API_RegisterPairEventCbs_Part5Callback");
-                        oafDevInfo DD = new oafDevInfo();
-                        DD.Btpaired = pDevice.btInfo.paired;
+                        oafDevInfo peerDevice = new oafDevInfo();
+                        peerDevice.Btpaired = pDevice.btInfo.paired;
                         // BitConverter.ToString gives dash-separated hex; the dashes become
                         // colons. For example, {0x12,0xAB} gives "12:AB".
-                        DD.Btmac = BitConverter.ToString(pDevice.btInfo.mac).Replace("-", ":");
-                        DD.Blepaired = pDevice.bleInfo.paired;
+                        peerDevice.Btmac = BitConverter.ToString(pDevice.btInfo.mac).Replace("-", ":");
+                        peerDevice.Blepaired = pDevice.bleInfo.paired;
                         // The BLE address is a number, not a byte array. GetBytes emits it
                         // little-endian on x86, so the lowest byte comes first in the string.
-                        DD.Blemac = BitConverter.ToString(BitConverter.GetBytes(pDevice.bleInfo.addr)).Replace("-", ":");
-                        DD.Wifiip = pDevice.wifiInfo.ip.ByteArraytoIp();
-                        DD.Wifipaired = pDevice.wifiInfo.paired;
-                        DD.Wifimac = BitConverter.ToString(pDevice.wifiInfo.mac).Replace("-", ":");
-                        DD.Wifiport = pDevice.wifiInfo.port;
+                        peerDevice.Blemac = BitConverter.ToString(BitConverter.GetBytes(pDevice.bleInfo.addr)).Replace("-", ":");
+                        peerDevice.Wifiip = pDevice.wifiInfo.ip.ByteArraytoIp();
+                        peerDevice.Wifipaired = pDevice.wifiInfo.paired;
+                        peerDevice.Wifimac = BitConverter.ToString(pDevice.wifiInfo.mac).Replace("-", ":");
+                        peerDevice.Wifiport = pDevice.wifiInfo.port;
                         // The native name is UTF-8, but it arrives as a UTF-16 string. Re-encoding
                         // it as UTF-16 bytes and decoding those as UTF-8 recovers the text. The
                         // cut below is at the first NUL, and only when that NUL is past index 0.
@@ -115,7 +115,7 @@ namespace Slogan.CommManager
                         // On timeout the previously stored device name is kept.
                         if (errorenum == QcodeErrCode_t.ERR_SUCCEED)
                         {
-                            DD.oafPeerDevName = pDevice.oafPeerDevName;
+                            peerDevice.oafPeerDevName = pDevice.oafPeerDevName;
                             ConstDefine.oafPeerDevName = pDevice.oafPeerDevName;
                         }
                         else
@@ -138,14 +138,14 @@ namespace Slogan.CommManager
                             // type stays in place.
                             if (!"Unknown type".Equals(oafpeerDevType, StringComparison.CurrentCultureIgnoreCase))               
                             {
-                                DD.oafPeerDevType = oafpeerDevType;
+                                peerDevice.oafPeerDevType = oafpeerDevType;
                                 ConstDefine.oafPeerDevType = oafpeerDevType;
                             }
                             log.Debug("createCS_API_RegisterPairEventCbs_Part5Callback device type:" + oafpeerDevType);
                         }
 
-                        List<string> list = new List<string>() { DD.Btmac, DD.Blemac, DD.Wifimac };
-                        log.Debug("createCS_API_RegisterPairEventCbs_Part5Callback" + SensitiveService.FilterSensitive(JsonHelper.SerializeObject(DD), new string[] { DD.oafPeerDevName }).FilterSensitive(true, list.ToArray()));
+                        List<string> list = new List<string>() { peerDevice.Btmac, peerDevice.Blemac, peerDevice.Wifimac };
+                        log.Debug("createCS_API_RegisterPairEventCbs_Part5Callback" + SensitiveService.FilterSensitive(JsonHelper.SerializeObject(peerDevice), new string[] { peerDevice.oafPeerDevName }).FilterSensitive(true, list.ToArray()));
                         Global.Localip = localIp;
                         switch (nowStateEvt)
                         {
@@ -161,9 +161,9 @@ namespace Slogan.CommManager
                                 break;
                             case 1:
                                 Global.Localip = localIp;
-                                ConstDefine.CurrentDeviceInfo = DD;
+                                ConstDefine.CurrentDeviceInfo = peerDevice;
                                 ConstDefine.CurrentpDevice = pDevice;
-                                Global.Strpeerip = DD.Wifiip;
+                                Global.Strpeerip = peerDevice.Wifiip;
 
                                 // Only channeltype 1 sets the 5G flag; any other value clears it.
                                 if (channeltype == 1)
@@ -178,7 +178,7 @@ namespace Slogan.CommManager
 
                                 // A phone not yet Wi-Fi paired is accepted as a QR connection; an
                                 // already paired one as AUTO.
-                                if (DD.Wifipaired == false)
+                                if (peerDevice.Wifipaired == false)
                                 {
                                     Messenger.Default.Send<StartAcceptOAFAccessoryMessage>(new StartAcceptOAFAccessoryMessage()
                                     {
@@ -267,7 +267,7 @@ namespace Slogan.CommManager
                                             App.Current.Dispatcher.BeginInvoke(new Action(() =>
                                             {
                                                 log.Debug("createCS_API_RegisterPairEventCbs_Part5Callback ConnectOkMessage");
-                                                Messenger.Default.Send<ConnectOkMessage>(new ConnectOkMessage() { LocalAddr = localIp, PeerAddr = DD.Wifiip, ConType = 1 });
+                                                Messenger.Default.Send<ConnectOkMessage>(new ConnectOkMessage() { LocalAddr = localIp, PeerAddr = peerDevice.Wifiip, ConType = 1 });
                                             }));
                                         }
                                         else
@@ -278,7 +278,7 @@ namespace Slogan.CommManager
                                             if(mccType != -1)
                                             {
                                                 log.Debug("createCS_API_RegisterPairEventCbs_Part5Callback ConnectOkMessage 2");
-                                                Task.Run(() => Messenger.Default.Send<ConnectOkMessage>(new ConnectOkMessage() { LocalAddr = localIp, PeerAddr = DD.Wifiip, ConType = 1 }));
+                                                Task.Run(() => Messenger.Default.Send<ConnectOkMessage>(new ConnectOkMessage() { LocalAddr = localIp, PeerAddr = peerDevice.Wifiip, ConType = 1 }));
                                             }                                                
                                         }
                                     }
