@@ -930,7 +930,7 @@ namespace Slogan.View
                     break;
                 case "P2P_ConflictA":
                     //连接冲突
-                    Slogan.View.View_OS13._1.ShowDialogMsgWin dialog222 = new View_OS13._1.ShowDialogMsgWin()
+                    Slogan.View.View_OS13._1.ShowDialogMsgWin dialogA = new View_OS13._1.ShowDialogMsgWin()
                     {
                         Title_Text = LANBETECMethod.GetLanguageText("OS130OSHARESTRING_0155"),
                         Content_Text = string.Format(LANBETECMethod.GetLanguageText("OS130OSHARESTRING_0166"), "连接"),
@@ -938,9 +938,9 @@ namespace Slogan.View
                         Confirm_Text = LANBETECMethod.GetLanguageText("OS130OSHARESTRING_0167"),
                         LeftOffset = 233,
                     };
-                    dialog222.Owner = this;
-                    dialog222.ShowDialog();
-                    var result222 = dialog222.DialogResult;
+                    dialogA.Owner = this;
+                    dialogA.ShowDialog();
+                    var resultA = dialogA.DialogResult;
                     break;
                 case "P2P_ConflictB":
                     Slogan.View.View_OS13._1.ShowDialogMsgWin dialogB = new View_OS13._1.ShowDialogMsgWin()
