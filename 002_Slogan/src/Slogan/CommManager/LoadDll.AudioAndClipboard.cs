@@ -824,9 +824,9 @@ namespace Slogan.CommManager
             if (!CutStatus)
             {
                 CutStatus = true;
-                byte[] byte22 = new byte[size];
-                Marshal.Copy(pdata, byte22, 0, size);
-                string oldstrbit = Encoding.UTF8.GetString(byte22);
+                byte[] clipBytes = new byte[size];
+                Marshal.Copy(pdata, clipBytes, 0, size);
+                string phoneClipText = Encoding.UTF8.GetString(clipBytes);
                 log.Info($"收到剪切板内容 size=>{size}");
 
                 DataReportHelper.ReportL002();
@@ -841,10 +841,10 @@ namespace Slogan.CommManager
                             {
                                 if (Commonlib.Global.CutBoardState)
                                 {
-                                    string cbnet = "";
+                                    string pcClipText = "";
                                     try
                                     {
-                                        cbnet = System.Windows.Clipboard.GetText();
+                                        pcClipText = System.Windows.Clipboard.GetText();
                                     }
                                     catch
                                     {
@@ -852,7 +852,7 @@ namespace Slogan.CommManager
                                     }
                                     // Text equal to the current PC clipboard, or empty text, is
                                     // neither written again nor announced.
-                                    if (oldstrbit != cbnet && !string.IsNullOrEmpty(oldstrbit))
+                                    if (phoneClipText != pcClipText && !string.IsNullOrEmpty(phoneClipText))
                                     {
                                         int retryCount = 0;
                                         while (retryCount < 5)
@@ -863,13 +863,13 @@ namespace Slogan.CommManager
                                                 // When the PC's own clipboard change comes back
                                                 // through SendCut, it matches and is not sent back
                                                 // to the phone.
-                                                ConstDefine.LastRevCutboardMsg = oldstrbit;
+                                                ConstDefine.LastRevCutboardMsg = phoneClipText;
                                                 // copy=true keeps the text on the clipboard after
                                                 // the process exits. The clipboard call itself
                                                 // retries 10 times, 100 ms apart, and the outer loop
                                                 // adds up to 5 attempts, 1 s apart. The notification
                                                 // below is shown even if every attempt fails.
-                                                System.Windows.Forms.Clipboard.SetDataObject(oldstrbit, true, 10, 100);
+                                                System.Windows.Forms.Clipboard.SetDataObject(phoneClipText, true, 10, 100);
                                                 break;
                                             }
                                             catch (Exception ex)
@@ -941,7 +941,7 @@ namespace Slogan.CommManager
                 }
                 catch (Exception ex)
                 {
-                    log.Error("回调成功手机剪切板失败 byte22：" + ex.Message);
+                    log.Error("回调成功手机剪切板失败 clipBytes：" + ex.Message);
                 }
             }
         }
@@ -1035,9 +1035,9 @@ namespace Slogan.CommManager
         {
             try
             {
-                byte[] byte22 = new byte[size];
-                Marshal.Copy(pdata, byte22, 0, size);
-                string str2 = CommonMethodEx.ConvertCharArrayToString(byte22);
+                byte[] clipBytes = new byte[size];
+                Marshal.Copy(pdata, clipBytes, 0, size);
+                string str2 = CommonMethodEx.ConvertCharArrayToString(clipBytes);
                 log.Debug("sendCutCallback回调成功：" + str2);
             }
             catch (Exception ex)
@@ -1070,9 +1070,9 @@ namespace Slogan.CommManager
         private void cutCallback2(IntPtr pdata, int size)
         {
             log.Debug("读取成功手机剪切板 byte22Size：" + size.ToString());
-            byte[] byte22 = new byte[size];
-            Marshal.Copy(pdata, byte22, 0, size);
-            string oldstrbit = Encoding.UTF8.GetString(byte22);
+            byte[] clipBytes = new byte[size];
+            Marshal.Copy(pdata, clipBytes, 0, size);
+            string phoneClipText = Encoding.UTF8.GetString(clipBytes);
             try
             {
                 Thread thread = new Thread(() =>
@@ -1081,15 +1081,15 @@ namespace Slogan.CommManager
                     {
                         if (Commonlib.Global.CutBoardState)
                         {
-                            if (!string.IsNullOrEmpty(oldstrbit))
+                            if (!string.IsNullOrEmpty(phoneClipText))
                             {
                                 int retryCount = 0;
                                 while (retryCount < 5)
                                 {
                                     try
                                     {
-                                        ConstDefine.LastRevCutboardMsg = oldstrbit;
-                                        System.Windows.Forms.Clipboard.SetDataObject(oldstrbit, true, 10, 100);
+                                        ConstDefine.LastRevCutboardMsg = phoneClipText;
+                                        System.Windows.Forms.Clipboard.SetDataObject(phoneClipText, true, 10, 100);
                                         break;
                                     }
                                     catch (Exception ex)
@@ -1154,7 +1154,7 @@ namespace Slogan.CommManager
             }
             catch (Exception ex)
             {
-                log.Error("读取手机剪切板失败 byte22：" + ex.Message);
+                log.Error("读取手机剪切板失败 clipBytes：" + ex.Message);
             }
 
 
