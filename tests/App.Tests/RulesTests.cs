@@ -68,6 +68,32 @@ namespace App.Tests
             Assert.Equal("sign-BB", dao.Get("BB").CertForVerification);
         }
 
+        /// <summary>
+        /// Answers each request on a free local port with the JSON that reply gives for its path.
+        /// </summary>
+        private static HttpListener ServeJson(Func<string, string> reply, out int port)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    byte[] body = Encoding.UTF8.GetBytes(reply(context.Request.Url.AbsolutePath));
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(body);
+                    context.Response.Close();
+                }
+            });
+            return listener;
+        }
+
         [Fact]
         public void AnExpiredCertificateUnderThePinnedRootIsNotStored()
         {
@@ -81,21 +107,7 @@ namespace App.Tests
                 .Create(issuer, issuer.NotBefore, issuer.NotBefore.AddMinutes(1), RandomNumberGenerator.GetBytes(8));
             string pem = System.Text.Json.JsonSerializer.Serialize(expired.ExportCertificatePem());
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            _ = Task.Run(async () =>
-            {
-                var context = await listener.GetContextAsync();
-                byte[] body = Encoding.UTF8.GetBytes($"{{\"success\":true,\"code\":200,\"data\":{{\"version\":7,\"cert4Sign\":{pem},\"cert4Encrypt\":{pem}}}}}");
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(body);
-                context.Response.Close();
-            });
+            using var listener = ServeJson(path => $"{{\"success\":true,\"code\":200,\"data\":{{\"version\":7,\"cert4Sign\":{pem},\"cert4Encrypt\":{pem}}}}}", out int port);
             string region = "EX";
             IGlobalUrlDao.GetProvider().Add(new GlobalUrlInfo { RegionCode = region, Url = $"http://127.0.0.1:{port}", Version = 1 });
 
@@ -147,27 +159,13 @@ namespace App.Tests
         [Fact]
         public void BadCloudRepliesEndInAFailureNotARecursionOrACrash()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
             int requests = 0;
-            _ = Task.Run(async () =>
+            using var listener = ServeJson(path =>
             {
-                while (listener.IsListening)
-                {
-                    var context = await listener.GetContextAsync();
-                    requests++;
-                    byte[] body = Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath == "/timestamp"
-                        ? "{\"success\":true,\"data\":null}" : "{\"success\":false,\"error\":{\"code\":0,\"message\":\"bad\"}}");
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(body);
-                    context.Response.Close();
-                }
-            });
+                requests++;
+                return path == "/timestamp"
+                    ? "{\"success\":true,\"data\":null}" : "{\"success\":false,\"error\":{\"code\":0,\"message\":\"bad\"}}";
+            }, out int port);
             // The home region of these tests.
             string region = "SG";
             IGlobalUrlDao.GetProvider().Add(new GlobalUrlInfo { RegionCode = region, Url = $"http://127.0.0.1:{port}", Version = 1 });
