@@ -929,6 +929,12 @@ namespace Slogan.View
 
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                // The named file is written only inside the receive folder.
+                string receivePath = FiletransWindow.GetPathInFolder(ConstDefine.Dirname ?? ConstDefine.GetUserDataPath(), obj.FileDatar.info);
+                if (receivePath == null)
+                {
+                    return;
+                }
                 if (FilePathData != null && fs != null && obj.FileDatar.length != 0)
                 {
                     if (FilePathData == obj.FileDatar.info)
@@ -948,7 +954,7 @@ namespace Slogan.View
                     }
                     else
                     {
-                        fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
+                        fs = new FileStream(receivePath, FileMode.Create, FileAccess.Write);
                         FilePathData = obj.FileDatar.info;
                         fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
                         FilePathDataLength = obj.FileDatar.buffer.Length;
@@ -956,7 +962,7 @@ namespace Slogan.View
                 }
                 else
                 {
-                    fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
+                    fs = new FileStream(receivePath, FileMode.Create, FileAccess.Write);
                     FilePathData = obj.FileDatar.info;
                     FilePathDataLength = 0;
                     if (obj.FileDatar.length != 0)

@@ -777,6 +777,12 @@ namespace Slogan.View
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
+                // The named file is written only inside the receive folder.
+                string receivePath = FiletransWindow.GetPathInFolder(ConstDefine.Dirname ?? ConstDefine.GetUserDataPath(), obj.FileDatar.info);
+                if (receivePath == null)
+                {
+                    return;
+                }
                 if (FilePathData != null && fs != null && obj.FileDatar.length != 0)
                 {
                     if (FilePathData == obj.FileDatar.info)
@@ -795,7 +801,7 @@ namespace Slogan.View
                     }
                     else
                     {
-                        fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
+                        fs = new FileStream(receivePath, FileMode.Create, FileAccess.Write);
                         FilePathData = obj.FileDatar.info;
                         FilePathDataLength = 0;
                         fs.Write(obj.FileDatar.buffer, 0, obj.FileDatar.buffer.Length);
@@ -805,7 +811,7 @@ namespace Slogan.View
                 }
                 else
                 {
-                    fs = new FileStream(obj.FileDatar.info, FileMode.Create, FileAccess.Write);
+                    fs = new FileStream(receivePath, FileMode.Create, FileAccess.Write);
                     FilePathData = obj.FileDatar.info;
                     FilePathDataLength = 0;
                     if (obj.FileDatar.length != 0)

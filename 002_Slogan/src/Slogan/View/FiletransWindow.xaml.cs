@@ -739,7 +739,7 @@ namespace Slogan.View
         }
         private static object locke = new object();
 
-        private static string GetPathInFolder(string folder, string fileName)
+        internal static string GetPathInFolder(string folder, string fileName)
         {
             try
             {
