@@ -206,12 +206,12 @@ namespace ZalraRo
 			{
 				App.NewExeNameInter = ConstDefine.ChinessExeName;
 			}
-			if (!Directory.Exists(SetupAddress))
-			{
-				Directory.CreateDirectory(SetupAddress);
-			}
 			try
 			{
+				if (!Directory.Exists(SetupAddress))
+				{
+					Directory.CreateDirectory(SetupAddress);
+				}
 				Thread thread = new Thread(() => {
 					Thread.Sleep(1000);
 					string environmentVariable = Environment.GetEnvironmentVariable("TEMP");
@@ -419,8 +419,8 @@ namespace ZalraRo
 								{
 									System.IO.Directory.CreateDirectory(DataAddress);
 								}
-								string command = string.Concat("/c echo y|cacls \"", DataAddress, "\"  /p everyone:f");
-								SetUpWindow.executeCmd(command, "cmd.exe");
+								string command = string.Concat("\"", DataAddress, "\" /grant *", System.Security.Principal.WindowsIdentity.GetCurrent().User.Value, ":(OI)(CI)M");
+								SetUpWindow.executeCmd(command, "icacls.exe");
 							}
 							catch
 							{

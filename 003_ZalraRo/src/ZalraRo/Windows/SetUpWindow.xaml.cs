@@ -101,12 +101,12 @@ namespace ZalraRo.Windows
         }
         private void ProgressBar()
         {
-            if (!Directory.Exists(SetupAddress))
-            {
-                Directory.CreateDirectory(SetupAddress);
-            }
             try
             {
+                if (!Directory.Exists(SetupAddress))
+                {
+                    Directory.CreateDirectory(SetupAddress);
+                }
                 thread = new Thread(() =>
                 {
                     //清除可能移走文件的命令
@@ -351,7 +351,7 @@ namespace ZalraRo.Windows
                         catch
                         {
                         }
-						//对创建的数据目录添加Everyone的访问权限
+						// The installing user, whose registry names this data folder, gets modify rights on it.
                         t = new Thread(() =>
                         {
                             try
@@ -360,8 +360,8 @@ namespace ZalraRo.Windows
                                 {
                                     Directory.CreateDirectory(DataAddress);
                                 }
-                                string cmd1 = "/c echo y|cacls \"" + DataAddress + "\"  /p everyone:f";
-                                executeCmd(cmd1, "cmd.exe");
+                                string cmd1 = "\"" + DataAddress + "\" /grant *" + System.Security.Principal.WindowsIdentity.GetCurrent().User.Value + ":(OI)(CI)M";
+                                executeCmd(cmd1, "icacls.exe");
                             }
                             catch
                             {
