@@ -243,10 +243,13 @@ namespace Slogan.CommManager
                 }
                 // Port is taken from ConstDefine.CurrentPort before the library starts.
                 Port = ConstDefine.CurrentPort;
-                CS_API_ICDF_OAF_InitCallBackDir(path, appname, oafServiceStartedcb, oafServiceStoppedcb, logPath, enableLog);
+                if (!CS_API_ICDF_OAF_InitCallBackDir(path, appname, oafServiceStartedcb, oafServiceStoppedcb, logPath, enableLog))
+                {
+                    return false;
+                }
                 // The files the phone writes to this PC are reported through their own callback.
                 GetPhoneWriteFile2PC();
-                // IsOafInit is set once the init call returns without throwing.
+                // IsOafInit is set once the init call reports success.
                 ConstDefine.IsOafInit = true;
                 return true;
             }
