@@ -566,6 +566,7 @@ namespace Slogan.CommManager
                     if (btModule != IntPtr.Zero)
                     {
                         Btsdk_StartBluetooth = (PBtsdk_StartBluetooth)GetProcAddress(btModule, "Btsdk_StartBluetooth", typeof(PBtsdk_StartBluetooth));
+                        Btsdk_StartBluetooth?.Invoke();
                     }
                     else
                     {
@@ -614,6 +615,7 @@ namespace Slogan.CommManager
                 if (btModule != IntPtr.Zero)
                 {
                     Btsdk_StopBluetooth = (PBtsdk_StopBluetooth)GetProcAddress(btModule, "Btsdk_StopBluetooth", typeof(PBtsdk_StopBluetooth));
+                    Btsdk_StopBluetooth?.Invoke();
                 }
                 else
                 {
