@@ -569,9 +569,9 @@ namespace Slogan.View
                 this.Visibility = Visibility.Visible;
             }));
 
-            lock (LockCtrlObj)
+            this.Dispatcher.Invoke(new Action(() =>
             {
-                this.Dispatcher.Invoke(new Action(() =>
+                lock (LockCtrlObj)
                 {
                     if (_NotLogin_NotConnectView_1 == null)
                     {
@@ -579,8 +579,8 @@ namespace Slogan.View
                     }
 
                     CastContent = _NotLogin_NotConnectView_1;
-                }));
-            }
+                }
+            }));
         }
 
         private void ShowLogin_NoDeviceView(ShowLoginNoDeviceViewMessage msg)
@@ -2270,9 +2270,9 @@ namespace Slogan.View
 
         private void ShowNewCuccess()
         {
-            lock (LockCtrlObj)
+            this.Dispatcher.Invoke(new Action(() =>
             {
-                this.Dispatcher.Invoke(new Action(() =>
+                lock (LockCtrlObj)
                 {
                     if (ConnectionSuccessWithLoginCtrl == null)
                     {
@@ -2284,15 +2284,15 @@ namespace Slogan.View
                     // A new phone card each time: it drops its registrations when it unloads.
                     ConnectionSuccessWithLoginCtrl.phoneInfoHost.Content = new ShowPhoneInfoUserCtrl();
                     CastContent = ConnectionSuccessWithLoginCtrl;
-                }));
-            }
+                }
+            }));
         }
 
         private void ShowOldSuccess()
         {
-            lock (LockCtrlObj)
+            this.Dispatcher.Invoke(new Action(() =>
             {
-                this.Dispatcher.Invoke(new Action(() =>
+                lock (LockCtrlObj)
                 {
                     if (ConnectSuccess == null)
                     {
@@ -2301,8 +2301,8 @@ namespace Slogan.View
                     ConstDefine.ConningState = ConnState.Connected;
                     ConnectSuccess.phoneInfoHost.Content = new ShowPhoneInfoUserCtrl();
                     CastContent = ConnectSuccess;
-                }));
-            }
+                }
+            }));
         }
 
         private void StartCast(ShowNewUIMessage param)
