@@ -29,7 +29,7 @@ namespace Slogan.View
             eventcount = 0;
             UibcChanged = true;
             isGragging = true;
-            Thread t_VideoCtrl1_MouseDown = new Thread(() =>
+            touchSendTask = touchSendTask.ContinueWith(_ =>
             {
                 try
                 {
@@ -222,10 +222,6 @@ namespace Slogan.View
                     log.Error(e);
                 }
             });
-            // Each press runs on its own background thread, so a thread still pending does not
-            // keep the process alive at exit.
-            t_VideoCtrl1_MouseDown.IsBackground = true;
-            t_VideoCtrl1_MouseDown.Start();
 
             
             return;
@@ -427,7 +423,7 @@ namespace Slogan.View
 
                 }
             }
-            Thread t_VideoCtrl1_MouseDown = new Thread(() =>
+            touchSendTask = touchSendTask.ContinueWith(_ =>
             {
                 try
                 {
@@ -437,9 +433,8 @@ namespace Slogan.View
                         // The release is also sent during a drag when checkCanecl is set.
                         if (!ConstDefine.IsDrog || checkCanecl || (ConstDefine.IsDrog  && ConstDefine.IsDrogFromNewFile))
                         {
-                            // The down and up events are sent from separate threads. This short
-                            // sleep gives the down thread a head start so the phone normally sees
-                            // down before up; the order still depends on thread scheduling.
+                            // The release is queued after the press and moves before it; this
+                            // short sleep keeps a gap between the last of them and the release.
                             Thread.Sleep(5);
                             control_msg controlTouch = new control_msg();
 
@@ -567,8 +562,6 @@ namespace Slogan.View
 
 
             });
-            t_VideoCtrl1_MouseDown.IsBackground = true;
-            t_VideoCtrl1_MouseDown.Start();
         }
         /// <summary>
         /// Writes the low "length" bytes of value into pData starting at startpos, most significant

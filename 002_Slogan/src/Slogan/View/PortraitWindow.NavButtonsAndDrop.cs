@@ -46,6 +46,12 @@ namespace Slogan.View
         #region Mouse
 
         /// <summary>
+        /// The last queued touch packet. Press, move and release packets run one after another
+        /// after it, in the order of the mouse events.
+        /// </summary>
+        private Task touchSendTask = Task.FromResult(0);
+
+        /// <summary>
         /// Delivering mouse move.
         /// </summary>
         private void ViewMouseMove(System.Windows.Point point, object draggableElement)
@@ -54,9 +60,9 @@ namespace Slogan.View
             // reflect every event, including ones that send nothing.
             eventcount++;
             moveP = point;
-            // Each move event starts its own thread. The order in which packets reach PhoneControl
-            // therefore does not depend on the order of the mouse events.
-            Thread t = new Thread(() =>
+            // Each move is queued after the touch packets before it, so the packets reach
+            // PhoneControl in the order of the mouse events.
+            touchSendTask = touchSendTask.ContinueWith(_ =>
             {
                 try
                 {
@@ -208,8 +214,6 @@ namespace Slogan.View
                     log.Error(ex);
                 }
             });
-            t.IsBackground = true;
-            t.Start();
         }
 
         /// <summary>
@@ -844,7 +848,7 @@ namespace Slogan.View
         /// </summary>
         void CheckUP(System.Windows.Point point)
         {
-            Thread t = new Thread(() =>
+            touchSendTask = touchSendTask.ContinueWith(_ =>
             {
                 control_msg controlMsgData = new control_msg();
                 #region inject_mouse_event_msg
@@ -977,8 +981,6 @@ namespace Slogan.View
                 log.Debug("length:" + j.ToString());
                 #endregion
             });
-            t.IsBackground = true;
-            t.Start();
         }
 
         private void UpdateOldDragDropLocation(double left, double top)

@@ -854,14 +854,20 @@ namespace Slogan.View
 		}
 
 		/// <summary>
+		/// The last queued touch packet. Press, move and release packets run one after another
+		/// after it, in the order of the mouse events.
+		/// </summary>
+		private System.Threading.Tasks.Task touchSendTask = System.Threading.Tasks.Task.FromResult(0);
+
+		/// <summary>
 		/// Sends a touch MOVE only while isGragging is set and the sender is a UIElement. Each move
-		/// starts its own thread, so nothing here orders the packets from successive moves.
+		/// is queued after the touch packets before it, so they are sent in the order of the events.
 		/// </summary>
 		private void ViewMouseMove(Point point, object draggableElement)
 		{
 			eventcount += 1;
 			moveP = point;
-			Thread thThread = new Thread(new ThreadStart(() =>
+			touchSendTask = touchSendTask.ContinueWith(_ =>
 			{
 				try
 				{
@@ -973,9 +979,7 @@ namespace Slogan.View
 				{
 					log.Error(ex);
 				}
-			}));
-			thThread.IsBackground = true;
-			thThread.Start();
+			});
 		}
 	}
 	#endregion

@@ -29,9 +29,9 @@ namespace Slogan.View
             eventcount = 0;
             UibcChanged = true;
             isGragging = true;
-            // The packet is built and sent on a background thread so the mouse handler returns at
-            // once. IsBackground keeps the thread from holding the process open.
-            Thread thread = new Thread(() =>
+            // The packet is queued after the touch packets before it and sent on a pool thread, so
+            // the mouse handler returns at once.
+            touchSendTask = touchSendTask.ContinueWith(_ =>
             {
                 try
                 {
@@ -183,8 +183,6 @@ namespace Slogan.View
                     log.Error(ex);
             }
             });
-            thread.IsBackground = true;
-            thread.Start();
         }
 
         public bool InputIng
@@ -401,7 +399,7 @@ namespace Slogan.View
 
                 }
             }
-            Thread thread = new Thread(() =>
+            touchSendTask = touchSendTask.ContinueWith(_ =>
             {
                 try
                 {
@@ -416,8 +414,8 @@ namespace Slogan.View
                         // also keeps the file-open timer alive.
                         if (!ConstDefine.IsDrog || checkCanecl || (ConstDefine.IsDrog && ConstDefine.IsDrogFromNewFile))
                         {
-                            // Gives the press thread a 5 ms head start. Press and release are sent
-                            // from separate threads with no other ordering between them.
+                            // The release is queued after the press and moves before it; this
+                            // short sleep keeps a gap between the last of them and the release.
                             Thread.Sleep(5);
                             control_msg msg = new control_msg();
                             inject_touch_event_msg ite = new inject_touch_event_msg();
@@ -533,8 +531,6 @@ namespace Slogan.View
                     log.Error(ex);
                 }
             });
-            thread.IsBackground = true;
-            thread.Start();
         }
 
         //右键down事件
