@@ -89,17 +89,23 @@ namespace Slogan.View
         }
         /// <summary>
         /// A folder's files are listed before its subfolders: a holding x and b\y gives a\x, then
-        /// a\b\y. An unreadable subfolder throws out of the walk, and the paths already added stay.
+        /// a\b\y. A folder that cannot be read is skipped, and the walk goes on with the rest.
         /// </summary>
         void AddDirFiles(string dir)
         {
-            System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(dir);
-            foreach (System.IO.FileInfo f in d.GetFiles())
+            try
             {
-                files.Add(f.FullName); 
-                Console.WriteLine(f.FullName + "   " + f.Length.ToString());
+                System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(dir);
+                foreach (System.IO.FileInfo f in d.GetFiles())
+                {
+                    files.Add(f.FullName); 
+                    Console.WriteLine(f.FullName + "   " + f.Length.ToString());
+                }
+                foreach (System.IO.DirectoryInfo dd in d.GetDirectories()) AddDirFiles(dd.FullName);
             }
-            foreach (System.IO.DirectoryInfo dd in d.GetDirectories()) AddDirFiles(dd.FullName);
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
 	}
 }
