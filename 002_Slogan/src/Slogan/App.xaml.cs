@@ -1425,6 +1425,7 @@ namespace Slogan
                                                                }
                                                                if (!sendStatus || !checkPhoneHeartOK)
                                                                {
+                                                                   failedTime++;
                                                                    log.Debug($"ping/pong fialed,times({failedTime})");
                                                                }
                                                                else
