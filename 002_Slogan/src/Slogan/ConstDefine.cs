@@ -711,10 +711,10 @@ namespace Slogan
                 // UserName and AccountName are masked before the info is logged.
                 log.Debug("CheckUserLoginState.GetUserInfo:" + SensitiveService.FilterSensitive(SensitiveService.FilterSensitive(JsonHelper.SerializeObject(userInfo), new[] { userInfo.UserName }), new[] { userInfo.AccountName }));
 
-                // The info replaces CurrentUser when it is invalid or carries a user name. A valid
-                // reply with no user name only updates Valid and ErrorMsg, so that path needs
-                // CurrentUser to be set already.
-                if (!userInfo.Valid || !string.IsNullOrEmpty(userInfo.UserName))
+                // The info replaces CurrentUser when it is invalid, carries a user name or no user is
+                // stored yet. A valid reply with no user name otherwise only updates Valid and
+                // ErrorMsg of the stored user.
+                if (!userInfo.Valid || !string.IsNullOrEmpty(userInfo.UserName) || CurrentUser == null)
                 {
                     // The avatar is downloaded only when it is non-empty and either differs from
                     // the current one or the local copy is missing.
