@@ -259,10 +259,10 @@ namespace OShare_WPF
                     string zipfilePath = sendFilesInfo.cachePath + "\\" + new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds().ToString() + ".zip";
                     WebSocketServer.getInstance().setZipPath(zipfilePath);
 
-                    // Empty entries are skipped, so "a,,b," yields the list [a, b]. filesNum and
+                    // Empty entries are skipped, so "a||b|" yields the list [a, b]. filesNum and
                     // totalSize above are passed on as given and are not recounted from this list.
-                    string filePath = sendFilesInfo.filePaths;  //path1,path2,path3...
-                    string[] filePathSplit = filePath.Split(',');
+                    string filePath = sendFilesInfo.filePaths;  //path1|path2|path3...
+                    string[] filePathSplit = filePath.Split('|');
                     ArrayList list = new ArrayList();
                     log.Debug("filePath start:" + filePath);
                     for (int j = 0; j < filePathSplit.Length; j++)
@@ -349,8 +349,8 @@ namespace OShare_WPF
                     string zipfilePath = sendFilesInfo.cachePath + "\\" + new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds().ToString() + ".zip";
                     WebSocketServer.getInstance().setZipPath(zipfilePath);
 
-                    string filePath = sendFilesInfo.filePaths;  //path1,path2,path3...
-                    string[] filePathSplit = filePath.Split(',');
+                    string filePath = sendFilesInfo.filePaths;  //path1|path2|path3...
+                    string[] filePathSplit = filePath.Split('|');
                     ArrayList list = new ArrayList();
                     log.Debug("filePath start:" + filePath);
                     for (int j = 0; j < filePathSplit.Length; j++)
@@ -492,7 +492,7 @@ namespace OShare_WPF
     public class SendFileClass
     {
         /// <summary>
-        /// Paths joined by commas, such as "a,b".
+        /// Paths joined by '|', which no file name holds, such as "a|b".
         /// </summary>
         public string filePaths { get; set; }   //平铺的文件列表
         public string cachePath { get; set; }   //缓存文件生成路径

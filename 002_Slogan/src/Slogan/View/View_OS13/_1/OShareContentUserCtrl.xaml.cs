@@ -782,7 +782,7 @@ namespace Slogan.View.View_OS13._1
         }
 
         /// <summary>
-        /// Recursively appends ",path" for every non-empty file under path and adds each length to
+        /// Recursively appends "|path" for every non-empty file under path and adds each length to
         /// filesize.
         /// </summary>
         private void EnumAllFile(string path, ref StringBuilder sb, ref long filesize)
@@ -796,7 +796,7 @@ namespace Slogan.View.View_OS13._1
                     if (fileInfo.Length > 0)
                     {
                         filesize += fileInfo.Length;
-                        sb.Append(",");
+                        sb.Append("|");
                         sb.Append(filename);
                     }
                 }
@@ -1099,7 +1099,7 @@ namespace Slogan.View.View_OS13._1
                                 if (file.Length > 0)
                                 {
                                     filesize = file.Length;
-                                    sb.Append(",");
+                                    sb.Append("|");
                                     sb.Append(file.FullName);
                                 }
                             }
@@ -1143,9 +1143,10 @@ namespace Slogan.View.View_OS13._1
                         cls.filePaths = sb.ToString();
                         cls.cachePath = tempOShare;
                         cls.totalSize = totalSize;
-                        // The path list starts with a comma, so two files give ",a,b", which
-                        // splits into three fields, and filesNum is 2.
-                        cls.filesNum = sb.ToString().Split(',').Length - 1;
+                        // The path list is joined by '|', which no file name holds, and starts with
+                        // one, so two files give "|a|b", which splits into three fields, and
+                        // filesNum is 2.
+                        cls.filesNum = sb.ToString().Split('|').Length - 1;
                         currentSendDevice.mFileSize = totalSize;
                         log.Info("totalSize=" + totalSize);
                         // Connecting and sending run on a dedicated thread so the drop handler
