@@ -941,8 +941,8 @@ namespace Slogan.View {
 		public void ShowWindowFromShell()
 		{
 			StopAutoHide();
-			// Largest allowed Left; with VW 1920 and Width 400 it is 1520.
-			double WLeft = VW - this.Width;
+			// Largest allowed Left; with VL 0, VW 1920 and Width 400 it is 1520.
+			double WLeft = VW + VL - this.Width;
 			if (hideType != 0)
 			{
 				//1的话为区域右上移动进来，2左，3右  0表示没有移入
@@ -1015,7 +1015,7 @@ namespace Slogan.View {
 		}
 		private void ResetHide()
 		{
-			double WLeft = VW - this.Width;
+			double WLeft = VW + VL - this.Width;
 			// Only the top, left and right edges are clamped; the bottom is not checked.
 			if (this.Top < VT)
 			{

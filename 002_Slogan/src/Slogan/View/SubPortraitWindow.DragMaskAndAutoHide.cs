@@ -1030,7 +1030,7 @@ namespace Slogan.View
             // The timer is stopped before the snap back, so it cannot slide the window out again
             // straight away. The snap is immediate, not animated.
             StopAutoHide();
-            double mWidth = VW - this.Width;
+            double mWidth = VW + VL - this.Width;
             if (hideType != 0)
             {
                 if (hideType == 1)
@@ -1104,7 +1104,7 @@ namespace Slogan.View
         private void ResetHide()
         {
             // Unlike ShowWindowFromShell, this clamps every edge whatever hideType is.
-            double mWidth = VW - this.Width;
+            double mWidth = VW + VL - this.Width;
             if (Top < VT)
             {
                 Top = VT;
@@ -1129,8 +1129,7 @@ namespace Slogan.View
             // No auto-hide runs while the window ignores hit testing or while the landscape video
             // is maximized.
             if (!this.IsHitTestVisible) return;
-            // This right-edge limit includes VL. ResetHide and ShowWindowFromShell compute their
-            // own limit as VW - Width.
+            // This right-edge limit includes VL, like those of ResetHide and ShowWindowFromShell.
             double mWidth = VW + VL - this.Width;
             if (VideoRotation == 1 && isMax)
             {
