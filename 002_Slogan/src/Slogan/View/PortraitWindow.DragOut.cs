@@ -423,12 +423,12 @@ namespace Slogan.View
                                 
                                 try
                                 {
-                                    // OpenOrCreate with an empty body only makes sure a file
-                                    // exists. It never truncates existing content. The share flags
+                                    // Create with an empty body leaves an empty placeholder, so a
+                                    // left-over file of another size is emptied. The share flags
                                     // leave the file open to other writers and to deletion. Any
                                     // failure is swallowed, so one bad name does not stop the rest
                                     // of the list.
-                                    using (FileStream fs = new FileStream(FileAbsolutePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read | FileShare.Write | FileShare.Delete))
+                                    using (FileStream fs = new FileStream(FileAbsolutePath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read | FileShare.Write | FileShare.Delete))
                                     {
                                     }
                                 }catch{}

@@ -428,8 +428,8 @@ namespace Slogan.View
                                         // the file for deletion at the next reboot.
                                         NativeMethods.MoveFileEx(tempfilepath, null, 4);
                                         // An existing file whose length already matches the
-                                        // phone's size is reused as it is. Otherwise the file is
-                                        // opened or created so the shell has a real path to copy.
+                                        // phone's size is reused as it is. Otherwise an empty file is
+                                        // created in its place so the shell has a real path to copy.
                                         if (File.Exists(tempfilepath))
                                         {
                                             if ((new System.IO.FileInfo(tempfilepath)).Length == ff.fileSize)
@@ -439,7 +439,7 @@ namespace Slogan.View
                                         }
                                         try
                                         {
-                                            using (FileStream file = new FileStream(tempfilepath, FileMode.OpenOrCreate, FileAccess.ReadWrite
+                                            using (FileStream file = new FileStream(tempfilepath, FileMode.Create, FileAccess.ReadWrite
                                             , FileShare.ReadWrite | FileShare.Delete))
                                             {
 
