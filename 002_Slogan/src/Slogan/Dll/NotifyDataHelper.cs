@@ -330,15 +330,25 @@ namespace Slogan.Dll
                         else
                         {
                             icdfNotification.visibilityTime = System.Windows.Visibility.Visible;
-                            // Recomputes the relative time label every 5000 ms. The loop never
-                            // ends, so each notification with ShowWhen keeps one background thread
-                            // until the process exits.
+                            // Recomputes the relative time label every 5000 ms for as long as this
+                            // instance stays in ResultList (an update with the same key replaces
+                            // it); it is posted there right after it is built, ahead of the first
+                            // check 5 s later.
                             Thread threadShowTime = new Thread(() =>
                                 {
-                                    while (true)
+                                    try
                                     {
-                                        headerView.pageWhen = ShowTimeHelper.getPageWhen(headerView.when);
-                                        Thread.Sleep(5000);
+                                        do
+                                        {
+                                            headerView.pageWhen = ShowTimeHelper.getPageWhen(headerView.when);
+                                            Thread.Sleep(5000);
+                                        }
+                                        while (ResultList.Any(o => ReferenceEquals(o, icdfNotification)));
+                                    }
+                                    catch (InvalidOperationException)
+                                    {
+                                        // The list changed on the UI thread while it was read; the
+                                        // label keeps its last text.
                                     }
                                 });
                             threadShowTime.IsBackground = true;
